@@ -1,0 +1,9 @@
+/*
+ * Component that only tags its object with a public integer id.
+ */
+using UnityEngine;
+
+class DungeonNPC : MonoBehaviour
+{
+    public int id;
+}
