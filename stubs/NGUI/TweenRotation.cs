@@ -1,0 +1,49 @@
+// Stand-in for NGUI's TweenRotation, with this project's BeginEaseInOut: tweens the local rotation
+// between two sets of euler angles.
+using UnityEngine;
+
+public class TweenRotation : UITweener
+{
+    public Vector3 from;
+    public Vector3 to;
+    public bool quaternionLerp = false;
+
+    public Quaternion value
+    {
+        get { return transform.localRotation; }
+        set { transform.localRotation = value; }
+    }
+
+    protected override void OnUpdate(float factor, bool isFinished)
+    {
+        value = quaternionLerp
+            ? Quaternion.Slerp(Quaternion.Euler(from), Quaternion.Euler(to), factor)
+            : Quaternion.Euler(new Vector3(
+                Mathf.Lerp(from.x, to.x, factor),
+                Mathf.Lerp(from.y, to.y, factor),
+                Mathf.Lerp(from.z, to.z, factor)));
+    }
+
+    public static TweenRotation Begin(GameObject go, float duration, Quaternion rot)
+    {
+        TweenRotation comp = Begin<TweenRotation>(go, duration);
+        comp.from = comp.value.eulerAngles;
+        comp.to = rot.eulerAngles;
+        if (duration <= 0f)
+        {
+            comp.Sample(1f, true);
+            comp.enabled = false;
+        }
+        return comp;
+    }
+
+    /// <summary>
+    /// This project's edit: Begin with ease-in-out timing.
+    /// </summary>
+    public static TweenRotation BeginEaseInOut(GameObject go, float duration, Quaternion rot)
+    {
+        TweenRotation comp = Begin(go, duration, rot);
+        comp.method = Method.EaseInOut;
+        return comp;
+    }
+}
