@@ -85,6 +85,7 @@ namespace UnityEngine
             Screen.Reset();
             Application.Reset();
             Resources.Reset();
+            AssetBundle.Reset();
             SceneManagement.SceneManager.Reset();
             PlayerPrefs.Load();
             s_QuitRequested = false;

@@ -159,15 +159,28 @@ namespace UnityEngine
 
         static Object ReadFile(string file, string ext)
         {
-            string name = Path.GetFileNameWithoutExtension(file);
-            if (Array.IndexOf(s_TextExtensions, ext) >= 0) return new TextAsset(name, File.ReadAllBytes(file));
+            if (!IsAssetExtension(ext)) return null;
+            return ReadBytes(Path.GetFileNameWithoutExtension(file), ext, File.ReadAllBytes(file));
+        }
+
+        // An asset from the bytes of a file with that extension (Resources and AssetBundle both come here).
+        internal static Object ReadBytes(string name, string ext, byte[] data)
+        {
+            if (Array.IndexOf(s_TextExtensions, ext) >= 0) return new TextAsset(name, data);
             switch (ext)
             {
-                case ".prefab": return LoadPrefab(name, File.ReadAllText(file));
-                case ".asset": return LoadScriptable(name, File.ReadAllText(file));
+                case ".prefab": return LoadPrefab(name, Text(data));
+                case ".asset": return LoadScriptable(name, Text(data));
             }
             return null;
         }
+
+        internal static bool IsAssetExtension(string ext)
+        {
+            return Array.IndexOf(s_TextExtensions, ext) >= 0 || ext == ".prefab" || ext == ".asset" || ext == ".png" || ext == ".mat";
+        }
+
+        static string Text(byte[] data) { return new TextAsset("", data).text; }
 
         // ---- prefabs ----
 
