@@ -146,6 +146,16 @@ public static class NGUIText
             int sym = encoding ? SymbolLength(text, i) : 0;
             if (sym > 0) { i += sym; continue; }
             float w = CharWidth(c, fontSize) + spacingX;
+            if (maxWidth > 0f && cur.width + w > maxWidth && c == ' ')
+            {
+                // A space that does not fit ends the line.
+                cur.end = i;
+                lines.Add(cur);
+                cur = new Line { start = i + 1 };
+                lastSpace = -1;
+                ++i;
+                continue;
+            }
             if (maxWidth > 0f && cur.width + w > maxWidth && i > cur.start)
             {
                 if (lastSpace > cur.start)

@@ -245,10 +245,14 @@ public class UICamera : MonoBehaviour
         bool held = false;
         for (int b = 0; b < mMouse.Length; ++b) held |= Input.GetMouseButton(b) || Input.GetMouseButtonUp(b);
 
-        GameObject hit = null;
-        Vector3 point;
-        Camera cam;
-        bool any = Raycast(pos, out hit, out point, out cam);
+        // The mouse is only ray-cast when it moved or a button is involved.
+        GameObject hit = hoveredObject;
+        Vector3 point = lastWorldPosition;
+        Camera cam = currentCamera;
+        bool any = hit != null;
+        bool pressing = false;
+        for (int b = 0; b < mMouse.Length; ++b) pressing |= Input.GetMouseButtonDown(b) || mMouse[b].pressed != null;
+        if (pos != mMouse[0].pos || pressing || held) any = Raycast(pos, out hit, out point, out cam);
 
         if (!held && hoveredObject != hit)
         {

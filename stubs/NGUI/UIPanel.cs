@@ -35,7 +35,6 @@ public class UIPanel : UIRect
     Dictionary<UICustomWidget, int> mCustomQueues = new Dictionary<UICustomWidget, int>();
     List<object> mSlots = new List<object>();
     bool mRebuild = true;
-    static int mUpdateFrame = -1;
 
     public override float alpha
     {
@@ -342,9 +341,9 @@ public class UIPanel : UIRect
 
     void LateUpdate()
     {
-        if (mUpdateFrame == Time.frameCount) return;
-        mUpdateFrame = Time.frameCount;
-        UpdateAll();
+        // The first panel of the list updates them all.
+        list.RemoveAll(p => p == null);
+        if (list.Count > 0 && list[0] == this) UpdateAll();
     }
 
     static int ComparePanels(UIPanel a, UIPanel b)

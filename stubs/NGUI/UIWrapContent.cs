@@ -219,6 +219,7 @@ public class UIWrapContent : MonoBehaviour
     {
         CacheScrollView();
         CollectChildren();
+        for (int i = 0; i < mChildren.Count; ++i) NGUITools.SetActive(mChildren[i].gameObject, true);
         ResetChildPositions();
         if (mScroll != null) mScroll.ResetPosition();
         WrapContent();
