@@ -125,7 +125,8 @@ public class UIWidget : UIRect
     }
 
     /// <summary>
-    /// Changing the pivot keeps the widget where it is on screen by moving its transform.
+    /// Changing the pivot of a started widget keeps it where it is on screen by moving its
+    /// transform (before Start, as when a prefab is loaded, only the pivot changes).
     /// </summary>
     public Pivot pivot
     {
@@ -133,6 +134,12 @@ public class UIWidget : UIRect
         set
         {
             if (mPivot == value) return;
+            if (!mStarted)
+            {
+                mPivot = value;
+                MarkAsChanged();
+                return;
+            }
             Vector3 before = worldCorners[0];
             mPivot = value;
             Vector3 after = worldCorners[0];
