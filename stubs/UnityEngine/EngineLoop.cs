@@ -2,9 +2,12 @@
 // Unity's order. Player and tests call Init, then Frame/Run/RunUntil.
 //
 // One frame: time advances; Input computes Down/Up; a pending scene load runs; FixedUpdate steps
-// (with WaitForFixedUpdate coroutines); pending Start calls; Update; coroutines (null, WaitForSeconds,
+// (with WaitForFixedUpdate coroutines); pending Start calls; Update; completed events of finished
+// async operations; coroutines (null, WaitForSeconds,
 // custom yields, async operations); Invoke timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame
 // coroutines; destroys due; touch phases advance; OnApplicationQuit once Application.Quit was called.
+// In simulated time (RealTime false) a frame takes no wall time, except that while HTTP requests run
+// it waits up to FrameTime for one to finish, so network replies arrive within a bounded frame count.
 // Lifecycle messages are looked up on any Component class, so engine stand-ins may use them too.
 using System;
 using System.Collections.Generic;
@@ -112,6 +115,12 @@ namespace UnityEngine
                 dt = Mathf.Min((float)(now - s_LastFrameClock), Time.maximumDeltaTime);
                 s_LastFrameClock = now;
             }
+            else
+            {
+                // Simulated frames take no wall time, but HTTP does: while requests run, a frame
+                // lasts at most FrameTime of real time, so RunUntil(maxFrames) gives them real time.
+                HttpJob.WaitForNetwork((int)(s_FrameTime * 1000));
+            }
             Time.s_FrameCount++;
             Time.s_UnscaledDeltaTime = dt;
             Time.s_UnscaledTime += dt;
@@ -124,9 +133,9 @@ namespace UnityEngine
             FixedSteps();
             RunStarts();
             CallAll(CallKind.Update);
+            PollOperations();
             Coroutines.Resume(CoroutinePhase.Update);
             Invokes.Run();
-            PollOperations();
             CallAll(CallKind.LateUpdate);
             ProcessDestroys();
             CallAll(CallKind.OnGUI);

@@ -30,6 +30,18 @@ namespace UnityEngine
         HttpWebRequest m_Request;
         volatile bool m_Aborted;
 
+        static int s_InFlight;
+        static readonly AutoResetEvent s_Finished = new AutoResetEvent(false);
+
+        // Requests still running; EngineLoop waits for them a little in simulated time (see WaitForNetwork).
+        internal static int InFlight { get { return Volatile.Read(ref s_InFlight); } }
+
+        // Blocks up to the given milliseconds or until a request finishes.
+        internal static void WaitForNetwork(int milliseconds)
+        {
+            if (InFlight > 0) s_Finished.WaitOne(milliseconds);
+        }
+
         static HttpJob()
         {
             ServicePointManager.Expect100Continue = false;
@@ -69,6 +81,7 @@ namespace UnityEngine
 
         public void Start()
         {
+            Interlocked.Increment(ref s_InFlight);
             Thread t = new Thread(Run);
             t.IsBackground = true;
             t.Name = "HttpJob";
@@ -110,6 +123,8 @@ namespace UnityEngine
             finally
             {
                 Done = true;
+                Interlocked.Decrement(ref s_InFlight);
+                s_Finished.Set();
             }
         }
 
