@@ -3,9 +3,9 @@
 //
 // One frame: time advances; Input computes Down/Up; a pending scene load runs; FixedUpdate steps
 // (with WaitForFixedUpdate coroutines); pending Start calls; Update; completed events of finished
-// async operations; coroutines (null, WaitForSeconds,
-// custom yields, async operations); Invoke timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame
-// coroutines; destroys due; touch phases advance; OnApplicationQuit once Application.Quit was called.
+// async operations; coroutines (null, WaitForSeconds, custom yields, async operations); Invoke
+// timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame coroutines; destroys due; touch phases
+// advance; OnApplicationQuit once Application.Quit was called.
 // In simulated time (RealTime false) a frame takes no wall time, except that while HTTP requests run
 // it waits up to FrameTime for one to finish, so network replies arrive within a bounded frame count.
 // Lifecycle messages are looked up on any Component class, so engine stand-ins may use them too.
