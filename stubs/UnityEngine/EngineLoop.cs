@@ -29,6 +29,10 @@ namespace UnityEngine
         static bool s_QuitRequested;
         static bool s_QuitSent;
         static float s_FrameTime = 1f / 30f;
+        static int s_MainThread = Thread.CurrentThread.ManagedThreadId;
+
+        // The thread that runs frames (the one that called Init, or the first Frame).
+        internal static bool IsMainThread { get { return Thread.CurrentThread.ManagedThreadId == s_MainThread; } }
 
         // Simulated seconds per frame (default 1/30); in RealTime mode the pace of frames.
         public static float FrameTime
@@ -47,6 +51,7 @@ namespace UnityEngine
         // Application's paths (persistentDataPath, temporaryCachePath, ...) and PlayerPrefs live.
         public static void Init(string resourcesRoot, string dataRoot)
         {
+            s_MainThread = Thread.CurrentThread.ManagedThreadId;
             Resources.SetRoot(resourcesRoot);
             Application.SetDataRoot(dataRoot);
             PlayerPrefs.Load();
@@ -121,6 +126,8 @@ namespace UnityEngine
                 // lasts at most FrameTime of real time, so RunUntil(maxFrames) gives them real time.
                 HttpJob.WaitForNetwork((int)(s_FrameTime * 1000));
             }
+            if (Time.s_FrameCount == 0) s_MainThread = Thread.CurrentThread.ManagedThreadId;
+            Application.FlushThreadLogs();
             Time.s_FrameCount++;
             Time.s_UnscaledDeltaTime = dt;
             Time.s_UnscaledTime += dt;

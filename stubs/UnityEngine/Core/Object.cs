@@ -136,6 +136,11 @@ namespace UnityEngine
         public static void Destroy(Object obj, float t)
         {
             if ((object)obj == null || obj.m_Destroyed) return;
+            if (IsAsset(obj))
+            {
+                Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+                return;
+            }
             EngineLoop.QueueDestroy(obj, t);
         }
 
@@ -150,7 +155,21 @@ namespace UnityEngine
         public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
         {
             if ((object)obj == null || obj.m_Destroyed) return;
+            if (!allowDestroyingAssets && IsAsset(obj))
+            {
+                Debug.LogError("Destroying assets is not permitted to avoid data loss.");
+                return;
+            }
             EngineLoop.DestroyNow(obj);
+        }
+
+        // A loaded prefab template or a part of one.
+        static bool IsAsset(Object obj)
+        {
+            GameObject go = obj as GameObject;
+            Component c = obj as Component;
+            if ((object)c != null) go = c.m_GameObject;
+            return (object)go != null && go.m_IsAsset;
         }
 
         public static void DontDestroyOnLoad(Object target)

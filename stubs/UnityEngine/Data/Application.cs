@@ -49,6 +49,7 @@ namespace UnityEngine
         static string s_DataRoot;
         static LogCallback s_LogHandlers;
         static int s_Authorized;
+        static readonly System.Collections.Generic.List<object[]> s_ThreadLogs = new System.Collections.Generic.List<object[]>();
 
         public static event LogCallback logMessageReceived
         {
@@ -56,8 +57,14 @@ namespace UnityEngine
             remove { s_LogHandlers -= value; }
         }
 
+        // Messages logged on other threads reach logMessageReceived on the main thread, at the next frame.
         internal static void RaiseLog(string condition, string stackTrace, LogType type)
         {
+            if (!EngineLoop.IsMainThread)
+            {
+                lock (s_ThreadLogs) s_ThreadLogs.Add(new object[] { condition, stackTrace, type });
+                return;
+            }
             LogCallback h = s_LogHandlers;
             if (h == null) return;
             try
@@ -68,6 +75,18 @@ namespace UnityEngine
             {
                 Console.WriteLine("Exception in log handler: " + e);
             }
+        }
+
+        internal static void FlushThreadLogs()
+        {
+            object[][] logs;
+            lock (s_ThreadLogs)
+            {
+                if (s_ThreadLogs.Count == 0) return;
+                logs = s_ThreadLogs.ToArray();
+                s_ThreadLogs.Clear();
+            }
+            foreach (object[] l in logs) RaiseLog((string)l[0], (string)l[1], (LogType)l[2]);
         }
 
         // Sets the folder under which the application's paths live (EngineLoop.Init).

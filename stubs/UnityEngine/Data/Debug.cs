@@ -55,7 +55,7 @@ namespace UnityEngine
         static void Write(LogType type, object message, string stackTrace)
         {
             string text = message == null ? "Null" : message.ToString();
-            if (stackTrace == null) stackTrace = new StackTrace(2, true).ToString();
+            if (stackTrace == null) stackTrace = new StackTrace(2, type != LogType.Log && type != LogType.Warning).ToString();
             if (Application.s_ConsoleLog)
             {
                 if (type == LogType.Log) Console.WriteLine(text);
