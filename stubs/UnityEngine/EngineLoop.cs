@@ -4,8 +4,8 @@
 // One frame: time advances; Input computes Down/Up; a pending scene load runs; FixedUpdate steps
 // (with WaitForFixedUpdate coroutines); pending Start calls; Update; completed events of finished
 // async operations; coroutines (null, WaitForSeconds, custom yields, async operations); Invoke
-// timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame coroutines; destroys due; touch phases
-// advance; OnApplicationQuit once Application.Quit was called.
+// timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame coroutines; destroys due;
+// OnApplicationQuit once Application.Quit was called.
 // In simulated time (RealTime false) a frame takes no wall time, except that while HTTP requests run
 // it waits up to FrameTime for one to finish, so network replies arrive within a bounded frame count.
 // Lifecycle messages are looked up on any Component class, so engine stand-ins may use them too.
@@ -58,9 +58,14 @@ namespace UnityEngine
             s_LastFrameClock = s_Clock.Elapsed.TotalSeconds;
         }
 
+        // Runs frames; stops early after the frame that handles Application.Quit.
         public static void Run(int frames)
         {
-            for (int i = 0; i < frames && !s_QuitRequested; i++) Frame();
+            for (int i = 0; i < frames; i++)
+            {
+                Frame();
+                if (s_QuitSent) return;
+            }
         }
 
         // Runs frames until done() is true (checked before each frame); false if maxFrames passed first.
@@ -148,7 +153,6 @@ namespace UnityEngine
             CallAll(CallKind.OnGUI);
             Coroutines.Resume(CoroutinePhase.EndOfFrame);
             ProcessDestroys();
-            Input.EndFrame();
             if (s_QuitRequested && !s_QuitSent)
             {
                 s_QuitSent = true;

@@ -1,6 +1,8 @@
 // Stand-in for UnityEngine.Input: touches, mouse, keys, axes and sensors as set by Player or a test
 // through the Set* members (stand-in only). Down/Up states are worked out by EngineLoop at each frame
-// start; after each frame, Began/Moved touches become Stationary and Ended/Canceled ones are dropped.
+// start. Touches given by SetTouches keep their phases for the next frame; at the start of each later
+// frame Began/Moved touches become Stationary and Ended/Canceled ones are dropped, as on a device
+// where the finger stays still.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -68,6 +70,7 @@ namespace UnityEngine
         static Gyroscope s_Gyro = new Gyroscope();
         static string s_InputString = "";
         static string s_PendingString = "";
+        static bool s_FreshTouches;
 
         internal static void Reset()
         {
@@ -94,6 +97,7 @@ namespace UnityEngine
         {
             s_Touches.Clear();
             if (touches != null) s_Touches.AddRange(touches);
+            s_FreshTouches = true;
         }
 
         // Mouse position in pixels (bottom-left origin) and whether the left button is held.
@@ -132,10 +136,11 @@ namespace UnityEngine
             s_PrevKeys.UnionWith(s_Keys);
             s_InputString = s_PendingString;
             s_PendingString = "";
-        }
-
-        internal static void EndFrame()
-        {
+            if (s_FreshTouches)
+            {
+                s_FreshTouches = false;
+                return;
+            }
             for (int i = s_Touches.Count - 1; i >= 0; i--)
             {
                 Touch t = s_Touches[i];
