@@ -26,7 +26,9 @@ namespace UnityEngine
             if ((object)comp != null) go = comp.gameObject;
             if ((object)go == null)
             {
-                return original.CloneAsset();
+                Object copy = original.CloneAsset();
+                copy.m_Name = original.m_Name + "(Clone)";
+                return copy;
             }
             Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceComparer.Instance);
             GameObject clone = CloneTree(go, map);

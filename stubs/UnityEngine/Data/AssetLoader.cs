@@ -64,6 +64,13 @@ namespace UnityEngine
                 Object asset = LoadFile(file, type);
                 if ((object)asset != null) return asset;
             }
+            return Placeholder(path, type);
+        }
+
+        // Missing art asked for by its type is a blank placeholder (the art stand-ins add their types here);
+        // anything else that is missing is null, as in Unity.
+        static Object Placeholder(string path, Type type)
+        {
             return null;
         }
 
