@@ -456,6 +456,17 @@ namespace UnityEngine
         {
             Type found;
             if (s_Types.TryGetValue(name, out found)) return found;
+            if (!s_GameLoaded)
+            {
+                s_GameLoaded = true;
+                try
+                {
+                    Assembly.Load("Assembly-CSharp");
+                }
+                catch (Exception)
+                {
+                }
+            }
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type t = a.GetType(name, false);
@@ -494,5 +505,6 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+        static bool s_GameLoaded;
     }
 }
