@@ -20,7 +20,9 @@ namespace UnityEngine
     public static class EngineLoop
     {
         static readonly List<GameObject> s_Scene = new List<GameObject>();
-        static readonly List<Component> s_Live = new List<Component>();
+        static readonly List<Component> s_Live = new List<Component>();     // switched-on components (dropped lazily)
+        static bool s_LiveDirty;
+        static bool s_SceneDirty;
         static readonly List<Component> s_PendingStart = new List<Component>();
         static readonly List<KeyValuePair<Object, float>> s_Destroy = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
@@ -88,6 +90,7 @@ namespace UnityEngine
             }
             s_Scene.Clear();
             s_Live.Clear();
+            s_LiveDirty = s_SceneDirty = false;
             s_PendingStart.Clear();
             s_Destroy.Clear();
             s_Operations.Clear();
@@ -183,7 +186,26 @@ namespace UnityEngine
             OnGUI
         }
 
-        static Component[] LiveSnapshot() { return s_Live.ToArray(); }
+        static Component[] LiveSnapshot()
+        {
+            if (s_LiveDirty)
+            {
+                s_LiveDirty = false;
+                s_Live.RemoveAll(c =>
+                {
+                    if (c.m_On) return false;
+                    c.m_InLive = false;
+                    return true;
+                });
+            }
+            return s_Live.ToArray();
+        }
+
+        static void SwitchOff(Component c)
+        {
+            c.m_On = false;
+            s_LiveDirty = true;
+        }
 
         static void CallAll(CallKind kind)
         {
@@ -251,7 +273,15 @@ namespace UnityEngine
 
         // ---- scene bookkeeping ----
 
-        internal static List<GameObject> SceneObjects() { return s_Scene; }
+        internal static List<GameObject> SceneObjects()
+        {
+            if (s_SceneDirty)
+            {
+                s_SceneDirty = false;
+                s_Scene.RemoveAll(g => !g.m_InScene);
+            }
+            return s_Scene;
+        }
 
         internal static void AddToScene(GameObject go)
         {
@@ -301,14 +331,17 @@ namespace UnityEngine
             if (on && !c.m_On)
             {
                 c.m_On = true;
-                s_Live.Add(c);
+                if (!c.m_InLive)
+                {
+                    c.m_InLive = true;
+                    s_Live.Add(c);
+                }
                 if (!c.m_Started) s_PendingStart.Add(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnEnable, c, null);
             }
             else if (!on && c.m_On)
             {
-                c.m_On = false;
-                s_Live.Remove(c);
+                SwitchOff(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnDisable, c, null);
             }
             if (!active && c is MonoBehaviour) Coroutines.StopAll((MonoBehaviour)c);
@@ -370,8 +403,7 @@ namespace UnityEngine
         {
             if (c.m_On)
             {
-                c.m_On = false;
-                s_Live.Remove(c);
+                SwitchOff(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnDisable, c, null);
             }
             MonoBehaviour mb = c as MonoBehaviour;
@@ -414,7 +446,7 @@ namespace UnityEngine
                 if (g.m_InScene)
                 {
                     g.m_InScene = false;
-                    s_Scene.Remove(g);
+                    s_SceneDirty = true;
                 }
             }
         }

@@ -10,6 +10,7 @@ namespace UnityEngine
         internal bool m_Awoken;     // Awake has run
         internal bool m_On;         // OnEnable has run and OnDisable not since: the component takes part in the frame
         internal bool m_Started;    // Start has run
+        internal bool m_InLive;     // listed in EngineLoop's live list
 
         public GameObject gameObject { get { return m_GameObject; } }
         public Transform transform { get { return (object)m_GameObject != null ? m_GameObject.m_Transform : null; } }
