@@ -46,6 +46,9 @@ namespace UnityEngine
         // Player: frames follow the wall clock (delta time measured, frames paced to FrameTime or targetFrameRate).
         public static bool RealTime { get; set; }
 
+        // True while OnGUI messages run (the IMGUI stand-in may check it).
+        internal static bool InOnGUI { get; private set; }
+
         // Set by Application.Quit.
         public static bool QuitRequested { get { return s_QuitRequested; } }
 
@@ -153,7 +156,15 @@ namespace UnityEngine
             Invokes.Run();
             CallAll(CallKind.LateUpdate);
             ProcessDestroys();
-            CallAll(CallKind.OnGUI);
+            InOnGUI = true;
+            try
+            {
+                CallAll(CallKind.OnGUI);
+            }
+            finally
+            {
+                InOnGUI = false;
+            }
             Coroutines.Resume(CoroutinePhase.EndOfFrame);
             ProcessDestroys();
             if (s_QuitRequested && !s_QuitSent)
