@@ -2,9 +2,12 @@
 // Unity's order. Player and tests call Init, then Frame/Run/RunUntil.
 //
 // One frame: time advances; Input computes Down/Up; a pending scene load runs; FixedUpdate steps
-// (with WaitForFixedUpdate coroutines); pending Start calls; Update; coroutines (null, WaitForSeconds,
-// custom yields, async operations); Invoke timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame
-// coroutines; destroys due; touch phases advance; OnApplicationQuit once Application.Quit was called.
+// (with WaitForFixedUpdate coroutines); pending Start calls; Update; completed events of finished
+// async operations; coroutines (null, WaitForSeconds, custom yields, async operations); Invoke
+// timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame coroutines; destroys due;
+// OnApplicationQuit once Application.Quit was called.
+// In simulated time (RealTime false) a frame takes no wall time, except that while HTTP requests run
+// it waits up to FrameTime for one to finish, so network replies arrive within a bounded frame count.
 // Lifecycle messages are looked up on any Component class, so engine stand-ins may use them too.
 using System;
 using System.Collections.Generic;
@@ -17,7 +20,9 @@ namespace UnityEngine
     public static class EngineLoop
     {
         static readonly List<GameObject> s_Scene = new List<GameObject>();
-        static readonly List<Component> s_Live = new List<Component>();
+        static readonly List<Component> s_Live = new List<Component>();     // switched-on components (dropped lazily)
+        static bool s_LiveDirty;
+        static bool s_SceneDirty;
         static readonly List<Component> s_PendingStart = new List<Component>();
         static readonly List<KeyValuePair<Object, float>> s_Destroy = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
@@ -26,6 +31,10 @@ namespace UnityEngine
         static bool s_QuitRequested;
         static bool s_QuitSent;
         static float s_FrameTime = 1f / 30f;
+        static int s_MainThread = Thread.CurrentThread.ManagedThreadId;
+
+        // The thread that runs frames (the one that called Init, or the first Frame).
+        internal static bool IsMainThread { get { return Thread.CurrentThread.ManagedThreadId == s_MainThread; } }
 
         // Simulated seconds per frame (default 1/30); in RealTime mode the pace of frames.
         public static float FrameTime
@@ -37,6 +46,9 @@ namespace UnityEngine
         // Player: frames follow the wall clock (delta time measured, frames paced to FrameTime or targetFrameRate).
         public static bool RealTime { get; set; }
 
+        // True while OnGUI messages run (the IMGUI stand-in may check it).
+        internal static bool InOnGUI { get; private set; }
+
         // Set by Application.Quit.
         public static bool QuitRequested { get { return s_QuitRequested; } }
 
@@ -44,15 +56,21 @@ namespace UnityEngine
         // Application's paths (persistentDataPath, temporaryCachePath, ...) and PlayerPrefs live.
         public static void Init(string resourcesRoot, string dataRoot)
         {
+            s_MainThread = Thread.CurrentThread.ManagedThreadId;
             Resources.SetRoot(resourcesRoot);
             Application.SetDataRoot(dataRoot);
             PlayerPrefs.Load();
             s_LastFrameClock = s_Clock.Elapsed.TotalSeconds;
         }
 
+        // Runs frames; stops early after the frame that handles Application.Quit.
         public static void Run(int frames)
         {
-            for (int i = 0; i < frames && !s_QuitRequested; i++) Frame();
+            for (int i = 0; i < frames; i++)
+            {
+                Frame();
+                if (s_QuitSent) return;
+            }
         }
 
         // Runs frames until done() is true (checked before each frame); false if maxFrames passed first.
@@ -75,6 +93,7 @@ namespace UnityEngine
             }
             s_Scene.Clear();
             s_Live.Clear();
+            s_LiveDirty = s_SceneDirty = false;
             s_PendingStart.Clear();
             s_Destroy.Clear();
             s_Operations.Clear();
@@ -112,6 +131,14 @@ namespace UnityEngine
                 dt = Mathf.Min((float)(now - s_LastFrameClock), Time.maximumDeltaTime);
                 s_LastFrameClock = now;
             }
+            else
+            {
+                // Simulated frames take no wall time, but HTTP does: while requests run, a frame
+                // lasts at most FrameTime of real time, so RunUntil(maxFrames) gives them real time.
+                HttpJob.WaitForNetwork((int)(s_FrameTime * 1000));
+            }
+            if (Time.s_FrameCount == 0) s_MainThread = Thread.CurrentThread.ManagedThreadId;
+            Application.FlushThreadLogs();
             Time.s_FrameCount++;
             Time.s_UnscaledDeltaTime = dt;
             Time.s_UnscaledTime += dt;
@@ -124,15 +151,22 @@ namespace UnityEngine
             FixedSteps();
             RunStarts();
             CallAll(CallKind.Update);
+            PollOperations();
             Coroutines.Resume(CoroutinePhase.Update);
             Invokes.Run();
-            PollOperations();
             CallAll(CallKind.LateUpdate);
             ProcessDestroys();
-            CallAll(CallKind.OnGUI);
+            InOnGUI = true;
+            try
+            {
+                CallAll(CallKind.OnGUI);
+            }
+            finally
+            {
+                InOnGUI = false;
+            }
             Coroutines.Resume(CoroutinePhase.EndOfFrame);
             ProcessDestroys();
-            Input.EndFrame();
             if (s_QuitRequested && !s_QuitSent)
             {
                 s_QuitSent = true;
@@ -163,7 +197,26 @@ namespace UnityEngine
             OnGUI
         }
 
-        static Component[] LiveSnapshot() { return s_Live.ToArray(); }
+        static Component[] LiveSnapshot()
+        {
+            if (s_LiveDirty)
+            {
+                s_LiveDirty = false;
+                s_Live.RemoveAll(c =>
+                {
+                    if (c.m_On) return false;
+                    c.m_InLive = false;
+                    return true;
+                });
+            }
+            return s_Live.ToArray();
+        }
+
+        static void SwitchOff(Component c)
+        {
+            c.m_On = false;
+            s_LiveDirty = true;
+        }
 
         static void CallAll(CallKind kind)
         {
@@ -231,7 +284,15 @@ namespace UnityEngine
 
         // ---- scene bookkeeping ----
 
-        internal static List<GameObject> SceneObjects() { return s_Scene; }
+        internal static List<GameObject> SceneObjects()
+        {
+            if (s_SceneDirty)
+            {
+                s_SceneDirty = false;
+                s_Scene.RemoveAll(g => !g.m_InScene);
+            }
+            return s_Scene;
+        }
 
         internal static void AddToScene(GameObject go)
         {
@@ -281,14 +342,17 @@ namespace UnityEngine
             if (on && !c.m_On)
             {
                 c.m_On = true;
-                s_Live.Add(c);
+                if (!c.m_InLive)
+                {
+                    c.m_InLive = true;
+                    s_Live.Add(c);
+                }
                 if (!c.m_Started) s_PendingStart.Add(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnEnable, c, null);
             }
             else if (!on && c.m_On)
             {
-                c.m_On = false;
-                s_Live.Remove(c);
+                SwitchOff(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnDisable, c, null);
             }
             if (!active && c is MonoBehaviour) Coroutines.StopAll((MonoBehaviour)c);
@@ -350,8 +414,7 @@ namespace UnityEngine
         {
             if (c.m_On)
             {
-                c.m_On = false;
-                s_Live.Remove(c);
+                SwitchOff(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnDisable, c, null);
             }
             MonoBehaviour mb = c as MonoBehaviour;
@@ -394,7 +457,7 @@ namespace UnityEngine
                 if (g.m_InScene)
                 {
                     g.m_InScene = false;
-                    s_Scene.Remove(g);
+                    s_SceneDirty = true;
                 }
             }
         }
@@ -436,6 +499,17 @@ namespace UnityEngine
         {
             Type found;
             if (s_Types.TryGetValue(name, out found)) return found;
+            if (!s_GameLoaded)
+            {
+                s_GameLoaded = true;
+                try
+                {
+                    Assembly.Load("Assembly-CSharp");
+                }
+                catch (Exception)
+                {
+                }
+            }
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type t = a.GetType(name, false);
@@ -474,5 +548,6 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+        static bool s_GameLoaded;
     }
 }
