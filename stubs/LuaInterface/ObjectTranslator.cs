@@ -182,17 +182,13 @@ return wrap, mt, trace, get, set, cache
             return values ?? new object[0];
         }
 
-        // Raised as a Lua error when the C# function returns to Lua.
-        public void throwError(IntPtr L, Exception e)
-        {
-            throwError(L, Describe(e));
-        }
-
-        public void throwError(IntPtr L, string message)
+        // Raised as a Lua error when the C# function returns to Lua: an exception, or a message.
+        public void throwError(IntPtr L, object e)
         {
             if (m_kPendingError == null)
             {
-                m_kPendingError = message ?? "error";
+                Exception exception = e as Exception;
+                m_kPendingError = exception != null ? Describe(exception) : e == null ? "error" : e.ToString();
             }
         }
 
