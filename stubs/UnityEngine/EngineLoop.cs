@@ -2,9 +2,12 @@
 // Unity's order. Player and tests call Init, then Frame/Run/RunUntil.
 //
 // One frame: time advances; Input computes Down/Up; a pending scene load runs; FixedUpdate steps
-// (with WaitForFixedUpdate coroutines); pending Start calls; Update; coroutines (null, WaitForSeconds,
-// custom yields, async operations); Invoke timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame
-// coroutines; destroys due; touch phases advance; OnApplicationQuit once Application.Quit was called.
+// (with WaitForFixedUpdate coroutines); pending Start calls; Update; completed events of finished
+// async operations; coroutines (null, WaitForSeconds, custom yields, async operations); Invoke
+// timers; LateUpdate; destroys due; OnGUI; WaitForEndOfFrame coroutines; destroys due;
+// OnApplicationQuit once Application.Quit was called.
+// In simulated time (RealTime false) a frame takes no wall time, except that while HTTP requests run
+// it waits up to FrameTime for one to finish, so network replies arrive within a bounded frame count.
 // Lifecycle messages are looked up on any Component class, so engine stand-ins may use them too.
 using System;
 using System.Collections.Generic;
@@ -26,6 +29,10 @@ namespace UnityEngine
         static bool s_QuitRequested;
         static bool s_QuitSent;
         static float s_FrameTime = 1f / 30f;
+        static int s_MainThread = Thread.CurrentThread.ManagedThreadId;
+
+        // The thread that runs frames (the one that called Init, or the first Frame).
+        internal static bool IsMainThread { get { return Thread.CurrentThread.ManagedThreadId == s_MainThread; } }
 
         // Simulated seconds per frame (default 1/30); in RealTime mode the pace of frames.
         public static float FrameTime
@@ -44,15 +51,21 @@ namespace UnityEngine
         // Application's paths (persistentDataPath, temporaryCachePath, ...) and PlayerPrefs live.
         public static void Init(string resourcesRoot, string dataRoot)
         {
+            s_MainThread = Thread.CurrentThread.ManagedThreadId;
             Resources.SetRoot(resourcesRoot);
             Application.SetDataRoot(dataRoot);
             PlayerPrefs.Load();
             s_LastFrameClock = s_Clock.Elapsed.TotalSeconds;
         }
 
+        // Runs frames; stops early after the frame that handles Application.Quit.
         public static void Run(int frames)
         {
-            for (int i = 0; i < frames && !s_QuitRequested; i++) Frame();
+            for (int i = 0; i < frames; i++)
+            {
+                Frame();
+                if (s_QuitSent) return;
+            }
         }
 
         // Runs frames until done() is true (checked before each frame); false if maxFrames passed first.
@@ -85,6 +98,7 @@ namespace UnityEngine
             Screen.Reset();
             Application.Reset();
             Resources.Reset();
+            AssetBundle.Reset();
             SceneManagement.SceneManager.Reset();
             PlayerPrefs.Load();
             s_QuitRequested = false;
@@ -111,6 +125,14 @@ namespace UnityEngine
                 dt = Mathf.Min((float)(now - s_LastFrameClock), Time.maximumDeltaTime);
                 s_LastFrameClock = now;
             }
+            else
+            {
+                // Simulated frames take no wall time, but HTTP does: while requests run, a frame
+                // lasts at most FrameTime of real time, so RunUntil(maxFrames) gives them real time.
+                HttpJob.WaitForNetwork((int)(s_FrameTime * 1000));
+            }
+            if (Time.s_FrameCount == 0) s_MainThread = Thread.CurrentThread.ManagedThreadId;
+            Application.FlushThreadLogs();
             Time.s_FrameCount++;
             Time.s_UnscaledDeltaTime = dt;
             Time.s_UnscaledTime += dt;
@@ -123,15 +145,14 @@ namespace UnityEngine
             FixedSteps();
             RunStarts();
             CallAll(CallKind.Update);
+            PollOperations();
             Coroutines.Resume(CoroutinePhase.Update);
             Invokes.Run();
-            PollOperations();
             CallAll(CallKind.LateUpdate);
             ProcessDestroys();
             CallAll(CallKind.OnGUI);
             Coroutines.Resume(CoroutinePhase.EndOfFrame);
             ProcessDestroys();
-            Input.EndFrame();
             if (s_QuitRequested && !s_QuitSent)
             {
                 s_QuitSent = true;
