@@ -57,11 +57,6 @@ namespace LuaInterface
             return Alive ? m_nRef : 0;
         }
 
-        public override bool Equals(object o)
-        {
-            return ReferenceEquals(this, o);
-        }
-
         // Pushes the referenced value on the main stack; returns the top before it.
         internal int PushSelf()
         {
