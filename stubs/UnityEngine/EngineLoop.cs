@@ -20,7 +20,9 @@ namespace UnityEngine
     public static class EngineLoop
     {
         static readonly List<GameObject> s_Scene = new List<GameObject>();
-        static readonly List<Component> s_Live = new List<Component>();
+        static readonly List<Component> s_Live = new List<Component>();     // switched-on components (dropped lazily)
+        static bool s_LiveDirty;
+        static bool s_SceneDirty;
         static readonly List<Component> s_PendingStart = new List<Component>();
         static readonly List<KeyValuePair<Object, float>> s_Destroy = new List<KeyValuePair<Object, float>>();
         static readonly List<AsyncOperation> s_Operations = new List<AsyncOperation>();
@@ -43,6 +45,9 @@ namespace UnityEngine
 
         // Player: frames follow the wall clock (delta time measured, frames paced to FrameTime or targetFrameRate).
         public static bool RealTime { get; set; }
+
+        // True while OnGUI messages run (the IMGUI stand-in may check it).
+        internal static bool InOnGUI { get; private set; }
 
         // Set by Application.Quit.
         public static bool QuitRequested { get { return s_QuitRequested; } }
@@ -88,6 +93,7 @@ namespace UnityEngine
             }
             s_Scene.Clear();
             s_Live.Clear();
+            s_LiveDirty = s_SceneDirty = false;
             s_PendingStart.Clear();
             s_Destroy.Clear();
             s_Operations.Clear();
@@ -150,7 +156,15 @@ namespace UnityEngine
             Invokes.Run();
             CallAll(CallKind.LateUpdate);
             ProcessDestroys();
-            CallAll(CallKind.OnGUI);
+            InOnGUI = true;
+            try
+            {
+                CallAll(CallKind.OnGUI);
+            }
+            finally
+            {
+                InOnGUI = false;
+            }
             Coroutines.Resume(CoroutinePhase.EndOfFrame);
             ProcessDestroys();
             if (s_QuitRequested && !s_QuitSent)
@@ -183,7 +197,26 @@ namespace UnityEngine
             OnGUI
         }
 
-        static Component[] LiveSnapshot() { return s_Live.ToArray(); }
+        static Component[] LiveSnapshot()
+        {
+            if (s_LiveDirty)
+            {
+                s_LiveDirty = false;
+                s_Live.RemoveAll(c =>
+                {
+                    if (c.m_On) return false;
+                    c.m_InLive = false;
+                    return true;
+                });
+            }
+            return s_Live.ToArray();
+        }
+
+        static void SwitchOff(Component c)
+        {
+            c.m_On = false;
+            s_LiveDirty = true;
+        }
 
         static void CallAll(CallKind kind)
         {
@@ -251,7 +284,15 @@ namespace UnityEngine
 
         // ---- scene bookkeeping ----
 
-        internal static List<GameObject> SceneObjects() { return s_Scene; }
+        internal static List<GameObject> SceneObjects()
+        {
+            if (s_SceneDirty)
+            {
+                s_SceneDirty = false;
+                s_Scene.RemoveAll(g => !g.m_InScene);
+            }
+            return s_Scene;
+        }
 
         internal static void AddToScene(GameObject go)
         {
@@ -301,14 +342,17 @@ namespace UnityEngine
             if (on && !c.m_On)
             {
                 c.m_On = true;
-                s_Live.Add(c);
+                if (!c.m_InLive)
+                {
+                    c.m_InLive = true;
+                    s_Live.Add(c);
+                }
                 if (!c.m_Started) s_PendingStart.Add(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnEnable, c, null);
             }
             else if (!on && c.m_On)
             {
-                c.m_On = false;
-                s_Live.Remove(c);
+                SwitchOff(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnDisable, c, null);
             }
             if (!active && c is MonoBehaviour) Coroutines.StopAll((MonoBehaviour)c);
@@ -370,8 +414,7 @@ namespace UnityEngine
         {
             if (c.m_On)
             {
-                c.m_On = false;
-                s_Live.Remove(c);
+                SwitchOff(c);
                 Messages.Invoke(Messages.Table(c.GetType()).OnDisable, c, null);
             }
             MonoBehaviour mb = c as MonoBehaviour;
@@ -414,7 +457,7 @@ namespace UnityEngine
                 if (g.m_InScene)
                 {
                     g.m_InScene = false;
-                    s_Scene.Remove(g);
+                    s_SceneDirty = true;
                 }
             }
         }
@@ -456,6 +499,17 @@ namespace UnityEngine
         {
             Type found;
             if (s_Types.TryGetValue(name, out found)) return found;
+            if (!s_GameLoaded)
+            {
+                s_GameLoaded = true;
+                try
+                {
+                    Assembly.Load("Assembly-CSharp");
+                }
+                catch (Exception)
+                {
+                }
+            }
             foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type t = a.GetType(name, false);
@@ -494,5 +548,6 @@ namespace UnityEngine
         }
 
         static readonly Dictionary<string, Type> s_Types = new Dictionary<string, Type>();
+        static bool s_GameLoaded;
     }
 }
