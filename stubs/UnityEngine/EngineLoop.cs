@@ -106,6 +106,7 @@ namespace UnityEngine
             Resources.Reset();
             AssetBundle.Reset();
             SceneManagement.SceneManager.Reset();
+            ComponentFamilies.Reset();
             PlayerPrefs.Load();
             s_QuitRequested = false;
             s_QuitSent = false;
@@ -156,6 +157,7 @@ namespace UnityEngine
             Invokes.Run();
             CallAll(CallKind.LateUpdate);
             ProcessDestroys();
+            ComponentFamilies.Render();
             InOnGUI = true;
             try
             {
@@ -249,6 +251,7 @@ namespace UnityEngine
                 try
                 {
                     CallAll(CallKind.FixedUpdate);
+                    ComponentFamilies.AfterFixedStep();
                     Coroutines.Resume(CoroutinePhase.FixedUpdate);
                 }
                 finally

@@ -24,6 +24,8 @@
 //             given as the field's type: GameObject, Transform or the Component of that type on it;
 //             "res:path": another asset through Resources.Load with the field's type.
 //   .asset    JSON of a ScriptableObject: { "type": "ClassName", "fields": { ... } } (same values).
+//   .png      Texture2D (PngCodec.cs).
+//   .mat      Material JSON: {"shader": "...", "color": [r,g,b,a], "textures": {"_MainTex": "res:path"}}.
 //   .txt .bytes .lua .json .xml .csv .html .htm .yaml .fnt
 //             TextAsset (text and bytes of the file).
 // Loaded assets are cached per path until Resources.UnloadAsset or EngineLoop.Reset.
@@ -178,6 +180,8 @@ namespace UnityEngine
             {
                 case ".prefab": return LoadPrefab(name, Text(data));
                 case ".asset": return LoadScriptable(name, Text(data));
+                case ".png": return Texture2D.FromPng(name, data);
+                case ".mat": return Material.FromJson(name, Text(data));
             }
             return null;
         }

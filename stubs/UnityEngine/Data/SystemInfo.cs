@@ -121,6 +121,7 @@ namespace UnityEngine
         public static bool supportsShadows { get { return true; } }
         public static bool supportsSparseTextures { get { return false; } }
         public static bool supportsVibration { get { return true; } }
+        public static bool SupportsRenderTextureFormat(RenderTextureFormat format) { return true; }
     }
 }
 

@@ -12,6 +12,11 @@ namespace UnityEngine
             return planes;
         }
 
+        public static Plane[] CalculateFrustumPlanes(Camera camera)
+        {
+            return CalculateFrustumPlanes(camera.projectionMatrix * camera.worldToCameraMatrix);
+        }
+
         public static void CalculateFrustumPlanes(Matrix4x4 m, Plane[] planes)
         {
             Vector4 r0 = m.GetRow(0), r1 = m.GetRow(1), r2 = m.GetRow(2), r3 = m.GetRow(3);
