@@ -21,7 +21,7 @@ public class QualityLevelSetter : QualitySetterBehavior
 
 	public override void UseQualityLevel(QualityLevel currentQuality) 
 	{	
-		if(currentQuality ==  QualityLevel.Default)currentQuality =  QualityLevel.Low;
+		if(currentQuality ==  QualityLevel.NotSupport)currentQuality =  QualityLevel.Low;
 		for( int i = 0, size = qualitySetters.Length; i < size; ++i) 
 		{		
 			// Example: at Medium, a High group is hidden and a Low group is shown.

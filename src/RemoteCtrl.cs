@@ -202,7 +202,7 @@ public class RemoteCtrl : MonoBehaviour
 		while(true)
 		{
 			// When true, the channel is closed and the coroutine exits permanently.
-			bool en = (int)Singleton<GameInit>.Instance().State > (int)GameInit.InitState.eIS_PlayGame && !Singleton<SYSServerSystem>.Instance().BeConnectLan;
+			bool en = (int)Singleton<GameInit>.Instance().State > (int)CLIENT_INIT_STATE.InitSystem && !Singleton<SYSServerSystem>.Instance().BeConnectLan;
 			if(en)
 			{
 				if(netConnected)

@@ -10,10 +10,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using Ghost.Utils;
-using GameFramework;
-using GameFramework.Network;
-using ClientServiceLib;
 
 public class UIAtlasTypography : MonoBehaviour
 {

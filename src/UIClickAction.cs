@@ -2,7 +2,6 @@
 
 using UnityEngine;
 using System;
-using GameFramework;
 
 /// <summary>
 /// UI按键行为控制

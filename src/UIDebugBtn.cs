@@ -5,8 +5,6 @@
  */
 using UnityEngine;
 
-using GameFramework;
-using Ghost.Utils;
 
 public class UIDebugBtn : MonoBehaviour
 {

@@ -5,9 +5,6 @@
  */
 using UnityEngine;
 
-using Ghost.Utils;
-using GameFramework;
-using ClientServiceLib;
 
 /// <summary>
 /// 全局额外技能

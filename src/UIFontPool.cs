@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using GameFramework;
 public class UIFontPool : MonoBehaviour
 {
     public Font[] Fonts = null;

@@ -7,8 +7,6 @@
  */
 using UnityEngine;
 
-using Ghost.Utils;
-using GameFramework;
 
 /// <summary>
 /// 游戏资源更新和初始化过程中的时候，专门负责显示Loading画面和聊天信息的类。

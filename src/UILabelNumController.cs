@@ -4,8 +4,6 @@
  * "17". Empty text counts as 0, and text that is not a number leaves the output unchanged.
  */
 using UnityEngine;
-using GameFramework;
-using Ghost.Utils;
 
 public class UILabelNumController : MonoBehaviour
 {

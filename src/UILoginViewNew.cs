@@ -143,7 +143,7 @@ public class UILoginViewNew : MonoBehaviour
 		}
 		else
 		{
-			RenderUtility.LoadUITexture(m_kLogo, "UI/Texture/Logo/Logo");
+			RenderUtility.LoadUITexture(m_kLogo, "UI/Texture/Logo/Logo", RenderUtility.MATERIALTYPE.MT_UNLIT_TRANSPARENT_COLORED);
 		}
     }
     
@@ -211,7 +211,7 @@ public class UILoginViewNew : MonoBehaviour
 		Singleton<SYSLogin>.Instance().IsAskingForLogin = false;
 		m_bIsDisplayingWaitingUI = false;
 		
-		AudioPlayer.Instance().Release(AUDIO_TYPE.AT_LOGIN_BGM); // 释放添加的音频
+		AudioPlayer.Instance().Release((int)AUDIO_TYPE.AT_LOGIN_BGM); // 释放添加的音频
 		MessageHelper.RemoveListener(MessageName.MN_RELOAD_LOGIN_VIEW, Reload);
 		MessageHelper.RemoveListener(MessageName.MN_PARSE_SERVER_INFO_END, ReloadUI);
 		MessageHelper.RemoveListener(MessageName.MN_SELECT_SERVER, OnSelectServer);
@@ -432,7 +432,7 @@ public class UILoginViewNew : MonoBehaviour
 		if (Singleton<SYSLogin>.Instance().IsAutoLogin && Singleton<SdkInterface>.Instance().IsLogined())
 		{
 			Singleton<SYSLogin>.Instance().IsAutoLogin = false;
-			Singleton<SYSLogin>.Instance().Login();
+			Singleton<SYSLogin>.Instance().Login(0);
 		}
 	}
 	bool isCmmOpenDialogShowed = false;
@@ -568,7 +568,7 @@ public class UILoginViewNew : MonoBehaviour
 		
 		Singleton<SYSLogin>.Instance().IsAutoLogin = true;
 	
-		Singleton<SYSLogin>.Instance().Login();
+		Singleton<SYSLogin>.Instance().Login(0);
 		m_bIsDisplayingWaitingUI = false;
 	}
 	

@@ -8,7 +8,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Games.Events;
 using UnityEngine;
 
 namespace CrossServerBattle
