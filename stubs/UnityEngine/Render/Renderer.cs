@@ -67,7 +67,21 @@ namespace UnityEngine
         public string sortingLayerName { get; set; } = "Default";
         public int lightmapIndex { get; set; } = -1;
         public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
-        public bool isVisible { get { return m_On && m_Enabled; } }
+
+        // Inside the frustum of an enabled camera that draws its layer.
+        public bool isVisible
+        {
+            get
+            {
+                if (!m_On) return false;
+                Bounds b = bounds;
+                foreach (Camera c in Camera.allCameras)
+                {
+                    if ((c.cullingMask & (1 << gameObject.layer)) != 0 && GeometryUtility.TestPlanesAABB(GeometryUtility.CalculateFrustumPlanes(c), b)) return true;
+                }
+                return false;
+            }
+        }
 
         public Material sharedMaterial
         {
