@@ -14,7 +14,7 @@ namespace UnityEngine
             RenderSettings.Reset();
             QualitySettings.Reset();
             RenderTexture.active = null;
-            RenderTexture.ClearScreen(Color.black);
+            RenderTexture.ResetScreen();
             Camera.onPreCull = null;
             Camera.onPreRender = null;
             Camera.onPostRender = null;

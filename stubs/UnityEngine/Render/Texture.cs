@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Texture, Texture2D, RenderTexture, Graphics and ImageConversion: textures
 // hold real pixels (bottom row first, as Unity); a render texture is one solid colour until pixels
-// are copied into it; the screen is the colour the last screen camera cleared to. PNG through
-// PngCodec.cs.
+// are copied into it; the screen is such a texture, cleared by the cameras that draw to it and
+// written by Graphics.Blit(src, null). PNG through PngCodec.cs.
 using System;
 
 namespace UnityEngine
@@ -208,8 +208,7 @@ namespace UnityEngine
             {
                 for (int i = 0; i < w; i++)
                 {
-                    Color32 c = rt != null ? rt.ReadPixel(sx + i, sy + j) : (Color32)RenderTexture.s_Screen;
-                    SetPixel(destX + i, destY + j, c);
+                    SetPixel(destX + i, destY + j, (rt ?? RenderTexture.ScreenBuffer).ReadPixel(sx + i, sy + j));
                 }
             }
         }
@@ -255,7 +254,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         static RenderTexture s_Active;
-        internal static Color s_Screen = Color.black;
+        static RenderTexture s_Screen;
 
         Color32[] m_Pixels;             // null: the whole texture is m_Fill
         Color32 m_Fill;
@@ -312,7 +311,23 @@ namespace UnityEngine
             if (temp != null) temp.Release();
         }
 
-        internal static void ClearScreen(Color c) { s_Screen = c; }
+        // What the screen shows, at the screen's size.
+        internal static RenderTexture ScreenBuffer
+        {
+            get
+            {
+                if (s_Screen == null || s_Screen.m_Width != Screen.width || s_Screen.m_Height != Screen.height)
+                {
+                    s_Screen = new RenderTexture(Screen.width, Screen.height, 0);
+                    s_Screen.m_Fill = Color.black;
+                }
+                return s_Screen;
+            }
+        }
+
+        internal static void ClearScreen(Color c) { ScreenBuffer.Fill(c); }
+
+        internal static void ResetScreen() { s_Screen = null; }
 
         internal void Fill(Color c)
         {
@@ -334,6 +349,12 @@ namespace UnityEngine
         // Writes a texture scaled over the whole target (nearest pixel).
         internal void CopyFrom(Texture src)
         {
+            RenderTexture rt = src as RenderTexture;
+            if (rt != null && rt.m_Pixels == null)
+            {
+                Fill(rt.m_Fill);
+                return;
+            }
             m_Created = true;
             Color32[] px = new Color32[m_Width * m_Height];
             for (int y = 0; y < m_Height; y++)
@@ -349,10 +370,10 @@ namespace UnityEngine
 
     public sealed class Graphics
     {
-        // Copies the source's pixels into the destination (scaled); the screen (null) takes nothing.
+        // Copies the source's pixels into the destination (scaled); null is the screen.
         public static void Blit(Texture source, RenderTexture dest)
         {
-            if (source != null && dest != null) dest.CopyFrom(source);
+            if (source != null) (dest ?? RenderTexture.ScreenBuffer).CopyFrom(source);
         }
 
         public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest); }
