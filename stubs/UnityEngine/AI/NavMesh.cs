@@ -19,7 +19,6 @@ namespace UnityEngine.AI
         public bool carveOnlyStationary { get; set; } = true;
         public float carvingMoveThreshold { get; set; } = 0.1f;
         public float carvingTimeToStationary { get; set; } = 0.5f;
-        public Vector3 velocity { get; set; }
     }
 
     public sealed class NavMeshAgent : Behaviour
@@ -28,24 +27,12 @@ namespace UnityEngine.AI
         bool m_HasPath;
 
         public float speed { get; set; } = 3.5f;
-        public float angularSpeed { get; set; } = 120f;
-        public float acceleration { get; set; } = 8f;
         public float stoppingDistance { get; set; }
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2f;
-        public float baseOffset { get; set; }
         public bool updatePosition { get; set; } = true;
         public bool updateRotation { get; set; } = true;
-        public bool autoBraking { get; set; } = true;
         public bool isStopped { get; set; }
-        public int avoidancePriority { get; set; } = 50;
-        public int areaMask { get; set; } = -1;
         public Vector3 velocity { get; set; }
-        public bool isOnNavMesh { get { return true; } }
         public bool hasPath { get { return m_HasPath; } }
-        public bool pathPending { get { return false; } }
-        public Vector3 nextPosition { get { return transform.position; } set { transform.position = value; } }
-        public Vector3 steeringTarget { get { return m_Destination; } }
 
         public Vector3 destination
         {
@@ -74,12 +61,6 @@ namespace UnityEngine.AI
             m_HasPath = false;
             return true;
         }
-
-        [System.Obsolete("Set isStopped to true instead")]
-        public void Stop() { isStopped = true; }
-
-        [System.Obsolete("Set isStopped to false instead")]
-        public void Resume() { isStopped = false; }
 
         void Update()
         {

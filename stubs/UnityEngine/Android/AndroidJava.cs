@@ -119,9 +119,6 @@ namespace UnityEngine
             if (h != null) h.SetStatic(fieldName, val);
         }
 
-        public IntPtr GetRawObject() { return IntPtr.Zero; }
-        public IntPtr GetRawClass() { return IntPtr.Zero; }
-
         public void Dispose() { }
     }
 

@@ -13,12 +13,6 @@ namespace UnityEngine
         StopAll = 4
     }
 
-    public enum QueueMode
-    {
-        CompleteOthers = 0,
-        PlayNow = 2
-    }
-
     public class Motion : Object
     {
     }
@@ -28,15 +22,12 @@ namespace UnityEngine
         internal float m_Length = 1f;
         internal float m_FrameRate = 30f;
         internal WrapMode m_WrapMode;
-        internal bool m_Legacy = true;
 
         public AnimationClip() { }
 
         public float length { get { return m_Length; } }
         public float frameRate { get { return m_FrameRate; } set { m_FrameRate = value; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public bool legacy { get { return m_Legacy; } set { m_Legacy = value; } }
-        public bool empty { get { return false; } }
 
         // Poses the object at the time: there are no curves here, so nothing moves.
         public void SampleAnimation(GameObject go, float time) { }
@@ -69,12 +60,6 @@ namespace UnityEngine
         {
             get { return length > 0f ? time / length : 0f; }
             set { time = value * length; }
-        }
-
-        public float normalizedSpeed
-        {
-            get { return length > 0f ? speed / length : 0f; }
-            set { speed = value * length; }
         }
 
         public bool enabled
@@ -127,8 +112,6 @@ namespace UnityEngine
         public AnimationClip clip { get { return m_Clip; } set { m_Clip = value; } }
         public bool playAutomatically { get { return m_PlayAutomatically; } set { m_PlayAutomatically = value; } }
         public WrapMode wrapMode { get { return m_WrapMode; } set { m_WrapMode = value; } }
-        public bool animatePhysics { get; set; }
-        public AnimationCullingType cullingType { get; set; }
 
         void OnEnable()
         {
@@ -190,14 +173,10 @@ namespace UnityEngine
             return s != null ? s.clip : null;
         }
 
-        public int GetClipCount() { return States().Count; }
-
         public void AddClip(AnimationClip clip, string newName)
         {
             States()[newName] = new AnimationState(this, clip, newName);
         }
-
-        public void RemoveClip(string clipName) { States().Remove(clipName); }
 
         public bool Play() { return m_Clip != null && Play(m_Clip.name, PlayMode.StopSameLayer); }
         public bool Play(PlayMode mode) { return m_Clip != null && Play(m_Clip.name, mode); }
@@ -227,14 +206,6 @@ namespace UnityEngine
         public void CrossFade(string animation, float fadeLength) { Play(animation); }
         public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
 
-        public AnimationState PlayQueued(string animation) { return PlayQueued(animation, QueueMode.CompleteOthers); }
-
-        public AnimationState PlayQueued(string animation, QueueMode queue)
-        {
-            if (queue == QueueMode.PlayNow || !isPlaying) Play(animation);
-            return this[animation];
-        }
-
         static void Stop(AnimationState s)
         {
             s.m_Enabled = false;
@@ -252,26 +223,9 @@ namespace UnityEngine
             if (s != null) Stop(s);
         }
 
-        public void Rewind()
-        {
-            foreach (AnimationState s in States().Values) s.time = 0f;
-        }
-
-        public void Rewind(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null) s.time = 0f;
-        }
-
         // Applies the current states to the object: no curves here, so nothing moves.
         public void Sample() { }
 
         public IEnumerator GetEnumerator() { return new List<AnimationState>(States().Values).GetEnumerator(); }
-    }
-
-    public enum AnimationCullingType
-    {
-        AlwaysAnimate = 0,
-        BasedOnRenderers = 1
     }
 }

@@ -6,20 +6,6 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum AnimatorCullingMode
-    {
-        AlwaysAnimate = 0,
-        CullUpdateTransforms = 1,
-        CullCompletely = 2
-    }
-
-    public enum AnimatorUpdateMode
-    {
-        Normal = 0,
-        AnimatePhysics = 1,
-        UnscaledTime = 2
-    }
-
     public class RuntimeAnimatorController : Object
     {
         internal AnimationClip[] m_AnimationClips = new AnimationClip[0];
@@ -32,18 +18,12 @@ namespace UnityEngine
         internal string m_Name;
         internal float m_Time;
         internal float m_Length;
-        internal float m_Speed;
         internal bool m_Loop;
 
         public bool IsName(string name) { return name == m_Name || Animator.StringToHash(name) == fullPathHash; }
-        public bool IsTag(string tag) { return false; }
         public int fullPathHash { get { return Animator.StringToHash("Base Layer." + m_Name); } }
-        public int shortNameHash { get { return Animator.StringToHash(m_Name); } }
-        public int nameHash { get { return fullPathHash; } }
         public float normalizedTime { get { return m_Length > 0f ? m_Time / m_Length : 0f; } }
         public float length { get { return m_Length; } }
-        public float speed { get { return m_Speed; } }
-        public float speedMultiplier { get { return 1f; } }
         public bool loop { get { return m_Loop; } }
     }
 
@@ -59,13 +39,8 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController { get { return m_Controller; } set { m_Controller = value; } }
         public float speed { get { return m_Speed; } set { m_Speed = value; } }
-        public bool applyRootMotion { get; set; }
-        public AnimatorCullingMode cullingMode { get; set; }
-        public AnimatorUpdateMode updateMode { get; set; }
-        public bool isInitialized { get { return m_Controller != null; } }
-        public int layerCount { get { return 1; } }
 
-        void Update() { Update(updateMode == AnimatorUpdateMode.UnscaledTime ? Time.unscaledDeltaTime : Time.deltaTime); }
+        void Update() { Update(Time.deltaTime); }
 
         // Advances the current state by dt (the frame loop calls this while the component is on).
         public void Update(float deltaTime)
@@ -103,12 +78,6 @@ namespace UnityEngine
             else if (!same) m_Time = 0f;
         }
 
-        public void PlayInFixedTime(string stateName, int layer, float fixedTime)
-        {
-            Play(stateName, layer);
-            m_Time = fixedTime;
-        }
-
         public void CrossFade(string stateName, float transitionDuration) { Play(stateName, -1, float.NegativeInfinity); }
         public void CrossFade(string stateName, float transitionDuration, int layer) { Play(stateName, layer, float.NegativeInfinity); }
         public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) { Play(stateName, layer, normalizedTime); }
@@ -130,11 +99,8 @@ namespace UnityEngine
             info.m_Length = c != null ? c.length : 1f;
             info.m_Loop = c != null && c.wrapMode == WrapMode.Loop;
             info.m_Time = info.m_Loop || m_Time < info.m_Length ? m_Time : info.m_Length;
-            info.m_Speed = m_Speed;
             return info;
         }
-
-        public bool IsInTransition(int layerIndex) { return false; }
 
         // Back to the default state with parameters cleared.
         public void Rebind()

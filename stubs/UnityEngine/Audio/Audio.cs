@@ -22,13 +22,6 @@ namespace UnityEngine
         Failed = 3
     }
 
-    public enum AudioClipLoadType
-    {
-        DecompressOnLoad = 0,
-        CompressedInMemory = 1,
-        Streaming = 2
-    }
-
     public sealed class AudioClip : Object
     {
         float[] m_Data = new float[0];      // interleaved channels
@@ -69,9 +62,6 @@ namespace UnityEngine
         public int frequency { get { return m_Frequency; } }
         public float length { get { return (float)samples / m_Frequency; } }
         public AudioDataLoadState loadState { get { return m_LoadState; } }
-        public AudioClipLoadType loadType { get { return AudioClipLoadType.DecompressOnLoad; } }
-        public bool preloadAudioData { get { return true; } }
-        public bool loadInBackground { get { return false; } }
 
         public bool LoadAudioData()
         {
@@ -109,7 +99,6 @@ namespace UnityEngine
     {
         public static float volume { get; set; } = 1f;
         public static bool pause { get; set; }
-        public bool velocityUpdateMode { get; set; }
     }
 
     public sealed class AudioSource : Behaviour
@@ -143,11 +132,7 @@ namespace UnityEngine
         public float maxDistance { get { return m_MaxDistance; } set { m_MaxDistance = value; } }
         public int priority { get { return m_Priority; } set { m_Priority = value; } }
         public float dopplerLevel { get { return m_DopplerLevel; } set { m_DopplerLevel = value; } }
-        public bool ignoreListenerVolume { get; set; }
         public bool ignoreListenerPause { get; set; }
-        public float panStereo { get; set; }
-        public float spread { get; set; }
-        public bool bypassEffects { get; set; }
 
         // Playing and not paused (a delayed start counts as playing).
         public bool isPlaying { get { return m_Playing && !m_Paused; } }
@@ -156,12 +141,6 @@ namespace UnityEngine
         {
             get { return m_Time; }
             set { m_Time = Mathf.Max(0f, value); }
-        }
-
-        public int timeSamples
-        {
-            get { return m_Clip != null ? (int)(m_Time * m_Clip.frequency) : 0; }
-            set { m_Time = m_Clip != null ? (float)value / m_Clip.frequency : 0f; }
         }
 
         void OnEnable()
@@ -203,9 +182,6 @@ namespace UnityEngine
             m_Delay = 0f;
         }
 
-        [Obsolete("Delay has been deprecated. Use PlayDelayed instead (delay in seconds).")]
-        public void Play(ulong delay) { PlayDelayed(delay / 44100f); }
-
         public void PlayDelayed(float delay)
         {
             Play();
@@ -230,9 +206,6 @@ namespace UnityEngine
         }
 
         public void UnPause() { m_Paused = false; }
-
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position) { }
-        public static void PlayClipAtPoint(AudioClip clip, Vector3 position, float volume) { }
     }
 
     public sealed class Microphone
@@ -300,12 +273,6 @@ namespace UnityEngine
         {
             CatchUp();
             Finish();
-        }
-
-        public static void GetDeviceCaps(string deviceName, out int minFreq, out int maxFreq)
-        {
-            minFreq = 0;
-            maxFreq = 0;
         }
 
         internal static void Reset()

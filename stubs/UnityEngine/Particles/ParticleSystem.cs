@@ -20,21 +20,8 @@ namespace UnityEngine
         TwoConstants = 3
     }
 
-    public enum ParticleSystemRenderMode
-    {
-        Billboard = 0,
-        Stretch = 1,
-        HorizontalBillboard = 2,
-        VerticalBillboard = 3,
-        Mesh = 4
-    }
-
     public sealed class ParticleSystemRenderer : Renderer
     {
-        public ParticleSystemRenderMode renderMode { get; set; }
-        public float maxParticleSize { get; set; } = 0.5f;
-        public float sortingFudge { get; set; }
-        public Mesh mesh { get; set; }
     }
 
     public sealed class ParticleSystem : Component
@@ -117,7 +104,6 @@ namespace UnityEngine
             public float startLifetime { get; set; }
             public float startSize { get; set; }
             public Color32 startColor { get; set; }
-            public float rotation { get; set; }
         }
 
         // ---- modules (views on the system, as Unity's) ----

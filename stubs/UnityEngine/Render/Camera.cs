@@ -85,9 +85,6 @@ namespace UnityEngine
             }
         }
 
-        public int pixelWidth { get { return (int)pixelRect.width; } }
-        public int pixelHeight { get { return (int)pixelRect.height; } }
-
         // First enabled camera tagged "MainCamera".
         public static Camera main
         {

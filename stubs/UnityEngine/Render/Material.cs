@@ -62,7 +62,6 @@ namespace UnityEngine
         public static void SetGlobalVector(string name, Vector4 value) { s_Globals[PropertyToID(name)] = value; }
         public static void SetGlobalVector(int nameID, Vector4 value) { s_Globals[nameID] = value; }
         public static void SetGlobalTexture(string name, Texture value) { s_Globals[PropertyToID(name)] = value; }
-        public static void SetGlobalMatrix(string name, Matrix4x4 value) { s_Globals[PropertyToID(name)] = value; }
 
         // Engine state cleared by EngineLoop.Reset (ids stay: code caches them in statics).
         internal static void Reset()
@@ -138,7 +137,6 @@ namespace UnityEngine
         public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
         public Vector2 mainTextureOffset { get { return GetTextureOffset("_MainTex"); } set { SetTextureOffset("_MainTex", value); } }
         public Vector2 mainTextureScale { get { return GetTextureScale("_MainTex"); } set { SetTextureScale("_MainTex", value); } }
-        public int passCount { get { return 1; } }
 
         public string[] shaderKeywords
         {
@@ -194,7 +192,6 @@ namespace UnityEngine
 
         public void SetMatrix(string name, Matrix4x4 value) { m_Props[name] = value; }
         public void SetMatrix(int nameID, Matrix4x4 value) { SetMatrix(Shader.IDToName(nameID), value); }
-        public Matrix4x4 GetMatrix(string name) { return Get(name, Matrix4x4.identity); }
 
         public void SetTexture(string name, Texture value) { m_Props[name] = value; }
         public void SetTexture(int nameID, Texture value) { SetTexture(Shader.IDToName(nameID), value); }

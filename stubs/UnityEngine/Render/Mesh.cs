@@ -37,9 +37,7 @@ namespace UnityEngine
     {
         Vector3[] m_Vertices = new Vector3[0];
         Vector3[] m_Normals = new Vector3[0];
-        Vector4[] m_Tangents = new Vector4[0];
         Vector2[] m_UV = new Vector2[0];
-        Vector2[] m_UV2 = new Vector2[0];
         Color[] m_Colors = new Color[0];
         BoneWeight[] m_BoneWeights = new BoneWeight[0];
         Matrix4x4[] m_Bindposes = new Matrix4x4[0];
@@ -56,9 +54,7 @@ namespace UnityEngine
             m.m_Name = m_Name;
             m.m_Vertices = m_Vertices;
             m.m_Normals = m_Normals;
-            m.m_Tangents = m_Tangents;
             m.m_UV = m_UV;
-            m.m_UV2 = m_UV2;
             m.m_Colors = m_Colors;
             m.m_BoneWeights = m_BoneWeights;
             m.m_Bindposes = m_Bindposes;
@@ -83,16 +79,8 @@ namespace UnityEngine
 
         public int vertexCount { get { return m_Vertices.Length; } }
         public Vector3[] normals { get { return Copy(m_Normals); } set { m_Normals = Copy(value); } }
-        public Vector4[] tangents { get { return Copy(m_Tangents); } set { m_Tangents = Copy(value); } }
         public Vector2[] uv { get { return Copy(m_UV); } set { m_UV = Copy(value); } }
-        public Vector2[] uv2 { get { return Copy(m_UV2); } set { m_UV2 = Copy(value); } }
         public Color[] colors { get { return Copy(m_Colors); } set { m_Colors = Copy(value); } }
-
-        public Color32[] colors32
-        {
-            get { return Array.ConvertAll(m_Colors, c => (Color32)c); }
-            set { m_Colors = value == null ? new Color[0] : Array.ConvertAll(value, c => (Color)c); }
-        }
 
         public BoneWeight[] boneWeights { get { return Copy(m_BoneWeights); } set { m_BoneWeights = Copy(value); } }
         public Matrix4x4[] bindposes { get { return Copy(m_Bindposes); } set { m_Bindposes = Copy(value); } }
@@ -132,11 +120,7 @@ namespace UnityEngine
             }
         }
 
-        public int[] GetTriangles(int submesh) { return Copy(m_SubMeshes[submesh]); }
         public int[] GetIndices(int submesh) { return Copy(m_SubMeshes[submesh]); }
-        public MeshTopology GetTopology(int submesh) { return m_Topologies[submesh]; }
-
-        public void SetTriangles(int[] triangles, int submesh) { SetIndices(triangles, MeshTopology.Triangles, submesh); }
 
         public void SetIndices(int[] indices, MeshTopology topology, int submesh)
         {
@@ -145,23 +129,13 @@ namespace UnityEngine
             m_Topologies[submesh] = topology;
         }
 
-        public void SetVertices(List<Vector3> inVertices) { vertices = inVertices.ToArray(); }
-        public void SetUVs(int channel, List<Vector2> uvs)
-        {
-            if (channel == 0) uv = uvs.ToArray();
-            else uv2 = uvs.ToArray();
-        }
-        public void SetColors(List<Color> inColors) { colors = inColors.ToArray(); }
-
         public void Clear() { Clear(true); }
 
         public void Clear(bool keepVertexLayout)
         {
             m_Vertices = new Vector3[0];
             m_Normals = new Vector3[0];
-            m_Tangents = new Vector4[0];
             m_UV = new Vector2[0];
-            m_UV2 = new Vector2[0];
             m_Colors = new Color[0];
             m_BoneWeights = new BoneWeight[0];
             m_SubMeshes = new List<int[]> { new int[0] };
@@ -206,12 +180,8 @@ namespace UnityEngine
             m_Normals = n;
         }
 
-        public void RecalculateTangents() { }
-        public void MarkDynamic() { }
-        public void UploadMeshData(bool markNoLongerReadable) { }
 
         public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
-        public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
 
         // Appends the meshes (transformed by their matrices when useMatrices) into one or one submesh each.
         public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)

@@ -63,10 +63,6 @@ namespace UnityEngine
         public LightProbeUsage lightProbeUsage { get; set; } = LightProbeUsage.BlendProbes;
         public ReflectionProbeUsage reflectionProbeUsage { get; set; } = ReflectionProbeUsage.BlendProbes;
         public int sortingOrder { get; set; }
-        public int sortingLayerID { get; set; }
-        public string sortingLayerName { get; set; } = "Default";
-        public int lightmapIndex { get; set; } = -1;
-        public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
 
         // Inside the frustum of an enabled camera that draws its layer.
         public bool isVisible
@@ -173,17 +169,6 @@ namespace UnityEngine
         }
 
         internal override Bounds LocalBounds() { return localBounds; }
-
-        // The mesh as posed: with no skinning here, the shared mesh's data.
-        public void BakeMesh(Mesh mesh)
-        {
-            if (sharedMesh == null) return;
-            mesh.Clear();
-            mesh.vertices = sharedMesh.vertices;
-            mesh.normals = sharedMesh.normals;
-            mesh.uv = sharedMesh.uv;
-            mesh.triangles = sharedMesh.triangles;
-        }
     }
 
     public sealed class MeshFilter : Component
@@ -217,15 +202,11 @@ namespace UnityEngine
         Vector3[] m_Positions = new Vector3[0];
 
         public bool useWorldSpace { get; set; } = true;
-        public bool loop { get; set; }
         public float startWidth { get; set; } = 1f;
         public float endWidth { get; set; } = 1f;
-        public float widthMultiplier { get; set; } = 1f;
         public Color startColor { get; set; } = Color.white;
         public Color endColor { get; set; } = Color.white;
         public LineTextureMode textureMode { get; set; }
-        public int numCornerVertices { get; set; }
-        public int numCapVertices { get; set; }
 
         public int positionCount
         {
@@ -234,24 +215,7 @@ namespace UnityEngine
         }
 
         [Obsolete("Use positionCount instead")]
-        public int numPositions { get { return positionCount; } set { positionCount = value; } }
-
-        [Obsolete("Use positionCount instead")]
         public void SetVertexCount(int count) { positionCount = count; }
-
-        [Obsolete("Use startWidth and endWidth instead")]
-        public void SetWidth(float start, float end)
-        {
-            startWidth = start;
-            endWidth = end;
-        }
-
-        [Obsolete("Use startColor and endColor instead")]
-        public void SetColors(Color start, Color end)
-        {
-            startColor = start;
-            endColor = end;
-        }
 
         public void SetPosition(int index, Vector3 position)
         {
@@ -264,13 +228,6 @@ namespace UnityEngine
         public void SetPositions(Vector3[] positions)
         {
             Array.Copy(positions, m_Positions, Math.Min(positions.Length, m_Positions.Length));
-        }
-
-        public int GetPositions(Vector3[] positions)
-        {
-            int n = Math.Min(positions.Length, m_Positions.Length);
-            Array.Copy(m_Positions, positions, n);
-            return n;
         }
 
         internal override Bounds LocalBounds()

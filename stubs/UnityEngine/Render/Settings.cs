@@ -27,8 +27,6 @@ namespace UnityEngine
         public static float fogStartDistance { get; set; }
         public static float fogEndDistance { get; set; }
         public static Color ambientLight { get; set; }
-        public static float ambientIntensity { get; set; }
-        public static Material skybox { get; set; }
 
         internal static void Reset()
         {
@@ -39,8 +37,6 @@ namespace UnityEngine
             fogStartDistance = 0f;
             fogEndDistance = 300f;
             ambientLight = new Color(0.2f, 0.2f, 0.2f, 1f);
-            ambientIntensity = 1f;
-            skybox = null;
         }
 
         static RenderSettings() { Reset(); }
@@ -62,24 +58,16 @@ namespace UnityEngine
 
         public static int pixelLightCount { get; set; }
         public static ShadowQuality shadows { get; set; }
-        public static float shadowDistance { get; set; }
         public static int vSyncCount { get; set; }
         public static int antiAliasing { get; set; }
-        public static int masterTextureLimit { get; set; }
-        public static float lodBias { get; set; }
-        public static int maximumLODLevel { get; set; }
 
         internal static void Reset()
         {
             s_Level = 3;
             pixelLightCount = 2;
             shadows = ShadowQuality.All;
-            shadowDistance = 40f;
             vSyncCount = 1;
             antiAliasing = 0;
-            masterTextureLimit = 0;
-            lodBias = 1f;
-            maximumLODLevel = 0;
         }
 
         static QualitySettings() { Reset(); }
@@ -138,8 +126,6 @@ namespace UnityEngine
         public Font(string name) { m_Name = name; }
 
         public Material material { get; set; }
-        public string[] fontNames { get; set; } = new string[0];
         public bool dynamic { get { return true; } }
-        public int fontSize { get { return 0; } }
     }
 }

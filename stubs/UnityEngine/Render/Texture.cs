@@ -57,7 +57,6 @@ namespace UnityEngine
         public virtual int height { get { return m_Height; } set { throw new NotSupportedException("Texture.height can't be set"); } }
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
 
         // The colour at a pixel (x, y wrapped or clamped by wrapMode).
         internal virtual Color32 Pixel(int x, int y) { return new Color32(0, 0, 0, 0); }
@@ -93,7 +92,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get { return m_Format; } }
-        public int mipmapCount { get { return 1; } }
 
         // What the format keeps of a colour: RGB24 and RGB565 drop alpha, Alpha8 keeps only alpha.
         Color32 Store(Color32 c)
@@ -181,7 +179,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         // The size changes; the contents are undefined (cleared here).
@@ -191,16 +188,9 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            m_Format = format;
-            return Resize(width, height);
-        }
 
         // Copies the rect of the active render texture (or of the screen) to (destX, destY).
-        public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
-
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        public void ReadPixels(Rect source, int destX, int destY)
         {
             RenderTexture rt = RenderTexture.active;
             int sx = (int)source.x, sy = (int)source.y, w = (int)source.width, h = (int)source.height;
@@ -276,7 +266,6 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
         public bool autoGenerateMips { get; set; } = true;
-        public bool useMipMap { get; set; }
 
         public static RenderTexture active { get { return s_Active; } set { s_Active = value; } }
 
@@ -293,8 +282,6 @@ namespace UnityEngine
             m_Created = false;
             m_Pixels = null;
         }
-
-        public void DiscardContents() { }
 
         public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
