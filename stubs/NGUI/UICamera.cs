@@ -1,5 +1,5 @@
 // Stand-in for NGUI's UICamera: each frame reads the engine's Input (touches, else the mouse),
-// finds the object under each touch by ray-casting the BoxColliders that the event cameras see
+// finds the object under each touch by ray-casting the colliders that the event cameras see
 // (highest widget depth first, then nearest; outside a clipping panel's region does not count), and
 // sends it OnPress, OnClick, OnDoubleClick, OnDragStart, OnDrag, OnDragOver, OnDragOut, OnDragEnd,
 // OnDrop, OnSelect, OnHover, OnScroll and OnKey as messages. The first enabled UICamera (highest
@@ -386,14 +386,13 @@ public class UICamera : MonoBehaviour
 
     /// <summary>
     /// The object under a screen position, over all event cameras from the highest camera depth:
-    /// the BoxCollider hit with the highest widget depth, then the nearest.
+    /// the collider hit with the highest widget depth, then the nearest.
     /// </summary>
-    public static bool Raycast(Vector2 screenPos, out GameObject hit, out Vector3 point, out Camera camera)
+    static bool Raycast(Vector2 screenPos, out GameObject hit, out Vector3 point, out Camera camera)
     {
         hit = null;
         point = Vector3.zero;
         camera = null;
-        BoxCollider[] colliders = Object.FindObjectsOfType<BoxCollider>();
         for (int c = 0; c < list.Count; ++c)
         {
             UICamera uc = list[c];
@@ -407,22 +406,18 @@ public class UICamera : MonoBehaviour
 
             int bestDepth = int.MinValue;
             float bestDist = float.MaxValue;
-            for (int i = 0; i < colliders.Length; ++i)
+            RaycastHit[] hits = Physics.RaycastAll(ray, maxDist, mask);
+            for (int i = 0; i < hits.Length; ++i)
             {
-                BoxCollider bc = colliders[i];
-                GameObject go = bc.gameObject;
-                if (!bc.enabled || !go.activeInHierarchy || (mask & (1 << go.layer)) == 0) continue;
-                float dist;
-                if (!Intersect(ray, bc, out dist) || dist > maxDist) continue;
-                Vector3 p = ray.GetPoint(dist);
-                if (!InsidePanels(go, p)) continue;
+                GameObject go = hits[i].collider.gameObject;
+                if (!go.activeInHierarchy || !InsidePanels(go, hits[i].point)) continue;
                 int depth = RaycastDepth(go);
-                if (depth > bestDepth || (depth == bestDepth && dist < bestDist))
+                if (depth > bestDepth || (depth == bestDepth && hits[i].distance < bestDist))
                 {
                     bestDepth = depth;
-                    bestDist = dist;
+                    bestDist = hits[i].distance;
                     hit = go;
-                    point = p;
+                    point = hits[i].point;
                 }
             }
             if (hit != null)
@@ -462,35 +457,5 @@ public class UICamera : MonoBehaviour
     {
         UIPanel p = w.panel;
         return p != null ? w.depth + p.depth * 1000 : w.depth;
-    }
-
-    // Ray against the collider's box in the collider's local space (a flat box counts too).
-    static bool Intersect(Ray ray, BoxCollider bc, out float dist)
-    {
-        dist = 0f;
-        Transform t = bc.transform;
-        Vector3 o = t.InverseTransformPoint(ray.origin);
-        Vector3 d = t.InverseTransformPoint(ray.origin + ray.direction) - o;
-        Vector3 c = bc.center;
-        Vector3 h = bc.size * 0.5f;
-        float tmin = float.MinValue, tmax = float.MaxValue;
-        for (int i = 0; i < 3; ++i)
-        {
-            float half = Mathf.Abs(h[i]);
-            if (Mathf.Abs(d[i]) < 1e-9f)
-            {
-                if (Mathf.Abs(o[i] - c[i]) > half + 1e-5f) return false;
-                continue;
-            }
-            float t1 = (c[i] - half - o[i]) / d[i];
-            float t2 = (c[i] + half - o[i]) / d[i];
-            if (t1 > t2) { float s = t1; t1 = t2; t2 = s; }
-            tmin = Mathf.Max(tmin, t1);
-            tmax = Mathf.Min(tmax, t2);
-            if (tmin > tmax + 1e-5f) return false;
-        }
-        if (tmax < 0f) return false;
-        dist = Mathf.Max(tmin, 0f);
-        return true;
     }
 }
