@@ -294,6 +294,11 @@ namespace UnityEngine
 
     public class Rigidbody : Component
     {
+        internal static readonly List<Rigidbody> s_Active = new List<Rigidbody>();
+
+        void OnEnable() { s_Active.Add(this); }
+        void OnDisable() { s_Active.Remove(this); }
+
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public Vector3 velocity { get; set; }
@@ -365,24 +370,30 @@ namespace UnityEngine
         // stopped overlapping; a pair with a collider gone inactive is dropped without a message.
         internal static void Step()
         {
-            Collider[] all = Collider.s_Active.ToArray();
             HashSet<long> now = new HashSet<long>();
-            for (int i = 0; i < all.Length; i++)
+            if (Rigidbody.s_Active.Count > 0)
             {
-                for (int j = i + 1; j < all.Length; j++)
+                Collider[] all = Collider.s_Active.ToArray();
+                Rigidbody[] bodies = new Rigidbody[all.Length];
+                for (int i = 0; i < all.Length; i++) bodies[i] = all[i].attachedRigidbody;
+                for (int i = 0; i < all.Length; i++)
                 {
-                    Collider a = all[i], b = all[j];
-                    if (!a.isTrigger && !b.isTrigger) continue;
-                    Rigidbody ra = a.attachedRigidbody, rb = b.attachedRigidbody;
-                    if ((ra == null && rb == null) || (ra != null && ra == rb)) continue;
-                    if (!a.bounds.Intersects(b.bounds)) continue;
-                    long key = Key(a, b);
-                    now.Add(key);
-                    if (s_Touching.ContainsKey(key)) continue;
-                    s_Touching[key] = new KeyValuePair<Collider, Collider>(a, b);
-                    Send(a, b, "OnTriggerEnter");
+                    if (bodies[i] == null) continue;
+                    Bounds bi = all[i].bounds;
+                    for (int j = 0; j < all.Length; j++)
+                    {
+                        Collider a = all[i], b = all[j];
+                        if (j == i || (bodies[j] != null && (j < i || bodies[j] == bodies[i])) || (!a.isTrigger && !b.isTrigger)) continue;
+                        if (!bi.Intersects(b.bounds)) continue;
+                        long key = Key(a, b);
+                        now.Add(key);
+                        if (s_Touching.ContainsKey(key)) continue;
+                        s_Touching[key] = new KeyValuePair<Collider, Collider>(a, b);
+                        Send(a, b, "OnTriggerEnter");
+                    }
                 }
             }
+            if (s_Touching.Count == 0) return;
             foreach (KeyValuePair<long, KeyValuePair<Collider, Collider>> p in new List<KeyValuePair<long, KeyValuePair<Collider, Collider>>>(s_Touching))
             {
                 if (now.Contains(p.Key)) continue;
