@@ -94,7 +94,5 @@ namespace UnityEngine
         }
 
         internal override bool SelfEnabled { get { return m_Enabled; } }
-
-        public bool isActiveAndEnabled { get { return m_On; } }
     }
 }

@@ -10,16 +10,6 @@ namespace UnityEngine
         DontRequireReceiver = 1
     }
 
-    public enum PrimitiveType
-    {
-        Sphere = 0,
-        Capsule = 1,
-        Cylinder = 2,
-        Cube = 3,
-        Plane = 4,
-        Quad = 5
-    }
-
     public sealed class GameObject : Object
     {
         internal readonly List<Component> m_Components = new List<Component>();
@@ -351,11 +341,6 @@ namespace UnityEngine
                 if (go.m_Tag == tag && go.activeInHierarchy) list.Add(go);
             }
             return list.ToArray();
-        }
-
-        public static GameObject CreatePrimitive(PrimitiveType type)
-        {
-            return new GameObject(type.ToString());
         }
     }
 }

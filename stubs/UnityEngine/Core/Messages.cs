@@ -9,7 +9,7 @@ namespace UnityEngine
     internal sealed class MessageTable
     {
         public MethodInfo Awake, OnEnable, OnDisable, Start, Update, LateUpdate, FixedUpdate, OnDestroy, OnGUI;
-        public MethodInfo OnApplicationQuit, OnApplicationPause, OnApplicationFocus;
+        public MethodInfo OnApplicationQuit, OnApplicationPause;
         public bool PerFrame;
     }
 
@@ -35,7 +35,6 @@ namespace UnityEngine
             t.OnGUI = Find(type, "OnGUI", 0);
             t.OnApplicationQuit = Find(type, "OnApplicationQuit", 0);
             t.OnApplicationPause = Find(type, "OnApplicationPause", 1);
-            t.OnApplicationFocus = Find(type, "OnApplicationFocus", 1);
             t.PerFrame = t.Update != null || t.LateUpdate != null || t.FixedUpdate != null || t.OnGUI != null;
             s_Tables[type] = t;
             return t;

@@ -23,7 +23,6 @@ namespace UnityEngine
             s_TimeScale = 1f;
             s_FixedDeltaTime = 0.02f;
             maximumDeltaTime = 0.3333333f;
-            captureFramerate = 0;
         }
 
         public static float time { get { return s_InFixedUpdate ? s_FixedTime : s_Time; } }
@@ -35,9 +34,7 @@ namespace UnityEngine
         public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
         public static float realtimeSinceStartup { get { return EngineLoop.RealtimeSinceStartup; } }
         public static int frameCount { get { return s_FrameCount; } }
-        public static int renderedFrameCount { get { return s_FrameCount; } }
         public static float maximumDeltaTime { get; set; } = 0.3333333f;
-        public static int captureFramerate { get; set; }
 
         public static float timeScale
         {

@@ -32,36 +32,22 @@ namespace UnityEngine
             other.m_Children.Clear();
         }
 
-        public bool hasChanged { get; set; }
-
         public Vector3 localPosition
         {
             get { return m_LocalPosition; }
-            set
-            {
-                m_LocalPosition = value;
-                hasChanged = true;
-            }
+            set { m_LocalPosition = value; }
         }
 
         public Quaternion localRotation
         {
             get { return m_LocalRotation; }
-            set
-            {
-                m_LocalRotation = value;
-                hasChanged = true;
-            }
+            set { m_LocalRotation = value; }
         }
 
         public Vector3 localScale
         {
             get { return m_LocalScale; }
-            set
-            {
-                m_LocalScale = value;
-                hasChanged = true;
-            }
+            set { m_LocalScale = value; }
         }
 
         public Vector3 localEulerAngles
@@ -140,12 +126,6 @@ namespace UnityEngine
 
         public int childCount { get { return m_Children.Count; } }
 
-        public void SetPositionAndRotation(Vector3 position, Quaternion rotation)
-        {
-            this.position = position;
-            this.rotation = rotation;
-        }
-
         public void SetParent(Transform p) { SetParent(p, true); }
 
         public void SetParent(Transform parent, bool worldPositionStays)
@@ -172,16 +152,12 @@ namespace UnityEngine
                 Vector3 ps = (object)parent != null ? parent.lossyScale : Vector3.one;
                 localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
             }
-            hasChanged = true;
             EngineLoop.OnParentChanged(m_GameObject);
         }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
 
         public Transform GetChild(int index) { return m_Children[index]; }
-
-        [System.Obsolete("use Transform.childCount instead.")]
-        public int GetChildCount() { return m_Children.Count; }
 
         // Child by name, or by path "a/b/c" below this transform; inactive children included.
         public Transform Find(string n)
@@ -209,42 +185,12 @@ namespace UnityEngine
         [System.Obsolete("FindChild has been deprecated. Use Find instead.")]
         public Transform FindChild(string n) { return Find(n); }
 
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; (object)t != null; t = t.m_Parent)
-            {
-                if (ReferenceEquals(t, parent)) return true;
-            }
-            return false;
-        }
-
-        public void DetachChildren()
-        {
-            foreach (Transform c in m_Children.ToArray()) c.SetParent(null, true);
-        }
-
-        public int GetSiblingIndex()
-        {
-            if ((object)m_Parent != null) return m_Parent.m_Children.IndexOf(this);
-            int i = 0;
-            foreach (GameObject go in EngineLoop.SceneObjects())
-            {
-                if (ReferenceEquals(go, m_GameObject)) return i;
-                if ((object)go.m_Transform.m_Parent == null) i++;
-            }
-            return 0;
-        }
-
-        public void SetSiblingIndex(int index)
+        public void SetAsLastSibling()
         {
             if ((object)m_Parent == null) return;
-            List<Transform> list = m_Parent.m_Children;
-            list.Remove(this);
-            list.Insert(Mathf.Clamp(index, 0, list.Count), this);
+            m_Parent.m_Children.Remove(this);
+            m_Parent.m_Children.Add(this);
         }
-
-        public void SetAsFirstSibling() { SetSiblingIndex(0); }
-        public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
 
         public Vector3 TransformPoint(Vector3 position)
         {
@@ -267,19 +213,6 @@ namespace UnityEngine
         public Vector3 TransformDirection(float x, float y, float z) { return TransformDirection(new Vector3(x, y, z)); }
         public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
         public Vector3 InverseTransformDirection(float x, float y, float z) { return InverseTransformDirection(new Vector3(x, y, z)); }
-
-        public Vector3 TransformVector(Vector3 vector)
-        {
-            Vector3 v = m_LocalRotation * Vector3.Scale(m_LocalScale, vector);
-            return (object)m_Parent != null ? m_Parent.TransformVector(v) : v;
-        }
-
-        public Vector3 InverseTransformVector(Vector3 vector)
-        {
-            if ((object)m_Parent != null) vector = m_Parent.InverseTransformVector(vector);
-            Vector3 v = Quaternion.Inverse(m_LocalRotation) * vector;
-            return new Vector3(Div(v.x, m_LocalScale.x), Div(v.y, m_LocalScale.y), Div(v.z, m_LocalScale.z));
-        }
 
         public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
 
@@ -315,13 +248,6 @@ namespace UnityEngine
         {
             if (relativeTo == Space.Self) localRotation = m_LocalRotation * Quaternion.AngleAxis(angle, axis);
             else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
-        }
-
-        public void RotateAround(Vector3 point, Vector3 axis, float angle)
-        {
-            Quaternion q = Quaternion.AngleAxis(angle, axis);
-            position = point + q * (position - point);
-            rotation = q * rotation;
         }
 
         public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }

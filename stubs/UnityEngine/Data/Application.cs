@@ -126,12 +126,8 @@ namespace UnityEngine
         public static bool isEditor { get { return false; } }
         public static bool isPlaying { get { return true; } }
         public static bool isMobilePlatform { get { return true; } }
-        public static bool isFocused { get { return true; } }
         public static string version { get; set; } = "1.0.0";
         public static string identifier { get; set; } = "com.game.client";
-        public static string productName { get; set; } = "Game";
-        public static string companyName { get; set; } = "Game";
-        public static string unityVersion { get { return "2017.4.0f1"; } }
         public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.ChineseSimplified;
         public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool runInBackground { get; set; }

@@ -21,14 +21,6 @@ namespace UnityEngine
         public AssetBundle assetBundle { get { return m_Bundle; } }
     }
 
-    public class AssetBundleRequest : AsyncOperation
-    {
-        internal Object[] m_Assets;
-
-        public Object asset { get { return m_Assets != null && m_Assets.Length > 0 ? m_Assets[0] : null; } }
-        public Object[] allAssets { get { return m_Assets ?? new Object[0]; } }
-    }
-
     public sealed class AssetBundle : Object
     {
         static readonly List<AssetBundle> s_Loaded = new List<AssetBundle>();
@@ -174,13 +166,6 @@ namespace UnityEngine
 
         public bool Contains(string name) { return !m_Unloaded && FindKey(name) != null; }
 
-        public string[] GetAllAssetNames()
-        {
-            List<string> names = new List<string>(m_Files.Keys);
-            for (int i = 0; i < names.Count; i++) names[i] = names[i].ToLowerInvariant();
-            return names.ToArray();
-        }
-
         public Object LoadAsset(string name) { return LoadAsset(name, typeof(Object)); }
 
         public T LoadAsset<T>(string name) where T : Object { return (T)LoadAsset(name, typeof(T)); }
@@ -190,19 +175,6 @@ namespace UnityEngine
             if (m_Unloaded) return null;
             string key = FindKey(name);
             return key != null ? Asset(key, type) : null;
-        }
-
-        public AssetBundleRequest LoadAssetAsync(string name) { return LoadAssetAsync(name, typeof(Object)); }
-
-        public AssetBundleRequest LoadAssetAsync<T>(string name) { return LoadAssetAsync(name, typeof(T)); }
-
-        public AssetBundleRequest LoadAssetAsync(string name, Type type)
-        {
-            AssetBundleRequest r = new AssetBundleRequest();
-            Object o = LoadAsset(name, type);
-            r.m_Assets = (object)o != null ? new[] { o } : new Object[0];
-            r.Complete();
-            return r;
         }
 
         public Object[] LoadAllAssets() { return LoadAllAssets(typeof(Object)); }
@@ -229,14 +201,6 @@ namespace UnityEngine
                 }
             }
             return found.ToArray();
-        }
-
-        public AssetBundleRequest LoadAllAssetsAsync()
-        {
-            AssetBundleRequest r = new AssetBundleRequest();
-            r.m_Assets = LoadAllAssets();
-            r.Complete();
-            return r;
         }
 
         // Frees the bundle; with true, the assets loaded from it are destroyed too.

@@ -16,13 +16,6 @@ namespace UnityEngine
         Canceled = 4
     }
 
-    public enum IMECompositionMode
-    {
-        Auto = 0,
-        On = 1,
-        Off = 2
-    }
-
     public enum DeviceOrientation
     {
         Unknown = 0,
@@ -38,13 +31,9 @@ namespace UnityEngine
     {
         public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 rawPosition { get; set; }
         public Vector2 deltaPosition { get; set; }
         public float deltaTime { get; set; }
-        public int tapCount { get; set; }
         public TouchPhase phase { get; set; }
-        public float pressure { get; set; }
-        public float maximumPossiblePressure { get; set; }
     }
 
     public class Gyroscope
@@ -52,10 +41,7 @@ namespace UnityEngine
         public bool enabled { get; set; }
         public float updateInterval { get; set; }
         public Vector3 rotationRate { get; set; }
-        public Vector3 rotationRateUnbiased { get; set; }
         public Vector3 gravity { get; set; } = new Vector3(0f, 0f, -1f);
-        public Vector3 userAcceleration { get; set; }
-        public Quaternion attitude { get; set; } = Quaternion.identity;
     }
 
     public static class Input
@@ -85,8 +71,6 @@ namespace UnityEngine
             s_InputString = s_PendingString = "";
             acceleration = new Vector3(0f, 0f, -1f);
             multiTouchEnabled = true;
-            imeCompositionMode = IMECompositionMode.Auto;
-            compositionString = "";
             deviceOrientation = DeviceOrientation.LandscapeLeft;
         }
 
@@ -161,21 +145,12 @@ namespace UnityEngine
 
         public static int touchCount { get { return s_Touches.Count; } }
         public static Touch[] touches { get { return s_Touches.ToArray(); } }
-        public static bool touchSupported { get { return true; } }
         public static bool multiTouchEnabled { get; set; } = true;
-        public static bool simulateMouseWithTouches { get; set; } = true;
-        public static bool mousePresent { get { return false; } }
         public static Vector3 mousePosition { get { return s_MousePosition; } }
-        public static Vector2 mouseScrollDelta { get { return new Vector2(0f, GetAxis("Mouse ScrollWheel")); } }
         public static Vector3 acceleration { get; set; } = new Vector3(0f, 0f, -1f);
         public static Gyroscope gyro { get { return s_Gyro; } }
         public static DeviceOrientation deviceOrientation { get; set; } = DeviceOrientation.LandscapeLeft;
-        public static bool anyKey { get { return s_Keys.Count > 0; } }
-        public static bool anyKeyDown { get { return s_Down.Count > 0; } }
         public static string inputString { get { return s_InputString; } }
-        public static IMECompositionMode imeCompositionMode { get; set; }
-        public static string compositionString { get; set; } = "";
-        public static Vector2 compositionCursorPos { get; set; }
 
         public static Touch GetTouch(int index) { return s_Touches[index]; }
 
@@ -194,16 +169,6 @@ namespace UnityEngine
         {
             float v;
             return s_Axes.TryGetValue(axisName, out v) ? v : 0f;
-        }
-
-        public static float GetAxisRaw(string axisName) { return GetAxis(axisName); }
-
-        public static bool GetButton(string buttonName) { return GetAxis(buttonName) != 0f; }
-
-        public static void ResetInputAxes()
-        {
-            s_Axes.Clear();
-            s_Keys.Clear();
         }
     }
 }

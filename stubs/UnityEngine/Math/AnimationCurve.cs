@@ -50,21 +50,6 @@ namespace UnityEngine
         public int length { get { return keys.Length; } }
         public Keyframe this[int index] { get { return keys[index]; } }
 
-        public int AddKey(float time, float value) { return AddKey(new Keyframe(time, value)); }
-
-        public int AddKey(Keyframe key)
-        {
-            int i = 0;
-            while (i < keys.Length && keys[i].time < key.time) i++;
-            if (i < keys.Length && keys[i].time == key.time) return -1;
-            Keyframe[] k = new Keyframe[keys.Length + 1];
-            Array.Copy(keys, 0, k, 0, i);
-            k[i] = key;
-            Array.Copy(keys, i, k, i + 1, keys.Length - i);
-            keys = k;
-            return i;
-        }
-
         public float Evaluate(float time)
         {
             int n = keys.Length;

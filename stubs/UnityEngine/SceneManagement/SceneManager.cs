@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.SceneManagement: scenes are not written, so loading one (at the start of the
 // next frame, as Unity does) destroys the root objects not kept with DontDestroyOnLoad (Single mode),
-// makes the scene active and raises sceneLoaded. The first scene is "Boot", build index 0.
+// makes the scene active and raises sceneLoaded. The first scene is "Boot", build index 0; a scene
+// loaded by name has build index -1, one loaded by index has the name "".
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -20,25 +21,7 @@ namespace UnityEngine.SceneManagement
 
         public string name { get { return m_Name; } }
         public int buildIndex { get { return m_BuildIndex; } }
-        public string path { get { return "Assets/Scenes/" + m_Name + ".unity"; } }
         public bool isLoaded { get { return SceneManager.IsLoaded(m_Handle); } }
-        public bool IsValid() { return m_Handle != 0; }
-        public int rootCount { get { return GetRootGameObjects().Length; } }
-
-        public GameObject[] GetRootGameObjects()
-        {
-            List<GameObject> roots = new List<GameObject>();
-            foreach (GameObject go in EngineLoop.SceneObjects())
-            {
-                if ((object)go.transform.parent == null) roots.Add(go);
-            }
-            return roots.ToArray();
-        }
-
-        public override int GetHashCode() { return m_Handle; }
-        public override bool Equals(object other) { return other is Scene && ((Scene)other).m_Handle == m_Handle; }
-        public static bool operator ==(Scene a, Scene b) { return a.m_Handle == b.m_Handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.m_Handle != b.m_Handle; }
     }
 
     public static class SceneManager
@@ -56,8 +39,6 @@ namespace UnityEngine.SceneManagement
         static int s_NextHandle;
 
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-        public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
 
         static SceneManager() { Reset(); }
 
@@ -69,8 +50,6 @@ namespace UnityEngine.SceneManagement
             s_Active = NewScene("Boot", 0);
             s_Loaded.Add(s_Active);
             sceneLoaded = null;
-            sceneUnloaded = null;
-            activeSceneChanged = null;
         }
 
         static Scene NewScene(string name, int buildIndex)
@@ -91,29 +70,7 @@ namespace UnityEngine.SceneManagement
             return false;
         }
 
-        public static int sceneCount { get { return s_Loaded.Count; } }
-        public static int sceneCountInBuildSettings { get { return 0; } }
-
         public static Scene GetActiveScene() { return s_Active; }
-        public static Scene GetSceneAt(int index) { return s_Loaded[index]; }
-
-        public static Scene GetSceneByName(string name)
-        {
-            foreach (Scene s in s_Loaded)
-            {
-                if (s.m_Name == name) return s;
-            }
-            return new Scene();
-        }
-
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Scene old = s_Active;
-            s_Active = scene;
-            if (activeSceneChanged != null) activeSceneChanged(old, scene);
-            return true;
-        }
 
         public static void LoadScene(string sceneName) { Queue(NewScene(sceneName, -1), LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { Queue(NewScene(sceneName, -1), mode); }
@@ -124,20 +81,6 @@ namespace UnityEngine.SceneManagement
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Queue(NewScene(sceneName, -1), mode); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) { return Queue(NewScene("", sceneBuildIndex), LoadSceneMode.Single); }
         public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Queue(NewScene("", sceneBuildIndex), mode); }
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName)
-        {
-            Scene s = GetSceneByName(sceneName);
-            AsyncOperation op = new AsyncOperation();
-            if (s.IsValid() && s_Loaded.Count > 1)
-            {
-                s_Loaded.Remove(s);
-                if (s == s_Active) s_Active = s_Loaded[0];
-                if (sceneUnloaded != null) sceneUnloaded(s);
-            }
-            op.Complete();
-            return op;
-        }
 
         static AsyncOperation Queue(Scene scene, LoadSceneMode mode)
         {
@@ -162,18 +105,11 @@ namespace UnityEngine.SceneManagement
                 if (p.Mode == LoadSceneMode.Single)
                 {
                     EngineLoop.ClearScene();
-                    foreach (Scene old in s_Loaded.ToArray())
-                    {
-                        s_Loaded.Remove(old);
-                        if (sceneUnloaded != null) sceneUnloaded(old);
-                    }
-                }
-                s_Loaded.Add(p.Scene);
-                if (p.Mode == LoadSceneMode.Single)
-                {
+                    s_Loaded.Clear();
                     s_Active = p.Scene;
                     Time.s_LevelLoadTime = Time.s_Time;
                 }
+                s_Loaded.Add(p.Scene);
                 p.Op.m_Done = true;
                 UnityAction<Scene, LoadSceneMode> h = sceneLoaded;
                 if (h != null)

@@ -19,14 +19,12 @@ namespace UnityEngine
         // Results, written by the worker and read by the main thread.
         public volatile bool Done;
         public volatile string Error;           // transport failure (no response), else null
-        public volatile bool TimedOut;
         public long Status;
         public string StatusText = "";
         public Dictionary<string, string> ResponseHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         public byte[] Data = new byte[0];
         long m_Received;
         long m_Expected = -1;
-        long m_Sent;
         HttpWebRequest m_Request;
         volatile bool m_Aborted;
 
@@ -58,7 +56,6 @@ namespace UnityEngine
         }
 
         public long Received { get { return Interlocked.Read(ref m_Received); } }
-        public long Sent { get { return Interlocked.Read(ref m_Sent); } }
 
         public float DownloadProgress
         {
@@ -67,15 +64,6 @@ namespace UnityEngine
                 if (Done) return 1f;
                 long expected = Interlocked.Read(ref m_Expected);
                 return expected > 0 ? Mathf.Clamp01((float)Received / expected) : 0f;
-            }
-        }
-
-        public float UploadProgress
-        {
-            get
-            {
-                if (Done || Body == null || Body.Length == 0) return Done ? 1f : 0f;
-                return Mathf.Clamp01((float)Sent / Body.Length);
             }
         }
 
@@ -175,12 +163,7 @@ namespace UnityEngine
                     req.ContentLength = Body.Length;
                     using (Stream s = req.GetRequestStream())
                     {
-                        for (int off = 0; off < Body.Length; off += 16384)
-                        {
-                            int n = Math.Min(16384, Body.Length - off);
-                            s.Write(Body, off, n);
-                            Interlocked.Add(ref m_Sent, n);
-                        }
+                        s.Write(Body, 0, Body.Length);
                     }
                 }
                 resp = (HttpWebResponse)req.GetResponse();
@@ -190,7 +173,6 @@ namespace UnityEngine
                 resp = e.Response as HttpWebResponse;
                 if (resp == null)
                 {
-                    TimedOut = e.Status == WebExceptionStatus.Timeout;
                     Error = Describe(e);
                     return;
                 }

@@ -51,7 +51,6 @@ namespace UnityEngine.Networking
 
     public sealed class DownloadHandlerBuffer : DownloadHandler
     {
-        public static string GetContent(UnityWebRequest www) { return www.downloadHandler.text; }
     }
 
     public abstract class UploadHandler : IDisposable
@@ -60,7 +59,6 @@ namespace UnityEngine.Networking
 
         public byte[] data { get { return m_Data; } }
         public string contentType { get; set; }
-        public float progress { get; internal set; }
 
         public virtual void Dispose() { }
     }
@@ -72,28 +70,19 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequest : IDisposable
     {
-        public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbHEAD = "HEAD";
-        public const string kHttpVerbPOST = "POST";
-        public const string kHttpVerbPUT = "PUT";
-        public const string kHttpVerbCREATE = "CREATE";
-        public const string kHttpVerbDELETE = "DELETE";
+        const string kHttpVerbGET = "GET";
+        const string kHttpVerbPOST = "POST";
+        const string kHttpVerbPUT = "PUT";
 
         readonly Dictionary<string, string> m_Headers = new Dictionary<string, string>();
         HttpJob m_Job;
         UnityWebRequestAsyncOperation m_Operation;
         bool m_Aborted;
 
-        public UnityWebRequest() : this(null, kHttpVerbGET) { }
-        public UnityWebRequest(string url) : this(url, kHttpVerbGET) { }
-
         public UnityWebRequest(string url, string method)
         {
             this.url = url;
             this.method = method;
-            disposeDownloadHandlerOnDispose = true;
-            disposeUploadHandlerOnDispose = true;
-            redirectLimit = 32;
         }
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler, UploadHandler uploadHandler) : this(url, method)
@@ -136,22 +125,11 @@ namespace UnityEngine.Networking
             return Put(uri, Encoding.UTF8.GetBytes(bodyData ?? ""));
         }
 
-        public static UnityWebRequest Delete(string uri) { return new UnityWebRequest(uri, kHttpVerbDELETE); }
-        public static UnityWebRequest Head(string uri) { return new UnityWebRequest(uri, kHttpVerbHEAD); }
-
-        public static string EscapeURL(string s) { return WebEncoding.UrlEncode(s); }
-
         public string url { get; set; }
         public string method { get; set; }
         public int timeout { get; set; }
-        public int redirectLimit { get; set; }
-        public bool chunkedTransfer { get; set; }
-        public bool useHttpContinue { get; set; }
-        public bool disposeDownloadHandlerOnDispose { get; set; }
-        public bool disposeUploadHandlerOnDispose { get; set; }
         public DownloadHandler downloadHandler { get; set; }
         public UploadHandler uploadHandler { get; set; }
-        public bool isModifiable { get { return m_Job == null; } }
 
         public bool isDone { get { return m_Aborted || (m_Job != null && m_Job.Done); } }
         public bool isNetworkError { get { return isDone && (m_Aborted || m_Job.Error != null); } }
@@ -174,29 +152,15 @@ namespace UnityEngine.Networking
 
         public long responseCode { get { return m_Job != null && m_Job.Done && m_Job.Error == null ? m_Job.Status : 0; } }
         public float downloadProgress { get { return m_Job == null ? -1f : m_Job.DownloadProgress; } }
-        public float uploadProgress { get { return m_Job == null ? -1f : m_Job.UploadProgress; } }
         public ulong downloadedBytes { get { return m_Job == null ? 0UL : (ulong)m_Job.Received; } }
-        public ulong uploadedBytes { get { return m_Job == null ? 0UL : (ulong)m_Job.Sent; } }
 
         public void SetRequestHeader(string name, string value) { m_Headers[name] = value; }
-
-        public string GetRequestHeader(string name)
-        {
-            string v;
-            return m_Headers.TryGetValue(name, out v) ? v : null;
-        }
 
         public string GetResponseHeader(string name)
         {
             if (!isDone || m_Job == null) return null;
             string v;
             return m_Job.ResponseHeaders.TryGetValue(name, out v) ? v : null;
-        }
-
-        public Dictionary<string, string> GetResponseHeaders()
-        {
-            if (!isDone || m_Job == null || m_Job.Error != null) return null;
-            return new Dictionary<string, string>(m_Job.ResponseHeaders);
         }
 
         [Obsolete("Use SendWebRequest. It returns a UnityWebRequestAsyncOperation which contains a reference to the WebRequest object.")]
@@ -231,7 +195,6 @@ namespace UnityEngine.Networking
             {
                 downloadHandler.m_Data = m_Job.Data;
                 downloadHandler.m_Done = true;
-                if (uploadHandler != null) uploadHandler.progress = 1f;
             }
         }
 
@@ -247,8 +210,8 @@ namespace UnityEngine.Networking
         public void Dispose()
         {
             Abort();
-            if (disposeDownloadHandlerOnDispose && downloadHandler != null) downloadHandler.Dispose();
-            if (disposeUploadHandlerOnDispose && uploadHandler != null) uploadHandler.Dispose();
+            if (downloadHandler != null) downloadHandler.Dispose();
+            if (uploadHandler != null) uploadHandler.Dispose();
         }
     }
 }

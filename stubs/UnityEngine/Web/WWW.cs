@@ -46,23 +46,18 @@ namespace UnityEngine
         public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
         {
             string file = Caching.FileFor(url, version);
-            if (Caching.enabled && File.Exists(file)) return new WWW(File.ReadAllBytes(file), url);
+            if (File.Exists(file)) return new WWW(File.ReadAllBytes(file), url);
             WWW www = new WWW(url);
-            if (Caching.enabled) www.m_CacheFile = file;
+            www.m_CacheFile = file;
             return www;
         }
 
-        public static string EscapeURL(string s) { return WebEncoding.UrlEncode(s); }
-
-        public static string UnEscapeURL(string s) { return Uri.UnescapeDataString((s ?? "").Replace('+', ' ')); }
 
         public override bool keepWaiting { get { return !isDone; } }
 
         public string url { get { return m_Url; } }
         public bool isDone { get { return m_CachedBytes != null || m_Job.Done; } }
         public float progress { get { return m_CachedBytes != null ? 1f : m_Job.DownloadProgress; } }
-        public float uploadProgress { get { return m_CachedBytes != null ? 1f : m_Job.UploadProgress; } }
-        public int bytesDownloaded { get { return m_CachedBytes != null ? m_CachedBytes.Length : (int)m_Job.Received; } }
 
         public string error
         {
@@ -92,18 +87,6 @@ namespace UnityEngine
             {
                 if (!isDone) return "";
                 return new TextAsset("", bytes).text;
-            }
-        }
-
-        public Dictionary<string, string> responseHeaders
-        {
-            get
-            {
-                Dictionary<string, string> h = new Dictionary<string, string>();
-                if (m_CachedBytes != null || !m_Job.Done || m_Job.Error != null) return h;
-                foreach (KeyValuePair<string, string> p in m_Job.ResponseHeaders) h[p.Key.ToUpperInvariant()] = p.Value;
-                h["STATUS"] = "HTTP/1.1 " + m_Job.Status + " " + m_Job.StatusText;
-                return h;
             }
         }
 
