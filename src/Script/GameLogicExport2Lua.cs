@@ -978,7 +978,7 @@ namespace Script
                 System.String name;
                 translator.GetByType<System.String>(L, 1, out name);
                 UnityEngine.PlayerPrefs.DeleteKey(name);
-                return 1;
+                return 0;
             }
             catch (System.Exception e)
             {

@@ -20,6 +20,8 @@ namespace LuaInterface
         public LuaState()
         {
             m_kLua = new KLua(true);
+            // Closed by Close only: a finalizer closing it at exit runs Lua __gc into unloaded C# callbacks.
+            GC.SuppressFinalize(m_kLua);
             m_kLua.Encoding = Encoding.UTF8;
             L = m_kLua.Handle;
             m_kTranslator = new ObjectTranslator(m_kLua);
