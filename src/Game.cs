@@ -6,6 +6,7 @@ using System;
 using LitJson;
 using System.Text;
 using System.IO;
+using JalnovexFrameWork.Net;
 
 
 public class Game : MonoBehaviour

@@ -7,6 +7,7 @@
  */
 using UnityEngine;
 using LitJson;
+using SdkUnifiedApi;
 
 public class SdkCallback : MonoBehaviour
 {

@@ -6,6 +6,7 @@
  */
 using UnityEngine;
 using System.Collections;
+using SdkUnifiedApi;
 
 public class SdkInterface : SdkInterfaceBase<SdkInterface>
 {

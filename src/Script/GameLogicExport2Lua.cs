@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using LuaInterface;
+using JalnovexFrameWork.Net;
 using StorySystem;
 using UnityEngine;
 

@@ -41,7 +41,7 @@ namespace Script {
                 trans.GetByType(L, 2, out callBackFunctionName_);
                 if (url_ != null && callBackFunctionName_ != null)
                 {
-                    Platform.LoadWebView(url_, callBackFunctionName_);
+                    Platform.LoadWebView(callBackFunctionName_, url_);
                 }
                 return 0;
             }
@@ -64,7 +64,7 @@ namespace Script {
 
                 Type type = UnityTools.GetTypeByName("SdkInterface");
                 MethodInfo info = type.GetMethod(nameStr_);
-                object obj = Activator.CreateInstance(type);
+                object obj = Singleton<SdkInterface>.Instance();
                 object[] empty = trans.popValues(L, 2);
                 object[] objArray = new object[] { intParam_, empty };
                 object ret = info.Invoke(obj, objArray);

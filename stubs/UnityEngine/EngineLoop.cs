@@ -61,6 +61,7 @@ namespace UnityEngine
             Application.SetDataRoot(dataRoot);
             PlayerPrefs.Load();
             s_LastFrameClock = s_Clock.Elapsed.TotalSeconds;
+            AndroidDevice.Install();
         }
 
         // Runs frames; stops early after the frame that handles Application.Quit.
@@ -107,6 +108,7 @@ namespace UnityEngine
             AssetBundle.Reset();
             SceneManagement.SceneManager.Reset();
             ComponentFamilies.Reset();
+            UnityPlayer.Reset();
             PlayerPrefs.Load();
             s_QuitRequested = false;
             s_QuitSent = false;
@@ -140,6 +142,7 @@ namespace UnityEngine
             }
             if (Time.s_FrameCount == 0) s_MainThread = Thread.CurrentThread.ManagedThreadId;
             Application.FlushThreadLogs();
+            UnityPlayer.Deliver();
             Time.s_FrameCount++;
             Time.s_UnscaledDeltaTime = dt;
             Time.s_UnscaledTime += dt;
