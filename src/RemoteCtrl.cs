@@ -1,6 +1,6 @@
 /*
- * Keeps a TCP debug channel to a fixed LAN endpoint, forwards Unity log lines to it when the
- * server enables this, and passes every received message to a Lua handler. Start begins three
+ * Keeps a TCP debug channel to the LAN endpoint named by the server info, forwards Unity log
+ * lines to it when the server enables this, and passes every received message to a Lua handler. Start begins three
  * independent parts: the log hook, the connect and receive coroutines, and a poll that loads the
  * Lua side. Messages carry an integer type and a UTF-8 JSON body. checkConnect keeps reconnecting
  * and registers the device once. It ends for good, disconnecting, when game init is past PlayGame
@@ -238,9 +238,14 @@ public class RemoteCtrl : MonoBehaviour
 
 	void connect()
 	{
-		IPEndPoint ep = new IPEndPoint(IPAddress.Parse("192.168.11.19"), 5432);
+		// The endpoint "host:port" comes from the server info's "remote_ctrl"; until then, try later.
+		string[] lan = Singleton<GameCfgManager>.Instance().getUrl("remote_ctrl").Split(':');
+		IPAddress ip = null;
 		waitconn = true;
-		recvconn = false;
+		recvconn = lan.Length != 2 || !IPAddress.TryParse(lan[0], out ip);
+		if(recvconn)
+			return;
+		IPEndPoint ep = new IPEndPoint(ip, int.Parse(lan[1]));
 		trans.Connect(ep, delegate() {
 			recvconn = true;
 		});

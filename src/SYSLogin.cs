@@ -198,7 +198,7 @@ public class SYSLogin : Singleton<SYSLogin>
         }
     }
 
-    public void Login(int nType = 0, bool bDoAllSteps = true)
+    public void Login(int nType, bool bDoAllSteps = true)
     {
         Debug.Log("request login, type:" + nType + "|do_all_step:" + bDoAllSteps);
         var connInfo = Singleton<SYSServerSystem>.Instance().GetConnectionInfo();
