@@ -238,14 +238,13 @@ public class RemoteCtrl : MonoBehaviour
 
 	void connect()
 	{
-		// The endpoint "host:port" comes from the server info's "remote_ctrl"; until then, try later.
-		string[] lan = Singleton<GameCfgManager>.Instance().getUrl("remote_ctrl").Split(':');
-		IPAddress ip = null;
+		// The endpoint comes from the server info's URL "remote_ctrl" (its host and port); until then, try later.
+		System.Uri lan;
 		waitconn = true;
-		recvconn = lan.Length != 2 || !IPAddress.TryParse(lan[0], out ip);
+		recvconn = !System.Uri.TryCreate(Singleton<GameCfgManager>.Instance().getUrl("remote_ctrl"), System.UriKind.Absolute, out lan);
 		if(recvconn)
 			return;
-		IPEndPoint ep = new IPEndPoint(ip, int.Parse(lan[1]));
+		IPEndPoint ep = new IPEndPoint(IPAddress.Parse(lan.Host), lan.Port);
 		trans.Connect(ep, delegate() {
 			recvconn = true;
 		});

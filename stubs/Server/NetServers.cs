@@ -43,7 +43,7 @@ public class NetServers
         info["login_url"] = root + "login";
         info["stat_url"] = root + "log";
         info["dispatch_url"] = root + "dispatch";
-        info["remote_ctrl"] = "127.0.0.1:" + Remote.Port;
+        info["remote_ctrl"] = "http://127.0.0.1:" + Remote.Port + "/";
     }
 
     // The reply to path ("/login", "/log", "/dispatch"), or null for other paths; status 403 for a bad sign.
