@@ -165,6 +165,7 @@ public class AttackTargetMgr
                 return false;
             }
 
+            m_kTarget[nTargetUnit].Add(nUnitAttacker);
             kTarget = getTargetPos(nTargetUnit);
             return true;
         }

@@ -37,13 +37,18 @@ public class BattleWarriors
     {
         if (m_kWarriors.ContainsKey(gid))
         {
-            m_kWarriors.Remove(gid);
+            RemoveWarrior(gid);
         }
         m_kWarriors.Add(gid, new Warrior(gid, side, posx, posz, curHP, maxHP, form_id, mili, grid_id, is_self, tech_level, is_wall, form_key,scale));
     }
 
     public void RemoveWarrior(int gid)
     {
+        Warrior kWarrior;
+        if (m_kWarriors.TryGetValue(gid, out kWarrior))
+        {
+            kWarrior.ReleaseResource();
+        }
         m_kWarriors.Remove(gid);
     }
 

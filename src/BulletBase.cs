@@ -334,7 +334,7 @@ class BulletBase {
 
     public void SetNewTarget(Transform src, Transform target) {
         m_targetTransform = target;
-        m_srcTransform = target;
+        m_srcTransform = src;
         m_dirQuat = Quaternion.LookRotation(((target.position + m_kOffset) - src.position).normalized);
         m_dist = ((target.position + m_kOffset) - src.position).magnitude;
 

@@ -37,6 +37,7 @@ public class ChainControl : MonoBehaviour {
         }
         this.jump_interval = jump_time;
         this.detail = detail;
+        _delayTime = delay;
         _duration = duration;
         updateInterval = interval;
         yOffset = offset_y;
@@ -140,6 +141,7 @@ public class ChainControl : MonoBehaviour {
             fxControl.chains.Add(chain);
             chain.detail = detail;
             chain._delayTime = _delayTime;
+            chain._duration = _duration;
             chain.updateInterval = updateInterval;
             chain.yOffset = yOffset;
         }

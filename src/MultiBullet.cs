@@ -90,7 +90,7 @@ class MultiBullet : MonoBehaviour {
         m_totalCount = Random.Range(m_randomCountMin, m_randomCountMax + 1);
 
         m_delays = new List<float>();
-        for (int i = 0; i < m_totalCount - 1; i++) {
+        for (int i = 0; i < m_totalCount; i++) {
             if (i == 0) {
                 m_delays.Add(0);
             } else {

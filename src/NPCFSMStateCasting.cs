@@ -83,8 +83,8 @@ public class NPCFSMStateCasting : FSMState
 		if (npc.GetCastingRotateAngle() == 0)
 		{
 			// Spreads soldiers evenly around the ring by their alive index, e.g. index 2 with 5
-			// alive gives 2 * 360 / 4 = 180 degrees.
-			m_fRotate = npc.GetWarrior().GetAliveUnitIndex(npc.GetIndex()) * 360.0f / (npc.GetWarrior().GetAliveCount() - 1);
+			// alive gives 2 * 360 / 5 = 144 degrees.
+			m_fRotate = npc.GetWarrior().GetAliveUnitIndex(npc.GetIndex()) * 360.0f / npc.GetWarrior().GetAliveCount();
 		}
 		else
 		{

@@ -94,7 +94,7 @@ public class ParticleControl : MonoBehaviour
 
             if (need_destroy)
             {
-                Destroy(this.gameObject);
+                Object.Destroy(this.gameObject);
             }
             else
             {

@@ -5,7 +5,7 @@ using UnityEngine;
 
 public class StaticWall : Unit {
 	public StaticWall(GameObject kGo, Warrior kGroup, int nIndex, EMILITYPE miliType, bool initPosRot) : base(kGo, kGroup, nIndex, miliType, initPosRot) {
-		StaticWallFSMStateIdle pkIdle = new StaticWallFSMStateIdle(StateID.UNIT_SID_IDLE, this);
+		StaticDoorFSMStateIdle pkIdle = new StaticDoorFSMStateIdle(StateID.UNIT_SID_IDLE, this);
 		m_kMachine.AddState(pkIdle);
 		m_kMachine.SetDefaultState(pkIdle);
 	}
