@@ -1,7 +1,6 @@
 /*
  * The units' state machine. A state answers CheckTransitions with the ID to go to; the machine
  * switches (Exit, then Enter) only to a state it holds, so an ID it lacks keeps the current state.
- * The default state is entered on the first Update.
  */
 using System.Collections.Generic;
 
@@ -42,7 +41,6 @@ public class FSMState
 public class FSMMachine
 {
     private Dictionary<StateID, FSMState> m_kStates = new Dictionary<StateID, FSMState>();
-    private FSMState m_kDefaultState;
     private FSMState m_kCurrentState;
 
     public void AddState(FSMState kState)
@@ -50,27 +48,26 @@ public class FSMMachine
         m_kStates[kState.GetID()] = kState;
     }
 
+    // The machine starts in its default state.
     public void SetDefaultState(FSMState kState)
     {
-        m_kDefaultState = kState;
+        if (m_kCurrentState == null)
+        {
+            m_kCurrentState = kState;
+            m_kCurrentState.Enter();
+        }
     }
 
     public StateID GetCurrentStateID()
     {
-        FSMState kState = m_kCurrentState ?? m_kDefaultState;
-        return kState != null ? kState.GetID() : StateID.UNIT_SID_NULL;
+        return m_kCurrentState != null ? m_kCurrentState.GetID() : StateID.UNIT_SID_NULL;
     }
 
     public void Update(float fDelta)
     {
         if (m_kCurrentState == null)
         {
-            if (m_kDefaultState == null)
-            {
-                return;
-            }
-            m_kCurrentState = m_kDefaultState;
-            m_kCurrentState.Enter();
+            return;
         }
 
         FSMState kNext;

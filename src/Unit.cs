@@ -28,6 +28,7 @@ public class Unit : FSMControl
     private float m_fBackTime = 0.5f;
     private float m_fBackDist;
     private float m_fCastingRotateAngle;
+    private bool m_bRotForced;
 
     public Vector3 m_kLastAttackPos;
     public Vector3 m_kCurAttackPos;
@@ -48,16 +49,17 @@ public class Unit : FSMControl
         m_kTargetPos = m_kTransform.position;
     }
 
+    // A moving unit faces along its velocity unless its state turned it this frame or it is knocked back.
     public void Update(float fDelta)
     {
         Vector3 kLast = m_kTransform.position;
+        m_bRotForced = false;
         m_kMachine.Update(fDelta);
         UpdateMove(fDelta);
-        Vector3 kMoved = m_kTransform.position - kLast;
         StateID eState = m_kMachine.GetCurrentStateID();
-        if (kMoved.sqrMagnitude > 1e-6f && eState != StateID.UNIT_SID_SUFFER_TUJI && eState != StateID.UNIT_SID_SUFFER_TRAP)
+        if (!m_bRotForced && m_kTransform.position != kLast && eState != StateID.UNIT_SID_SUFFER_TUJI && eState != StateID.UNIT_SID_SUFFER_TRAP)
         {
-            ForceRot(kMoved);
+            ForceRot(m_kVel);
         }
     }
 
@@ -125,6 +127,7 @@ public class Unit : FSMControl
     public void ForceRot(Vector3 kDir)
     {
         kDir.y = 0;
+        m_bRotForced = true;
         if (_ShouldChangePosRot() && kDir.sqrMagnitude > 1e-6f)
         {
             m_kTransform.rotation = Quaternion.LookRotation(kDir);
