@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.Texture, Texture2D, RenderTexture, Graphics and ImageConversion: textures
 // hold real pixels (bottom row first, as Unity); a render texture is one solid colour until pixels
-// are copied into it; the screen is the colour the last screen camera cleared to. PNG through
-// PngCodec.cs.
+// are copied into it; the screen is such a texture, cleared by the cameras that draw to it and
+// written by Graphics.Blit(src, null). PNG through PngCodec.cs.
 using System;
 
 namespace UnityEngine
@@ -57,7 +57,6 @@ namespace UnityEngine
         public virtual int height { get { return m_Height; } set { throw new NotSupportedException("Texture.height can't be set"); } }
         public TextureWrapMode wrapMode { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public int anisoLevel { get; set; } = 1;
 
         // The colour at a pixel (x, y wrapped or clamped by wrapMode).
         internal virtual Color32 Pixel(int x, int y) { return new Color32(0, 0, 0, 0); }
@@ -93,7 +92,6 @@ namespace UnityEngine
         }
 
         public TextureFormat format { get { return m_Format; } }
-        public int mipmapCount { get { return 1; } }
 
         // What the format keeps of a colour: RGB24 and RGB565 drop alpha, Alpha8 keeps only alpha.
         Color32 Store(Color32 c)
@@ -181,7 +179,6 @@ namespace UnityEngine
         }
 
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
         // The size changes; the contents are undefined (cleared here).
@@ -191,16 +188,9 @@ namespace UnityEngine
             return true;
         }
 
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-        {
-            m_Format = format;
-            return Resize(width, height);
-        }
 
         // Copies the rect of the active render texture (or of the screen) to (destX, destY).
-        public void ReadPixels(Rect source, int destX, int destY) { ReadPixels(source, destX, destY, true); }
-
-        public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
+        public void ReadPixels(Rect source, int destX, int destY)
         {
             RenderTexture rt = RenderTexture.active;
             int sx = (int)source.x, sy = (int)source.y, w = (int)source.width, h = (int)source.height;
@@ -208,8 +198,7 @@ namespace UnityEngine
             {
                 for (int i = 0; i < w; i++)
                 {
-                    Color32 c = rt != null ? rt.ReadPixel(sx + i, sy + j) : (Color32)RenderTexture.s_Screen;
-                    SetPixel(destX + i, destY + j, c);
+                    SetPixel(destX + i, destY + j, (rt ?? RenderTexture.ScreenBuffer).ReadPixel(sx + i, sy + j));
                 }
             }
         }
@@ -255,7 +244,7 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         static RenderTexture s_Active;
-        internal static Color s_Screen = Color.black;
+        static RenderTexture s_Screen;
 
         Color32[] m_Pixels;             // null: the whole texture is m_Fill
         Color32 m_Fill;
@@ -277,7 +266,6 @@ namespace UnityEngine
         public RenderTextureFormat format { get; set; }
         public int antiAliasing { get; set; } = 1;
         public bool autoGenerateMips { get; set; } = true;
-        public bool useMipMap { get; set; }
 
         public static RenderTexture active { get { return s_Active; } set { s_Active = value; } }
 
@@ -295,8 +283,6 @@ namespace UnityEngine
             m_Pixels = null;
         }
 
-        public void DiscardContents() { }
-
         public static RenderTexture GetTemporary(int width, int height) { return GetTemporary(width, height, 0); }
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer) { return GetTemporary(width, height, depthBuffer, RenderTextureFormat.Default); }
 
@@ -312,7 +298,23 @@ namespace UnityEngine
             if (temp != null) temp.Release();
         }
 
-        internal static void ClearScreen(Color c) { s_Screen = c; }
+        // What the screen shows, at the screen's size.
+        internal static RenderTexture ScreenBuffer
+        {
+            get
+            {
+                if (s_Screen == null || s_Screen.m_Width != Screen.width || s_Screen.m_Height != Screen.height)
+                {
+                    s_Screen = new RenderTexture(Screen.width, Screen.height, 0);
+                    s_Screen.m_Fill = Color.black;
+                }
+                return s_Screen;
+            }
+        }
+
+        internal static void ClearScreen(Color c) { ScreenBuffer.Fill(c); }
+
+        internal static void ResetScreen() { s_Screen = null; }
 
         internal void Fill(Color c)
         {
@@ -334,6 +336,12 @@ namespace UnityEngine
         // Writes a texture scaled over the whole target (nearest pixel).
         internal void CopyFrom(Texture src)
         {
+            RenderTexture rt = src as RenderTexture;
+            if (rt != null && rt.m_Pixels == null)
+            {
+                Fill(rt.m_Fill);
+                return;
+            }
             m_Created = true;
             Color32[] px = new Color32[m_Width * m_Height];
             for (int y = 0; y < m_Height; y++)
@@ -349,10 +357,10 @@ namespace UnityEngine
 
     public sealed class Graphics
     {
-        // Copies the source's pixels into the destination (scaled); the screen (null) takes nothing.
+        // Copies the source's pixels into the destination (scaled); null is the screen.
         public static void Blit(Texture source, RenderTexture dest)
         {
-            if (source != null && dest != null) dest.CopyFrom(source);
+            if (source != null) (dest ?? RenderTexture.ScreenBuffer).CopyFrom(source);
         }
 
         public static void Blit(Texture source, RenderTexture dest, Material mat) { Blit(source, dest); }
