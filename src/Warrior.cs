@@ -114,6 +114,7 @@ public class Warrior
                 kGo = new GameObject("Unit_" + gid + "_" + i);
                 strRes = string.Empty;
             }
+            kGo.transform.parent = null;
             kGo.transform.localScale = Vector3.one * m_fScale;
             m_kUnits.Add(_CreateUnit(is_wall ? "StaticWall" : strAI, kGo, i, bNullModel));
             m_kUnitRes.Add(strRes);
