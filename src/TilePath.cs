@@ -59,6 +59,34 @@ public class TilePath
     {
         GameObject.Destroy(m_lineObj);
     }
+
+    // Position and direction at fPercent (0 to 1) of the way along the props from the start to the end.
+    public void GetCurrentPosDir(ref Vector3 pos, ref Vector3 dir, float fPercent)
+    {
+        List<Vector3> points = new List<Vector3>();
+        float length = 0f;
+        for (int i = m_lstPath.Count - 1; i >= 0; --i)
+        {
+            points.Add(TiledMap.TiledManager.Instance().GetUserPropObjPosition((ulong)m_lstPath[i]));
+            length += points.Count > 1 ? (points[points.Count - 1] - points[points.Count - 2]).magnitude : 0f;
+        }
+        if (points.Count > 0)
+        {
+            pos = points[0];
+        }
+        float left = Mathf.Clamp01(fPercent) * length;
+        for (int i = 0; i + 1 < points.Count; ++i)
+        {
+            Vector3 seg = points[i + 1] - points[i];
+            dir = seg.normalized;
+            pos = points[i] + dir * Mathf.Min(left, seg.magnitude);
+            if (left <= seg.magnitude)
+            {
+                return;
+            }
+            left -= seg.magnitude;
+        }
+    }
 }
 
 public class TilePathManager : Singleton<TilePathManager>

@@ -25,7 +25,7 @@ public class TiledpropLevelSetter : MonoBehaviour
 
     public void SetNameLevel(int lvl)
     {
-        if (_cachedRenderer != null && _shaderPropID != 1)
+        if (_cachedRenderer != null && _shaderPropID != -1)
         {
             switch (lvl)
             {

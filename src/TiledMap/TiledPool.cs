@@ -55,6 +55,7 @@ namespace TiledMap
         public void ClearUserPropResMap()
         {
             m_kResourcesMap.Clear();
+            m_kBoardResourcesMap.Clear();
         }
 
         public bool GetUserPropRes(int id, out string res)

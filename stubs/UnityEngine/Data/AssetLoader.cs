@@ -380,6 +380,15 @@ namespace UnityEngine
             {
                 object o = Activator.CreateInstance(t, true);
                 SetFields(o, v, root, where);
+                // Unity's serializer leaves no list or array of a [Serializable] object null.
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    bool isList = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                    if ((f.FieldType.IsArray || isList) && f.GetValue(o) == null && ObjectCloner.IsSerialized(f))
+                    {
+                        f.SetValue(o, isList ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    }
+                }
                 return o;
             }
             throw new ArgumentException("unsupported value for " + t.Name);
