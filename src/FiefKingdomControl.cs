@@ -26,4 +26,36 @@ public class FiefKingdomControl : MonoBehaviour {
         }
     }
 
+    // As a map prop's kingdom controller (TiledPool): the kingdom, the fire effect and the damaged look.
+    public GameObject damage;
+    private GameObject m_kFire;
+
+    public void OnKingdomUILoad(int index) {
+        SetKingdom(index);
+    }
+
+    public void FireBuilding(bool bFire, string strFireRes) {
+        if (m_kFire != null)
+        {
+            Destroy(m_kFire);
+            m_kFire = null;
+        }
+        if (bFire && !string.IsNullOrEmpty(strFireRes))
+        {
+            m_kFire = ResourceMgr.SyncLoadResource(strFireRes, true, true);
+        }
+        if (m_kFire != null)
+        {
+            m_kFire.transform.parent = transform;
+            m_kFire.transform.localPosition = Vector3.zero;
+        }
+    }
+
+    public void SetDamage(bool isDamage) {
+        if (damage != null)
+        {
+            damage.SetActive(isDamage);
+        }
+    }
+
 }
