@@ -7,7 +7,7 @@
 //   obj:Method(...) (obj.Method(...) works too). One C# object keeps one userdata while Lua holds it.
 //   Lua -> C#: nil -> null, boolean -> bool, number -> double, string -> string, table -> LuaTable,
 //   function -> LuaFunction, userdata -> the C# object. GetByType<T> and method arguments convert to
-//   the wanted type; Vector3, Color and Quaternion are also read from tables ({x=,y=,z=} or {1,2,3};
+//   the wanted type; Vector3, Color, Color32 (0-255) and Quaternion are also read from tables ({x=,y=,z=} or {1,2,3};
 //   {r=,g=,b=,a=}; {x=,y=,z=,w=}).
 // NLua's own translator is not used: its method calls only accept NLua's LuaFunction / LuaTable types,
 // not these LuaInterface ones that the game's methods (WaitForLua, YieldAndCallback, ...) take.
@@ -600,6 +600,10 @@ return wrap, mt, trace, get, set, cache
                 if (t == typeof(Color))
                 {
                     return new Color(Field(lua, table, "r", 1, 0), Field(lua, table, "g", 2, 0), Field(lua, table, "b", 3, 0), Field(lua, table, "a", 4, 1));
+                }
+                if (t == typeof(Color32))
+                {
+                    return new Color32((byte)Field(lua, table, "r", 1, 0), (byte)Field(lua, table, "g", 2, 0), (byte)Field(lua, table, "b", 3, 0), (byte)Field(lua, table, "a", 4, 255));
                 }
                 if (t == typeof(Quaternion))
                 {
