@@ -11,7 +11,7 @@ public class UICheckbox : MonoBehaviour {
 	public bool	m_IsChecked = true ;
 	// Use this for initialization
 	void Start () {
-		EventListener.Get(gameObject).onClick += OnClickCheck ;
+		UIEventListener.Get(gameObject).onClick += OnClickCheck ;
 		if( !m_CanCheck )
 		{
 			m_IsChecked = false ;
