@@ -36,8 +36,7 @@ public class UITextureFastBlur : MonoBehaviour {
 		}
 		// GetPixels32 in FastBlur requires the texture to be readable.
 		Texture2D image = tex.mainTexture as Texture2D;
-		// Runs two horizontal-plus-vertical passes.
-		tex.mainTexture = FastBlur(image, blurSize, 2);
+		tex.mainTexture = FastBlur(image, blurSize, iterations);
 	}
 	
 	private Texture2D FastBlur( Texture2D image, int blurSize, int iterations ) {

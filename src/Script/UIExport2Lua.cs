@@ -583,8 +583,8 @@ namespace Script
                 translator.GetByType<int>(L, 2, out width);
                 int height;
                 translator.GetByType<int>(L, 3, out height);
-                uitexture.width = height;
-                uitexture.height = width;
+                uitexture.width = width;
+                uitexture.height = height;
                 return 0;
             }
             catch (System.Exception e)
@@ -1127,7 +1127,7 @@ namespace Script
                     }
                 };
                 uw.enabled = true;
-                return 1;
+                return 0;
             }
             catch (System.Exception e)
             {
@@ -1436,7 +1436,7 @@ namespace Script
                             uitexture.MakePixelPerfect();
                         }
                     }    
-                    return 1;
+                    return 0;
                 }
                 else
                 {
@@ -1480,7 +1480,7 @@ namespace Script
                             uitexture.MakePixelPerfect();
                         }
                     }
-                    return 1;
+                    return 0;
                 }
                 return 0;
             }
@@ -2764,7 +2764,11 @@ namespace Script
                     bMakePixelPerfect = false;
                 }
 
-                bool ret = RenderUtility.LoadUITexture(tex,path, (RenderUtility.MATERIALTYPE)type, null, bMakePixelPerfect);
+                bool ret = RenderUtility.LoadUITexture(tex,path, (RenderUtility.MATERIALTYPE)type);
+                if (ret && bMakePixelPerfect)
+                {
+                    tex.MakePixelPerfect();
+                }
                 LuaDLL.lua_pushboolean(L, ret);
                 return 1;
             }
@@ -2936,7 +2940,7 @@ namespace Script
                     }
                 });
 
-                return 1;
+                return 0;
             }
             catch (System.Exception e)
             {
