@@ -73,7 +73,10 @@ namespace UnityEngine
         // anything else that is missing is null, as in Unity.
         static Object Placeholder(string path, Type type)
         {
-            return null;
+            if (type != typeof(Font)) return null;
+            Object asset;
+            if (!s_Cache.TryGetValue(path, out asset)) s_Cache[path] = asset = new Font(Path.GetFileName(path));
+            return asset;
         }
 
         public static Object[] LoadAll(string root, string path, Type type)
