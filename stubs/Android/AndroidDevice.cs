@@ -1,6 +1,7 @@
 // Stand-in for the Java side of the game's Android package: the channel SDK and the helper class
 // that Platform calls (no such services on this machine). EngineLoop.Init installs them, as the
 // package's classes are there from the start on a device.
+// UnityPlayerJava answers for the Unity player's Android view.
 using UnityEngine;
 
 public static class AndroidDevice
@@ -9,6 +10,7 @@ public static class AndroidDevice
     {
         AndroidJavaClass.Register("com.alveto.papasg.SdkUnifiedApi", new ChannelSdkJava());
         AndroidJavaClass.Register("com.alveto.papasg.Utils", new UtilsJava());
+        UnityPlayerJava.Install();
     }
 
     // Answers the game as native code does: a message to the scripts on "CallbackObject".

@@ -1,0 +1,37 @@
+// Stand-in for the Android view of the Unity player (UnityPlayer.currentActivity.mUnityPlayer
+// .getView()) and android.graphics.Rect: the window's visible display frame is the screen less the
+// soft keyboard, whose height in pixels Player or a test sets (no keyboard by default).
+using System;
+using UnityEngine;
+
+public class UnityPlayerJava : AndroidJavaHandler
+{
+    public static int KeyboardHeight;
+
+    public static void Install()
+    {
+        UnityPlayerJava h = new UnityPlayerJava();
+        foreach (string name in new[] { "com.unity3d.player.UnityPlayer", "android.app.Activity", "android.view.View", "android.graphics.Rect" })
+        {
+            AndroidJavaClass.Register(name, h);
+        }
+    }
+
+    public override object GetStatic(string fieldName, Type fieldType)
+    {
+        return fieldName == "currentActivity" ? new AndroidJavaObject("android.app.Activity") : null;
+    }
+
+    public override object Get(AndroidJavaObject obj, string fieldName, Type fieldType)
+    {
+        return fieldName == "mUnityPlayer" ? new AndroidJavaObject("com.unity3d.player.UnityPlayer") : null;
+    }
+
+    // getView gives the view; a Rect's height is that of the visible frame it was filled with.
+    public override object Call(AndroidJavaObject obj, string methodName, Type returnType, object[] args)
+    {
+        if (methodName == "getView") return new AndroidJavaObject("android.view.View");
+        if (methodName == "height") return Screen.height - KeyboardHeight;
+        return null;
+    }
+}

@@ -1,0 +1,124 @@
+-- U15-U18: world positions to UI, screen and cameras, gestures, tweens and the page turn; then
+-- the components reached through ComponentExport2Lua (U19, U20, U23, U24, U26, U28, U29).
+local T = {}
+
+local function find(path)
+    return T.root.transform:Find(path).gameObject
+end
+
+local function near(a, b, eps)
+    return math.abs(a - b) < (eps or 0.01)
+end
+
+function T.load()
+    T.root = cs.LoadUIResources("UI/Test/UI_Test_Panel", true)
+    T.pages = cs.LoadUIResources("UI/Test/PageView", true)
+end
+
+function T.mapped()
+    local hero, name = find("Hero"), find("Name")
+    assert(cs.SetUIPosFrom3DPos(hero, name, 1, 400, 100) == true)
+    local p = name.transform.position
+    assert(near(p.x, 0) and p.y > 10 and p.z == 1, tostring(p))
+    assert(cs.SetUIPosFrom3DPos(hero, name, 1, 5, 100) == false)
+    assert(cs.AddSetUIPosFrom3DPos(hero, name, 2, 400, 4, 100, 0, 1.5, "Fonts") == true)
+    assert(name.transform.parent.name == "Fonts" and name:GetComponent("UIWidget").depth == 4 and not name.activeSelf)
+    assert(name.transform.localScale.x == 1.5)
+
+    local ui = cs.GetUIPosition(0, 0, 0)
+    assert(near(ui.x, 0) and near(ui.y, 0), tostring(ui))
+    local vp = cs.WorldToViewportPosition(0, 0, 0)
+    assert(near(vp.x, 0.5) and near(vp.y, 0.5) and vp.z > 10, tostring(vp))
+    local clamped = cs.GetClampedUIPosition(0, 0, 0, 0.6, 0.9, 0.6, 0.9)
+    assert(near(clamped.x, 0.1 * 1136, 0.5) and near(clamped.y, 0.1 * 640, 0.5), tostring(clamped))
+    local dx, dz = cs.GetClampedWorldPositionOffset(0, 0, 0, 0.6, 0.9, 0.6, 0.9)
+    assert(dx < 0 and dz < 0, dx .. " " .. dz)
+    dx, dz = cs.GetClampedWorldPositionOffset(0, 0, 0, 0, 1, 0, 1)
+    assert(dx == 0 and dz == 0)
+
+    local w, h = cs.GetScreenSize()
+    assert(w == 1136 and h == 640)
+    local wild = find("WildCam")
+    cs.ActiveWildCamFollowMode(wild:GetComponent("FixedRotCameraCtrl"), 90, { x = 0, y = 5, z = -5 })
+    assert(near(wild.transform.eulerAngles.y, 90))
+    cs.SetEnableUIRendering(false)
+    assert(not find("UICam"):GetComponent("Camera").enabled and not find("UICam"):GetComponent("UICamera").enabled)
+    cs.SetEnableUIRendering(true)
+    cs.SetUICameraEnable(false)
+    assert(find("UICam"):GetComponent("Camera").enabled and not find("UICam"):GetComponent("UICamera").enabled)
+    cs.SetUICameraEnable(true)
+    assert(find("UICam"):GetComponent("UICamera").enabled)
+
+    T.slides, T.zooms = {}, {}
+    cs.AddSlideJudgmentCheck(find("Zoom"), function(dir) T.slides[#T.slides + 1] = dir end, 1, 50, 0.1)
+    cs.AddZoomInOutHandler(find("Zoom"):GetComponent("UIAreaMapZoomCheck"), 0, function(zoomIn) T.zooms[#T.zooms + 1] = zoomIn end)
+
+    local tween = find("Tween")
+    cs.PlayTweenPosition(tween:GetComponent("TweenPosition"), { x = 90, y = 0, z = 0 }, 0.5)
+    cs.PlayTweenScale(tween:GetComponent("TweenScale"), { x = 2, y = 2, z = 2 }, 0)
+    assert(tween.transform.localScale.x == 2 and tween.transform.localPosition.x == 0)
+    local tex = find("Widgets/Tex"):GetComponent("UITexture")
+    cs.SetUIMainTexture(tex, "UI/Test/Tex")
+    cs.TurnNewspaper(find("Paper"), true, tex.mainTexture)
+    assert(find("Paper"):GetComponent("MeshRenderer").sharedMaterial.mainTexture == tex.mainTexture)
+    assert(find("Paper"):GetComponent("Animator"):GetCurrentAnimatorStateInfo(0):IsName("pageturnforward"))
+    cs.TurnNewspaper(find("Paper"), false, tex.mainTexture)
+    assert(find("Paper"):GetComponent("Animator"):GetCurrentAnimatorStateInfo(0):IsName("PageTurnBack"))
+
+    T.keyboard = cs.CreateInputViewAdaptMobileKeyBoard(find("Check"), find("Input"):GetComponent("UIInput"))
+    T.keyboard._adaptPanelRt = find("Tip").transform
+end
+
+-- a frame later (the tween half way): the component exports
+function T.components()
+    local x = find("Tween").transform.localPosition.x
+    assert(x > 0 and x < 90, x)
+    cs.SetUIInputSelect(find("Input"), true)
+
+    cs.SetItemToolTipData(find("Tip"))
+    local h = find("Tip/R0/Lab"):GetComponent("UILabel").height
+    assert(find("Tip/R0").activeSelf and not find("Tip/R1").activeSelf)
+    assert(find("Tip/R0/Line").transform.localPosition.y == -h - 5)
+    assert(find("Tip/Bg"):GetComponent("UITexture").height == 270 + h and find("Tip/Bg2"):GetComponent("UITexture").height == 270 + h)
+
+    local mark = find("Check/Mark")
+    cs.SetCheckboxCheck(find("Check"), false)
+    assert(not mark.activeSelf)
+    find("Check"):SendMessage("OnClick")
+    assert(mark.activeSelf)
+
+    cs.SetDragPanelValidCount(find("DragPanel/Cells"), 2)
+
+    cs.ShowAtlasTypography(find("Typo"), "a||b|", 1, 0, 0)
+    local s0, s1 = find("Typo/S0"):GetComponent("UISprite"), find("Typo/S1"):GetComponent("UISprite")
+    assert(s0.spriteName == "a" and s1.spriteName == "b" and not find("Typo/S2").activeSelf)
+    assert(s0.color.r == 1 and s0.color.g == 0 and s1.transform.localPosition.x == 0 and s0.transform.localPosition.x == -s0.width)
+
+    cs.SetColorWrapperColor(find("Wrapper"), { r = 0, g = 1, b = 0, a = 1 })
+
+    T.filled = {}
+    local view = T.pages.transform:Find("View").gameObject
+    cs.SetPageViewCount(view, 3, function(page, i) T.filled[#T.filled + 1] = i end)
+    assert(#T.filled == 3 and T.filled[3] == 2 and view.transform:Find("2").gameObject.activeSelf)
+end
+
+-- frames later: the plate followed the hero, the tween ended, the keyboard lifted the panel
+function T.followed()
+    local name = find("Fonts/Name")
+    assert(name.activeSelf and near(name.transform.position.x, 0) and name.transform.position.y > 10)
+    assert(find("Tween").transform.localPosition.x == 90)
+    assert(near(find("WildCam").transform.position.y, 5) and near(find("WildCam").transform.position.z, find("Hero").transform.position.z - 5))
+    assert(find("Tip").transform.localPosition.y == 200, tostring(find("Tip").transform.localPosition))
+    cs.SetUIInputSelect(find("Input"), false)
+    assert(find("Tip").transform.localPosition.y == 0)
+    assert(not find("DragPanel/Cells/C2").activeSelf and find("DragPanel/Cells/C1").activeSelf)
+    assert(find("Wrapper"):GetComponent("UIWidget").color.r == 0)
+end
+
+-- after a swipe right and a pinch
+function T.gestures()
+    assert(#T.slides == 1 and T.slides[1] == 2, #T.slides)
+    assert(#T.zooms >= 1 and T.zooms[1] == true)
+end
+
+return T
