@@ -46,17 +46,45 @@ public class UiTests : IDisposable
         Assert.Equal(3, clicked);
 
         updated.Clear();
+        list.MoveTo(1, true);
+        Assert.Equal(new[] { 8, 9 }, updated.ToArray());
+        UT_UIScrollView.mUpdateOnce = false;
+        updated.Clear();
+        list.MoveTo(2, true);
+        UT_UIScrollView.mUpdateOnce = true;
+        Assert.Equal(8, updated.Count);
+
+        updated.Clear();
         list.MoveTo(5, true);
         Assert.Null(list.FindRealItem(0));
         Assert.Equal(new Vector3(0, -600, 0), list.FindRealItem(12).transform.localPosition);
         updated.Sort();
-        Assert.Equal(new[] { 10, 11, 12, 13, 14, 15, 16, 17 }, updated.ToArray());
+        Assert.Equal(new[] { 12, 13, 14, 15, 16, 17 }, updated.ToArray());
 
         updated.Clear();
         list.ResizeItemCount(3);
         Assert.Equal(4, destroyed.Count);
         Assert.Equal(new[] { 0, 1, 2 }, updated.ToArray());
         Assert.Null(list.FindRealItem(3));
+    }
+
+    [Fact]
+    public void WrapViewFillsEmptyCellsWithTheDefaultBackground()
+    {
+        GameObject view = Load("UI/Test/WrapView");
+        UT_UIScrollView list = view.GetComponentInChildren<UT_UIScrollView>();
+        list.mDefaultItemBG = new GameObject("BG");
+        EngineLoop.Frame();
+        list.ResizeItemCount(3);
+        int items = 0, bgs = 0;
+        foreach (Transform t in list.transform)
+        {
+            if (!t.gameObject.activeSelf) continue;
+            if (t.name.StartsWith("BG")) bgs++;
+            else if (t.name != "Bounds") items++;
+        }
+        Assert.Equal(3, items);
+        Assert.Equal(5, bgs);
     }
 
     static T Add<T>(string name, Transform parent = null) where T : Component

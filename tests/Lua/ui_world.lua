@@ -113,6 +113,8 @@ function T.followed()
     assert(find("Tip").transform.localPosition.y == 0)
     assert(not find("DragPanel/Cells/C2").activeSelf and find("DragPanel/Cells/C1").activeSelf)
     assert(find("Wrapper"):GetComponent("UIWidget").color.r == 0)
+    find("Hero"):GetComponent("UINameManage").enabled = false
+    assert(not name.activeSelf)
 end
 
 -- after a swipe right and a pinch
