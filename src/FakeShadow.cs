@@ -85,15 +85,14 @@ public class FakeShadow : QualitySetterBehavior
 
     public void SetMiliType(EMILITYPE miliType)
     {
-        // Values above 3 are folded down by 3, so 4→1, 5→2 and 6→3, while 0–3 stay unchanged. The
-        // ResetUV call below receives the unfolded value.
+        // Values above 3 are folded down by 3, so 4→1, 5→2 and 6→3, while 0–3 stay unchanged.
         m_miliType = (EMILITYPE)((int)miliType > 3 ? (int)miliType - 3 : (int)miliType);
         // Runs Start early when no slot is held, so the pool and a slot id exist before ResetUV.
         if(m_nShadowID == -1)
             Start();
         if (m_kShadowPool != null)
         {
-            m_kShadowPool.ResetUV((int)miliType, m_nShadowID);
+            m_kShadowPool.ResetUV((int)m_miliType, m_nShadowID);
         }
     }
 

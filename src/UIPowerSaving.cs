@@ -1,6 +1,7 @@
 /*
  * While this object exists, the target frame rate drops according to the quality level (Medium 15,
- * High 20, otherwise 10) and scene music is reduced with factor 0.3. OnDestroy restores both.
+ * High 20, otherwise 10) and the scene music, with every other source, is reduced to 0.3
+ * (AT_MAX excludes no channel). OnDestroy restores both.
  */
 using UnityEngine;
 
@@ -31,7 +32,7 @@ public class UIPowerSaving : MonoBehaviour
 			break;
 		}
 		}
-		AudioPlayer.Instance().ReduceAudioVolume(AUDIO_TYPE.AT_SCENE_BGM, 0.3f);
+		AudioPlayer.Instance().ReduceAudioVolume(AUDIO_TYPE.AT_MAX, 0.3f);
 	}
 	
 	// Update is called once per frame
@@ -43,6 +44,6 @@ public class UIPowerSaving : MonoBehaviour
 	void OnDestroy()
 	{
         Application.targetFrameRate = framerate;
-		AudioPlayer.Instance().ReduceAudioVolume(AUDIO_TYPE.AT_SCENE_BGM, 1f);
+		AudioPlayer.Instance().RevertAudioVolume();
 	}
 }

@@ -35,11 +35,11 @@ namespace Script
             {
                 string strName;
                 f.GetByType<string>(L, 5, out strName);
-                renderer.material.SetTexture(strName, ResourceMgr.SyncLoadTexture(url, IsImmediatelyUse)); 
+                renderer.materials[iMaterialIdx].SetTexture(strName, ResourceMgr.SyncLoadTexture(url, IsImmediatelyUse)); 
             }
             else
             {
-                renderer.material.mainTexture = ResourceMgr.SyncLoadTexture(url, IsImmediatelyUse);
+                renderer.materials[iMaterialIdx].mainTexture = ResourceMgr.SyncLoadTexture(url, IsImmediatelyUse);
             }
 
             return 0;

@@ -3323,7 +3323,7 @@ namespace Script
                 string filePath;
                 translator.GetByType<string>(L, 6, out filePath);
 
-                UT_CaptureCameraParam param = new UT_CaptureCameraParam(planeObj, new Vector2(width, height), key, type, filePath);
+                UT_CaptureCameraParam param = new UT_CaptureCameraParam(planeObj, new Vector2(width, height), filePath, type, key);
                 MessageHelper.Broadcast<UT_CaptureCameraParam>(MessageName.MN_CAPTURE_SCREEN, param);
 
                 return 0; 
@@ -3405,7 +3405,7 @@ namespace Script
                     translator.GetByType<Camera>(L, 4, out cameraToCatch);
                 }
 
-                MessageHelper.Broadcast<string, int, string, Camera>(MessageName.MN_CAPTURE_FULLSCREEN, key, type, filePath, cameraToCatch);
+                MessageHelper.Broadcast<string, int, string, Camera>(MessageName.MN_CAPTURE_FULLSCREEN, filePath, type, key, cameraToCatch);
 
                 return 0;
             }

@@ -73,9 +73,14 @@ namespace UnityEngine
         // anything else that is missing is null, as in Unity.
         static Object Placeholder(string path, Type type)
         {
-            if (type != typeof(Font)) return null;
+            if (type != typeof(Font) && type != typeof(AudioClip)) return null;
             Object asset;
-            if (!s_Cache.TryGetValue(path, out asset)) s_Cache[path] = asset = new Font(Path.GetFileName(path));
+            if (!s_Cache.TryGetValue(path, out asset) || !type.IsInstanceOfType(asset))
+            {
+                string name = Path.GetFileName(path);
+                // A clip is one second of silence.
+                s_Cache[path] = asset = type == typeof(Font) ? (Object)new Font(name) : AudioClip.Create(name, 44100, 1, 44100, false);
+            }
             return asset;
         }
 

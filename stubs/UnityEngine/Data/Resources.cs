@@ -58,7 +58,12 @@ namespace UnityEngine
             return r;
         }
 
-        public static void UnloadAsset(Object assetToUnload) { AssetLoader.Forget(assetToUnload); }
+        public static void UnloadAsset(Object assetToUnload)
+        {
+            AssetLoader.Forget(assetToUnload);
+            AudioClip clip = assetToUnload as AudioClip;
+            if ((object)clip != null) clip.UnloadAudioData();
+        }
 
         public static AsyncOperation UnloadUnusedAssets()
         {

@@ -20,6 +20,10 @@ namespace UnityEngine
 
     public class GUI
     {
+        public static Color color { get; set; } = Color.white;
+
+        public static void DrawTexture(Rect position, Texture image) { Check(); }
+
         public static void Label(Rect position, string text, GUIStyle style) { Check(); }
 
         public static string TextArea(Rect position, string text)
