@@ -6,13 +6,21 @@ using Xunit;
 
 public class UiTests : IDisposable
 {
+    internal static string Root;
+
     public UiTests()
     {
-        string dir = AppDomain.CurrentDomain.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "Resources"))) dir = Path.GetDirectoryName(dir);
+        Start();
+    }
+
+    internal static void Start()
+    {
+        EngineLoop.Reset();
+        Root = AppDomain.CurrentDomain.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(Root, "Resources"))) Root = Path.GetDirectoryName(Root.TrimEnd('/'));
         string data = Path.Combine(Path.GetTempPath(), "uitests");
-        Directory.CreateDirectory(data);
-        EngineLoop.Init(Path.Combine(dir, "Resources"), data);
+        if (Directory.Exists(data)) Directory.Delete(data, true);
+        EngineLoop.Init(Path.Combine(Root, "Resources"), data);
     }
 
     public void Dispose()
