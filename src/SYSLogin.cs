@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Text;
 using LitJson;
 using SdkUnifiedApi;
+using JalnovexFrameWork.Net;
 using UnityEngine;
 
 public class SYSLogin : Singleton<SYSLogin>
