@@ -107,7 +107,7 @@ public class CP_FxBinder : MonoBehaviour
     public void ManualUpdate()
     {
         transform.rotation = Quaternion.Euler(m_kTrans.rotation.eulerAngles + getDirection(m_eDir));
-        transform.position = m_kTrans.localPosition + getRelativePos(m_ePos, m_kTrans.forward) * m_fDistance;
+        transform.position = m_kTrans.position + getRelativePos(m_ePos, m_kTrans.forward) * m_fDistance;
     }
 
     public void SetTarget(Transform trans, float fDistance, bool bManual = false, EPosition ePos = EPosition.None, EDirection eDir = EDirection.None)

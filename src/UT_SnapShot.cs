@@ -84,13 +84,10 @@ public class  UT_SnapShot : MonoBehaviour
 	{
 		if(m_nFinishedC != m_nCurC || m_nFinishedR != m_nCurR)
 		{
-			m_kText2D.ReadPixels(new Rect(0, 0, 1024, 124), 0, 0);
+			m_kText2D.ReadPixels(new Rect(0, 0, 1024, 1024), 0, 0);
 			m_kText2D.Apply();
 			byte[] bytes = m_kText2D.EncodeToPNG();
-			char[] chr = Encoding.ASCII.GetChars(bytes);
-			StreamWriter writer = new StreamWriter("c:/png/" + m_nCurR + "" + m_nCurC + "_" + ".png");
-			writer.Write(chr);
-			writer.Close();
+			File.WriteAllBytes("c:/png/" + m_nCurR + "" + m_nCurC + "_" + ".png", bytes);
 			
 			
 			saveToPng("c:/png/" + m_nCurR + "" +  m_nCurC + ".png");

@@ -46,4 +46,71 @@ function T.screen(step)
     end
 end
 
+-- E9: a breathing UITexture (SINGLE fades in).
+function T.respire(tex, mat)
+    local r = cs.AddRespireMaterial(tex, 5, mat, 2)
+    assert(r.type == 2)
+end
+
+-- E10: the ground click marker.
+function T.click()
+    local e = cs.CreateClickEffect("Effect/City/Fx_Basis_GroundTouch")
+    e:ShowPickEffect(1, 2, 3)
+    e:SetScale(2)
+end
+
+-- E11: fog, ambient light and the scene's material tier.
+function T.scene()
+    cs.SetFogDistance(10, 50)
+    cs.SetFog(true)
+    cs.SetAmbientLight(255, 51, 0)
+    cs.SwitchSceneMaterial(1)
+end
+
+-- E19: a region and the whole screen, kept by key and saved as PNGs.
+function T.capture(cam, plane)
+    T.captured = {}
+    systems.system_misc.capture_camera_success = function(key, path)
+        T.captured[key] = path
+    end
+    cs.InitCaptureCamera(cam)
+    cs.CaptureCamera(plane, 40, 20, "region", -1, "region.png")
+    cs.CaptureFullScreen("full", -1, "full.png")
+    assert(cs.GetCaptureTexture("region") == nil)
+end
+
+function T.captured_texture(key)
+    return cs.GetCaptureTexture(key), T.captured[key]
+end
+
+-- E21, E23, E24: quality, device information, sleep and frame rate.
+function T.quality()
+    cs.SetQualityLevel(3)
+    assert(cs.GetCurrentQualityLevel() == 3)
+    cs.SetResolution()
+    cs.SetQualitySetterLevel(2)
+    cs.SetProjectQualitySettingLevel(1)
+end
+
+function T.device()
+    assert(cs.GetSystemInfoStr():find("\nScreen Height: ") ~= nil)
+    cs.SetSleepTimeOut(30)
+    assert(cs.GetSleepTimeOut() == 30)
+    cs.SetTargetFramerate(45)
+    local mem, cpus, mhz, sys = cs.GetMainSystemInfo()
+    return cs.GetGPUName(), mem, cpus, mhz, sys, cs.GetPlatform()
+end
+
+-- E4: the effect helper's event.
+function T.watch_fx()
+    T.fx_events = {}
+    event_handlers[1] = function(index)
+        T.fx_events[#T.fx_events + 1] = index
+    end
+end
+
+function T.fx_events_seen()
+    return #T.fx_events, T.fx_events[1]
+end
+
 return T

@@ -21,7 +21,8 @@ namespace UnityEngine
 
         public static int globalMaximumLOD { get; set; } = int.MaxValue;
         public int maximumLOD { get; set; } = int.MaxValue;
-        public bool isSupported { get { return true; } }
+        // Every shader runs here except Unity's error shader (a shader that failed to load).
+        public bool isSupported { get { return m_Name != "Hidden/InternalErrorShader"; } }
         public int renderQueue { get { return 2000; } }
 
         public static Shader Find(string name)
