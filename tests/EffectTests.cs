@@ -91,6 +91,11 @@ public class EffectTests : IDisposable
         GameObject cam = new GameObject("Main Camera");
         cam.tag = "MainCamera";
         cam.AddComponent<Camera>();
+        FastMobilePostProcessing.FastMobileBloomDOF blur = cam.AddComponent<FastMobilePostProcessing.FastMobileBloomDOF>();
+        Battlefield bf = Battlefield.Create(false);
+        bf.GetFormationManager().AddFormation(2, 1, 1, 1, "xz|a-1|0|0", "2");
+        BattleFormationManager.AddMilitypeInfo("1_s", "Battle/Soldier/Spear", "NPC", 1.5f, 20, 10, false, false, "", "", 0, false);
+        bf.GetWarriors().AddWarrior(5, ESIDE.SIDE_RED, 3, 40, 100, 100, 2, EMILITYPE.MT_QIANG, 0, false, 0, false, "_s", 1);
         ScreenOverlay overlay = cam.AddComponent<ScreenOverlay>();
         overlay.intensity = 0;
         overlay.enabled = false;
@@ -106,6 +111,8 @@ public class EffectTests : IDisposable
         Assert.Equal(1f, fade.m_fAlpha);
         Assert.False(FadeEffectControl.m_bInEffect);
         FxEnv.Lua("fx", "screen", 2);
+        Vector3 centre = Camera.main.WorldToViewportPoint(bf.GetWarriorCommander(5).transform.position);
+        Assert.True(centre.x > 0.5f && centre.x < 1 && centre.x == blur.RadialBlurCenterX && centre.y == blur.RadialBlurCenterY);
         EngineLoop.Run(30);
         Assert.True(fade == null && cam.GetComponent<FadeEffectControl>() == null);
     }
@@ -506,6 +513,12 @@ public class EffectTests : IDisposable
         npc.transform.position = new Vector3(0, 0, 5);
         EngineLoop.Run(2);
         Near(new Vector3(0.7f, 0.02f, 5.7f), mesh.vertices[2]);
+        Game.Instance().GetShadowPool().m_eMtlType = ShadowPool.ShadowMaterial.SM_ATLAS;
+        EngineLoop.Frame();
+        npc.GetComponent<FakeShadow>().SetMiliType((EMILITYPE)5);
+        EngineLoop.Frame();
+        Assert.Equal(new Vector2(0, 0.5f), mesh.uv[0]);
+        Assert.Equal(new Vector2(0.5f, 1), mesh.uv[2]);
         UnityEngine.Object.Destroy(npc);
         EngineLoop.Frame();
         Assert.Equal(0, Game.Instance().GetShadowPool().ApplyShadow(0));

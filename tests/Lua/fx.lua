@@ -43,6 +43,7 @@ function T.screen(step)
         assert(cs.AddFadeEffect(0.5, 1, 0, 0) == false)
     else
         assert(cs.AddFadeEffect(0.5, 1, 0, 0) == true)
+        cs.SetRadicalBlurCenter(5)
     end
 end
 
