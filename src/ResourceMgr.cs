@@ -37,11 +37,7 @@ public static class ResourceMgr
         {
             asset = Resources.Load<T>(path);
         }
-        if (asset == null)
-        {
-            Debug.LogWarning("ResourceMgr: not found " + path);
-        }
-        else if (bCache && NeedCache)
+        if (asset != null && bCache && NeedCache)
         {
             ms_kCache[path] = new CacheObject { CObject = asset, CType = eType, OType = typeof(T) };
         }

@@ -25,3 +25,26 @@ public class SceneDef
         "99None",
     };
 }
+
+/// <summary>Scene play types of the server's scene table (SYSSceneHelp maps them to SceneType).</summary>
+public enum SceneMainType
+{
+    SCENE_NONE,
+    SCENE_CITY,
+    SCENE_WILD,
+    SCENE_BATTLE,
+    SCENE_BATTLE_DECIDE,
+    SCENE_ARENA,
+    SCENE_ARENA_DECIDE,
+    SCENE_TRAI_TRAIN,
+    SCENE_VIEWPOINT,
+    SCENE_VIEWPOINT_INFINITE,
+    SCENE_LEAGUE,
+    SCENE_LEAGUE_INFINITE,
+    SCENE_LEAGUE_CAMP,
+    SCENE_LEAGUE_CAMP_INFINITE,
+    SCENE_ACTIVITY,
+    SCENE_ACTIVITY_INFINITE,
+    SCENE_TEST,
+    SCENE_BATTLE_CLIENT,
+}
