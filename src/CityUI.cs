@@ -49,6 +49,13 @@ public class CityUIManager : MonoBehaviour
     public void Awake()
     {
         this._used = new Dictionary<long, CityUI>();
+        _CreatePools();
+    }
+
+    // Clear deletes the pools: the next create makes them again.
+    private void _CreatePools()
+    {
+        _bPools = true;
         // Both pools preload 10 instances and cap use at 20. For the label pool the layer
         // callbacks replace the pool's default SetActive calls, so labels are shown by moving them
         // to the NewUI layer and hidden by moving them to Invisible, and they stay active
@@ -74,8 +81,6 @@ public class CityUIManager : MonoBehaviour
     {
         if (Camera.main == null || Game.Instance().UiCamera == null)
         {
-            // After this the pools no longer exist, so later spawns find no pool and the create
-            // calls return 0 until the pools are created again.
             Clear();
             return;
         }
@@ -100,6 +105,10 @@ public class CityUIManager : MonoBehaviour
 
     private long _Create(string strPoolName,GameObject Parent, Vector3 pos)
     {
+        if (!_bPools)
+        {
+            _CreatePools();
+        }
         Vector3 tempPos = pos;
         Vector3 convertedPos = UnityTools.GetUIPosition(tempPos);
         // The z of 1 keeps every item at the same UI depth; x and y come from the converted world
@@ -151,6 +160,7 @@ public class CityUIManager : MonoBehaviour
     public void Clear()
     {
         _used.Clear();
+        _bPools = false;
         XEngine.PoolManager.Instance().Delete(POOL_NAME);
         XEngine.PoolManager.Instance().Delete(ATTACK_FLAG_POOL_NAME);
     }
@@ -210,4 +220,5 @@ public class CityUIManager : MonoBehaviour
     private const string ATTACK_FLAG_POOL_NAME = "CityAttackFlagPool";
 
     private long _GUID = 0;
+    private bool _bPools = false;
 }

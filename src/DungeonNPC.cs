@@ -3,7 +3,10 @@
  */
 using UnityEngine;
 
-class DungeonNPC : MonoBehaviour
+namespace StorySystem
 {
-    public int id;
+    class DungeonNPC : MonoBehaviour
+    {
+        public int id;
+    }
 }

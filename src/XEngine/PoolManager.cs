@@ -162,7 +162,7 @@ namespace XEngine
         /// Sets the flag before calling Delete, so that Dispose, reached through
         /// PoolManager.Delete, skips destroying the group object a second time.
         /// </summary>
-        public void OnDestory()
+        public void OnDestroy()
         {
             if (_bWaitDestory)
             {
@@ -245,7 +245,7 @@ namespace XEngine
 
         public void Despawn(GameObject pInstance)
         {
-            if (pInstance == null && !_used.Contains(pInstance))
+            if (pInstance == null || !_used.Contains(pInstance))
             {
                 return;
             }
@@ -287,6 +287,7 @@ namespace XEngine
 		    // instance does not keep the transform it had before.
 		    go.transform.localScale = Vector3.one;
 
+		    _used.Add(go);
 		    if(_option.spawnDelegate != null){
 			    _option.spawnDelegate(go);
 		    }else{
