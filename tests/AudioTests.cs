@@ -3,16 +3,11 @@ using UnityEngine;
 using Xunit;
 
 // Audio: channels, sound exports, click sounds, voice recording and recognition (issue 11, A1-A9).
-public class AudioTests : IDisposable
+public class AudioTests : TestEnv
 {
     public AudioTests()
     {
         FxEnv.Start();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
     }
 
     static AudioSource[] Channels()

@@ -5,16 +5,11 @@ using UnityEngine;
 using Xunit;
 
 // Effects, shadows, capture and quality (issue 10, E1-E25).
-public class EffectTests : IDisposable
+public class EffectTests : TestEnv
 {
     public EffectTests()
     {
         FxEnv.Start();
-    }
-
-    public void Dispose()
-    {
-        EngineLoop.Reset();
     }
 
     static GameObject Load(string path)
@@ -525,25 +520,12 @@ public class EffectTests : IDisposable
     }
 }
 
-// Engine, game and Lua start for the effect and audio tests.
+// Game, audio and Lua state for the effect and audio tests (TestEnv starts the engine).
 static class FxEnv
 {
-    public static string Root;
-
     public static void Start()
     {
-        EngineLoop.Reset();
-        Root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(Root, "Resources")))
-        {
-            Root = Path.GetDirectoryName(Root.TrimEnd('/', '\\'));
-        }
-        string data = Path.Combine(Path.GetTempPath(), "fx-tests");
-        if (Directory.Exists(data))
-        {
-            Directory.Delete(data, true);
-        }
-        EngineLoop.Init(Path.Combine(Root, "Resources"), data);
+        s_kScript = null;
         Singleton<QualityManager>.Release();
         typeof(AudioPlayer).GetField("ms_kAudioPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
@@ -566,7 +548,7 @@ static class FxEnv
         if (!File.Exists(Path.Combine(dir, script + ".lua")))
         {
             Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(Root, "tests", "Lua", script + ".lua"), Path.Combine(dir, script + ".lua"));
+            File.Copy(Path.Combine(TestEnv.RepoRoot, "tests", "Lua", script + ".lua"), Path.Combine(dir, script + ".lua"));
             mgr.Init("main");
             s_kScript = (LuaTable)mgr.LoadLuaScript(script)[0];
         }
