@@ -103,13 +103,14 @@ public class UiLuaTests : IDisposable
     public void WorldPositionsTweensGesturesAndComponents()
     {
         Script("ui_world");
+        Game game = new GameObject("Game").AddComponent<Game>();
         Step("load");
         Input.SetMouse(new Vector3(10, 20, 0), false);
         UnityPlayerJava.KeyboardHeight = 200;
         EngineLoop.Frame();
         try
         {
-            Step("mapped");
+            Step("mapped", game.UiCamera);
             EngineLoop.Frame();
             Step("components");
             EngineLoop.Run(20);

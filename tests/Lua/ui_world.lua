@@ -13,24 +13,32 @@ end
 function T.load()
     T.root = cs.LoadUIResources("UI/Test/UI_Test_Panel", true)
     T.pages = cs.LoadUIResources("UI/Test/PageView", true)
+    find("UICam"):SetActive(false) -- the game's UI camera serves
 end
 
-function T.mapped()
+-- True when the UI point lies over the world point on screen.
+local function over(uicam, ui, world)
+    local a = uicam:WorldToScreenPoint(ui)
+    local b = cs.GetMainCamera():WorldToScreenPoint(world)
+    return near(a.x, b.x, 0.5) and near(a.y, b.y, 0.5)
+end
+
+-- uicam: the game's UI camera
+function T.mapped(uicam)
+    T.uicam = uicam
     local hero, name = find("Hero"), find("Name")
-    assert(cs.SetUIPosFrom3DPos(hero, name, 1, 400, 100) == true)
-    local p = name.transform.position
-    assert(near(p.x, 0) and p.y > 10 and p.z == 1, tostring(p))
-    assert(cs.SetUIPosFrom3DPos(hero, name, 1, 5, 100) == false)
-    assert(cs.AddSetUIPosFrom3DPos(hero, name, 2, 400, 4, 100, 0, 1.5, "Fonts") == true)
+    assert(cs.SetUIPosFrom3DPos(hero, name, 1, 1e6, 1e6) == true)
+    assert(over(uicam, name.transform.position, { x = 0, y = 1, z = 5 }) and name.transform.position.z == 1)
+    assert(cs.SetUIPosFrom3DPos(hero, name, 1, 1e-4, 1e6) == false)
+    assert(cs.AddSetUIPosFrom3DPos(hero, name, 2, 1e6, 4, 100, 0, 1.5, "Fonts") == true)
     assert(name.transform.parent.name == "Fonts" and name:GetComponent("UIWidget").depth == 4 and not name.activeSelf)
     assert(name.transform.localScale.x == 1.5)
 
-    local ui = cs.GetUIPosition(0, 0, 0)
-    assert(near(ui.x, 0) and near(ui.y, 0), tostring(ui))
+    assert(over(uicam, cs.GetUIPosition(0, 0, 5), { x = 0, y = 0, z = 5 }))
     local vp = cs.WorldToViewportPosition(0, 0, 0)
     assert(near(vp.x, 0.5) and near(vp.y, 0.5) and vp.z > 10, tostring(vp))
-    local clamped = cs.GetClampedUIPosition(0, 0, 0, 0.6, 0.9, 0.6, 0.9)
-    assert(near(clamped.x, 0.1 * 1136, 0.5) and near(clamped.y, 0.1 * 640, 0.5), tostring(clamped))
+    vp = uicam:WorldToViewportPoint(cs.GetClampedUIPosition(0, 0, 0, 0.6, 0.9, 0.6, 0.9))
+    assert(near(vp.x, 0.6) and near(vp.y, 0.6), tostring(vp))
     local dx, dz = cs.GetClampedWorldPositionOffset(0, 0, 0, 0.6, 0.9, 0.6, 0.9)
     assert(dx < 0 and dz < 0, dx .. " " .. dz)
     dx, dz = cs.GetClampedWorldPositionOffset(0, 0, 0, 0, 1, 0, 1)
@@ -44,13 +52,14 @@ function T.mapped()
     local wild = find("WildCam")
     cs.ActiveWildCamFollowMode(wild:GetComponent("FixedRotCameraCtrl"), 90, { x = 0, y = 5, z = -5 })
     assert(near(wild.transform.eulerAngles.y, 90))
+    local events = uicam:GetComponent("UICamera")
     cs.SetEnableUIRendering(false)
-    assert(not find("UICam"):GetComponent("Camera").enabled and not find("UICam"):GetComponent("UICamera").enabled)
+    assert(not uicam.enabled and not events.enabled)
     cs.SetEnableUIRendering(true)
     cs.SetUICameraEnable(false)
-    assert(find("UICam"):GetComponent("Camera").enabled and not find("UICam"):GetComponent("UICamera").enabled)
+    assert(uicam.enabled and not events.enabled)
     cs.SetUICameraEnable(true)
-    assert(find("UICam"):GetComponent("UICamera").enabled)
+    assert(events.enabled)
 
     T.slides, T.zooms = {}, {}
     cs.AddSlideJudgmentCheck(find("Zoom"), function(dir) T.slides[#T.slides + 1] = dir end, 1, 50, 0.1)
@@ -108,7 +117,7 @@ end
 -- frames later: the plate followed the hero, the tween ended, the keyboard lifted the panel
 function T.followed()
     local name = find("Fonts/Name")
-    assert(name.activeSelf and near(name.transform.position.x, 0) and name.transform.position.y > 10)
+    assert(name.activeSelf and over(T.uicam, name.transform.position, { x = 0, y = 2, z = 5 }))
     assert(find("Tween").transform.localPosition.x == 90)
     assert(near(find("WildCam").transform.position.y, 5) and near(find("WildCam").transform.position.z, find("Hero").transform.position.z - 5))
     assert(find("Tip").transform.localPosition.y == 200, tostring(find("Tip").transform.localPosition))
