@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using Geometries;
+using LuaInterface;
 using UnityEngine;
 using Xunit;
 
@@ -12,16 +14,18 @@ public class BattleTests : IDisposable
 
     readonly Battlefield m_kBF;
     readonly BattleWarriors m_kWarriors;
+    readonly string m_strRoot;
+    LuaTable m_kScript;
 
     public BattleTests()
     {
         EngineLoop.Reset();
-        string root = AppDomain.CurrentDomain.BaseDirectory;
-        while (!System.IO.Directory.Exists(System.IO.Path.Combine(root, "Resources")))
+        m_strRoot = AppDomain.CurrentDomain.BaseDirectory;
+        while (!Directory.Exists(Path.Combine(m_strRoot, "Resources")))
         {
-            root = System.IO.Path.GetDirectoryName(root.TrimEnd('/', '\\'));
+            m_strRoot = Path.GetDirectoryName(m_strRoot.TrimEnd('/', '\\'));
         }
-        EngineLoop.Init(System.IO.Path.Combine(root, "Resources"), System.IO.Path.Combine(System.IO.Path.GetTempPath(), "battle-tests"));
+        EngineLoop.Init(Path.Combine(m_strRoot, "Resources"), Path.Combine(Path.GetTempPath(), "battle-tests"));
         if (Game.Instance() == null)
         {
             new GameObject("Game").AddComponent<Game>();
@@ -41,6 +45,32 @@ public class BattleTests : IDisposable
     public void Dispose()
     {
         EngineLoop.Reset();
+    }
+
+    // Calls fn of tests/Lua/battle.lua, loaded through the game's ScriptMgr.
+    object[] Lua(string fn, params object[] args)
+    {
+        if (m_kScript == null)
+        {
+            string dir = Path.Combine(Application.persistentDataPath, "Lua");
+            Directory.CreateDirectory(dir);
+            File.Copy(Path.Combine(m_strRoot, "tests", "Lua", "battle.lua"), Path.Combine(dir, "battle.lua"), true);
+            ScriptMgr mgr = Singleton<ScriptMgr>.Instance();
+            mgr.Init("main");
+            m_kScript = (LuaTable)mgr.LoadLuaScript("battle")[0];
+        }
+        LuaFunction f;
+        m_kScript.Get<string, LuaFunction>(fn, out f);
+        return f.Call(args) ?? new object[0];
+    }
+
+    // The battle of tests/Lua/battle.lua in place of the one the constructor made.
+    BattleWarriors LuaBattle()
+    {
+        UnityEngine.Object.Destroy(m_kBF.gameObject);
+        Assert.Equal(true, Lua("create")[0]);
+        EngineLoop.Run(1);
+        return Game.Instance().GetBattlefield().GetWarriors();
     }
 
     static void Info(string key, string model, string ai)
@@ -633,7 +663,7 @@ public class BattleTests : IDisposable
         Assert.Null(GameObject.Find("ResourcePool"));
     }
 
-    // B23: the extra-skill popup is sized for the configured language and destroyed after 1.5 s.
+    // B23: the extra-skill popup is tall for Chinese and Japanese, else wide, and destroyed after 1.5 s.
     [Fact]
     public void B23_ExtraSkillPopupSizesAndExpires()
     {
@@ -641,10 +671,89 @@ public class BattleTests : IDisposable
         fx.m_kSkillName = new GameObject("name").AddComponent<UITexture>();
         fx.m_kSkillName.transform.parent = fx.transform;
         fx.Init(1);
-        Assert.Equal(new Vector3(240, 460, 1), fx.m_kSkillName.transform.localScale);
+        GameCfgManager.RegionLanguage lang = Singleton<GameCfgManager>.Instance().Language;
+        bool tall = lang == GameCfgManager.RegionLanguage.SimpleChinese || lang == GameCfgManager.RegionLanguage.TraditionalChinese
+            || lang == GameCfgManager.RegionLanguage.Japanese;
+        Assert.Equal(tall ? new Vector3(240, 460, 1) : new Vector3(460, 240, 1), fx.m_kSkillName.transform.localScale);
         EngineLoop.Run(44);
         Assert.True(fx != null);
         EngineLoop.Run(2);
         Assert.True(fx == null);
+    }
+
+    // Acceptance: a script builds both sides, moves, fights, kills, wins and ends the battle; the poses follow.
+    [Fact]
+    public void Lua_ScriptRunsTheBattle()
+    {
+        BattleWarriors ws = LuaBattle();
+        Warrior spear = ws.GetWarriorByGlobalID(21), foe = ws.GetWarriorByGlobalID(11), archers = ws.GetWarriorByGlobalID(22);
+        Assert.Equal(new[] { EMILITYPE.MT_QIANG, EMILITYPE.MT_GONG, EMILITYPE.MT_QI }, new[] { spear.GetMilitype(), archers.GetMilitype(), ws.GetWarriorByGlobalID(23).GetMilitype() });
+        Lua("call", "SetWarriorAction", 21, (int)MOVE, (int)MOVE, 0, 20, 22, 1);
+        EngineLoop.Run(2);
+        Assert.True(All(spear, StateID.UNIT_SID_FOLLOW));
+        EngineLoop.Run(40);
+        List<object> poses = new List<object>(Lua("poses"));
+        int i = poses.FindIndex(o => Convert.ToInt32(o) == 21);
+        Assert.Equal(new[] { 20.0, 22.0 }, new[] { Math.Round(Convert.ToDouble(poses[i + 1]), 2), Math.Round(Convert.ToDouble(poses[i + 2]), 2) });
+
+        Lua("call", "SetWarriorAction", 21, (int)H2H, (int)H2H, 11);
+        Lua("call", "SetWarriorAction", 22, (int)SHOOT, (int)SHOOT, 12);
+        Assert.True(Until(() => spear.GetUnitAt(0).GetCurrentStateID() == StateID.UNIT_SID_ATTACK));
+        Assert.True(All(archers, StateID.UNIT_SID_ATTACK_LONGDISTANCE));
+        Lua("call", "SetWarriorHP", 11, 0);
+        EngineLoop.Run(2);
+        Assert.Equal(StateID.UNIT_SID_DEATH, foe.GetCommander().GetCurrentStateID());
+        Assert.True(All(foe, StateID.UNIT_SID_DEATH));
+        Lua("call", "SetBattleWin");
+        EngineLoop.Run(2);
+        Assert.True(All(spear, StateID.UNIT_SID_WIN));
+        Lua("call", "RemoveWarrior", 13);
+        Assert.Equal(15, Lua("poses").Length);
+        Lua("call", "EndBattlefield");
+        EngineLoop.Run(1);
+        Assert.Null(Game.Instance().GetBattlefield());
+    }
+
+    // B16: Lua's bullets fly point to point, troop to troop (following the target) and on the ground.
+    [Fact]
+    public void B16_BulletsFromLua()
+    {
+        BattleWarriors ws = LuaBattle();
+        object[] r = Lua("bullets");
+        GameObject point = (GameObject)r[0], tracked = (GameObject)r[1], ground = (GameObject)r[2];
+        Assert.Equal(new[] { "b1", "b2", "b3" }, new[] { point.name, tracked.name, ground.name });
+        Lua("call", "SetWarriorAction", 11, (int)MOVE, (int)MOVE, 0, 0, 30, 0.5f);
+        EngineLoop.Run(15);
+        Assert.True(Flat(point.transform.position - new Vector3(0, 0, 5)) < 0.4f);
+        Assert.Equal(2f, point.transform.position.y, 1);
+        Assert.True(Until(() => point == null && tracked == null && ground == null, 20));
+        var hits = new List<Transform>(UnityEngine.Object.FindObjectsOfType<Transform>()).FindAll(t => t.name == "hit");
+        Assert.Contains(hits, h => Flat(h.position - new Vector3(0, 0, 10)) < 0.01f);
+        Assert.Contains(hits, h => Flat(h.position - ws.GetWarriorByGlobalID(11).GetPos()) < 0.01f);
+    }
+
+    // B19: Lua's chain jumps from troop 21 to the nearer target with the displacement and width its function gives.
+    [Fact]
+    public void B19_ChainFromLua()
+    {
+        BattleWarriors ws = LuaBattle();
+        ChainControl chain = (ChainControl)Lua("chain")[0];
+        ChainLighting bolt = null;
+        Assert.True(Until(() => (bolt = Array.Find(chain.GetComponentsInChildren<ChainLighting>(), b => b.target != null)) != null, 20));
+        Assert.Same(ws.GetWarriorByGlobalID(11).GetCommander().GetTransform(), bolt.target);
+        Assert.Equal(3f, bolt.displacement, 3);
+        Assert.Equal(1f, bolt.GetComponent<LineRenderer>().startWidth, 3);
+        Assert.True(Until(() => !chain.gameObject.activeSelf, 90));
+    }
+
+    // B15: a bullet with a buff sends it to Lua as event 1 when it lands.
+    [Fact]
+    public void B15_BulletSendsItsBuffOnArrival()
+    {
+        LuaBattle();
+        BulletBase b = new BulletBase();
+        b.SetBullet(Vector3.zero, new Vector3(0, 0, 5), 0.3f, 1, "Battle/Fx/bullet", "Battle/Fx/curve", "Battle/Fx/hit", null, true, 7, true);
+        Assert.True(Until(() => { b.Update(); return Lua("buffs").Length > 0; }, 20));
+        Assert.Equal(7, Convert.ToInt32(Lua("buffs")[0]));
     }
 }
