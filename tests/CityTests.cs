@@ -1,6 +1,7 @@
 using System.IO;
 using LuaInterface;
 using UnityEngine;
+using UnityEngine.AI;
 using Xunit;
 
 // City, NPCs, fief, pools and the cross-server map (issue 12, C1-C17): the exports through
@@ -27,6 +28,14 @@ public class CityTests : TestEnv
         return f.Call(args);
     }
 
+    // The game object through its start (UI camera, shadow pool).
+    static void Boot()
+    {
+        Game game = new GameObject("Game").AddComponent<Game>();
+        game.InitStartFlag = true;
+        Assert.True(EngineLoop.RunUntil(() => game.IsInitialized, 300));
+    }
+
     static GameObject Load(string path)
     {
         return ResourceMgr.SyncLoadResource(path, true, false);
@@ -49,6 +58,78 @@ public class CityTests : TestEnv
     static Vector3 V(object o)
     {
         return (Vector3)o;
+    }
+
+    [Fact]
+    public void C1_C2_C3_NpcsShowByCameraDistanceAndPatrol()
+    {
+        Boot();
+        Singleton<QualityManager>.Instance().SetQualityLevel(QualityLevel.Medium);
+        GameObject cam = MainCamera(new Vector3(100, 0, 0)), parent = new GameObject("npcs");
+        object[] r = Lua("npcs", parent, cam);
+        GameObject npc = (GameObject)r[0], patrol = (GameObject)r[1], high = (GameObject)r[2];
+        Assert.Equal(9, parent.GetComponent<StorySystem.DungeonNPC>().id);
+        EngineLoop.Frame();
+        Transform body = npc.transform.Find("npc"), board = npc.transform.Find("function_board_prefab");
+        Assert.True(body.gameObject.layer == 12 && body.tag == "NPC");
+        Assert.NotNull(body.GetComponent<FakeShadow>());
+        Assert.NotNull(body.GetComponent<PlanarShadow>());
+        Assert.Equal(0.2f, body.GetComponent<CapsuleCollider>().radius, 4);
+        Assert.True(body.GetComponent<NavMeshObstacle>().carving);
+        Assert.Equal("board", board.GetComponentInChildren<MeshRenderer>().material.mainTexture.name);
+        Assert.False(body.GetComponentInChildren<MeshRenderer>().enabled || board.gameObject.activeSelf);
+
+        cam.transform.position = new Vector3(15, 0, 0);
+        EngineLoop.Frame();
+        Assert.True(body.GetComponentInChildren<MeshRenderer>().enabled && board.gameObject.activeSelf);
+        Assert.Equal(0.5f, board.localPosition.y, 3);
+        Assert.Equal(0, high.transform.childCount);
+        Lua("remove_board", npc);
+        EngineLoop.Frame();
+        Assert.Null(npc.transform.Find("function_board_prefab"));
+
+        // The patrol NPC walks its 2 s lap from x 20 to 30 with walk playing, then rests 1 s hidden.
+        Transform walker = patrol.transform.Find("npc");
+        Assert.False(walker.GetComponent<AnimationQueuer>().enabled);
+        Assert.True(walker.GetComponent<Animation>().IsPlaying("walk"));
+        EngineLoop.Run(30);
+        Near(new Vector3(25, 0, 0), walker.position, 0.5f);
+        Renderer body2 = walker.GetComponentInChildren<MeshRenderer>();
+        Assert.True(EngineLoop.RunUntil(() => !body2.enabled, 40));
+        Assert.True(EngineLoop.RunUntil(() => body2.enabled, 40));
+        Near(new Vector3(20, 0, 0), walker.position, 0.5f);
+
+        // Out of range it hides and stops.
+        EngineLoop.Run(10);
+        cam.transform.position = new Vector3(100, 0, 0);
+        EngineLoop.Frame();
+        Vector3 at = walker.position;
+        EngineLoop.Run(10);
+        Assert.False(body2.enabled);
+        Assert.Equal(at, walker.position);
+    }
+
+    [Fact]
+    public void C12_CityLabelsFollowTheirWorldPositions()
+    {
+        Boot();
+        GameObject cam = MainCamera(new Vector3(0, 10, -10)), parent = new GameObject("labels");
+        cam.transform.rotation = Quaternion.Euler(45, 0, 0);
+        object[] r = Lua("city", parent, new Vector3(2, 0, 0));
+        GameObject label = (GameObject)r[2];
+        Assert.Equal("refreshed", label.name);
+        Assert.Equal(LayerMask.NameToLayer("NewUI"), label.layer);
+        EngineLoop.Frame();
+        Vector3 ui = UnityTools.GetUIPosition(new Vector3(2, 0, 0));
+        Near(new Vector3(ui.x, ui.y, 1), label.transform.position);
+        Assert.Equal(9.3f / new Vector3(2, -10, 10).magnitude, label.transform.localScale.x, 3);
+        cam.transform.position = new Vector3(2, 10, -10);
+        EngineLoop.Frame();
+        Assert.Equal(0f, label.transform.position.x, 3);
+
+        // Deleted items go back hidden; after a clear new items still come.
+        Assert.NotEqual(0.0, (double)Lua("city_delete", r[0], r[1])[0]);
+        Assert.Equal(LayerMask.NameToLayer("Invisible"), label.layer);
     }
 
     [Fact]

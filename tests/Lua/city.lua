@@ -5,8 +5,9 @@ function T.npcs(parent, cam)
     local npc = cs.LoadFunctionalNPC("City/NPC/npc", 5, 0, 0, 90, 2, 7, 20, parent, 1, 1, 1, "")
     cs.AddFunctionBoardToNPC(npc, "City/Tex/board")
     local patrol = cs.LoadNonFunctionalNPC("City/NPC/npc", 0, 0, 0, 0, 1, 8, 20, parent, "City/Path/npc_path", 0.5, 0, 1, "walk", 1, 0, 0)
+    local high = cs.LoadFunctionalNPC("City/NPC/npc", 5, 0, 0, 0, 1, 10, 20, parent, 3, 0, 0, "1 2 1")
     cs.AddDungeonNPC(parent, 9)
-    return npc, patrol
+    return npc, patrol, high
 end
 
 function T.remove_board(npc)
@@ -67,6 +68,7 @@ function T.city(parent, pos)
     local label = cs.CreateCityItem(parent, pos)
     local flag = cs.CreateCityAttackItem(parent, {0, 0, 0})
     cs.RefreshCityItem(label)
+    assert(label == 1 and flag == 2)
     return label, flag, cs.GetCityItem(label)
 end
 
