@@ -533,9 +533,7 @@ static class FxEnv
     // The game object through its start, up to the shadow pool.
     public static void Boot()
     {
-        Game game = new GameObject("Game").AddComponent<Game>();
-        game.InitStartFlag = true;
-        Assert.True(EngineLoop.RunUntil(() => game.IsInitialized, 300));
+        TestEnv.BootGame();
     }
 
     static LuaTable s_kScript;

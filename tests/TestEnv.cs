@@ -1,6 +1,7 @@
 // Shared by every area's tests: each test (xunit makes one instance per test) gets the engine on
 // the repository's Resources/ and a fresh data folder (Application's paths, PlayerPrefs), and
-// leaves the engine reset. The engine is global, so tests run one at a time.
+// leaves the engine reset. The engine is global, so tests run one at a time. StartServer gives the
+// server stand-in that the game's start-up needs.
 using System;
 using System.IO;
 using UnityEngine;
@@ -13,6 +14,43 @@ public class TestEnv : IDisposable
     public static readonly string RepoRoot = FindRoot();
 
     public string DataRoot { get; private set; }
+
+    static EntranceServer s_kServer;
+
+    // The server stand-in (on the port of Resources/C.txt), started once for the test run; the game's
+    // start-up (GameInit) runs against it.
+    public static EntranceServer StartServer()
+    {
+        if (s_kServer == null)
+        {
+            s_kServer = new EntranceServer(Path.Combine(RepoRoot, "Resources"), Path.Combine(RepoRoot, "stubs", "Server"));
+        }
+        s_kServer.CmmState = 1;
+        return s_kServer;
+    }
+
+    // Runs frames (1 ms apart, for the game's threads and sockets) until done or the seconds pass.
+    public static bool RunUntil(Func<bool> done, float seconds)
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        return true;
+    }
+
+    // A Game object through its start-up (GameInit against the server stand-in) up to IsInitialized.
+    public static Game BootGame()
+    {
+        StartServer();
+        Game game = new GameObject("Game").AddComponent<Game>();
+        game.InitStartFlag = true;
+        Assert.True(RunUntil(() => game.IsInitialized, 30f));
+        return game;
+    }
 
     public TestEnv()
     {
