@@ -1,6 +1,6 @@
 /// <summary>
 /// 场景编号: index into SceneDef.ms_sceneName. The first scene (the one holding GameCreate and the
-/// login view) is LVL_Start, 0, the level Game reports before any scene load.
+/// login view) is LVL_Start, 0: ELV_NONE, the level Game reports before it loads any scene.
 /// </summary>
 public enum ELevel
 {
@@ -9,7 +9,7 @@ public enum ELevel
     LVL_CharCreate,
     LVL_Capital,
     ELV_TRANSITION,
-    ELV_NONE,
+    ELV_NONE = LVL_Start,
     ELV_login = LVL_Login,
 }
 
@@ -22,7 +22,6 @@ public class SceneDef
         "02CharCreate",
         "03Capital",
         "98ScenesTransition",
-        "99None",
     };
 }
 

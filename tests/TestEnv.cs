@@ -25,8 +25,17 @@ public class TestEnv : IDisposable
         {
             s_kServer = new EntranceServer(Path.Combine(RepoRoot, "Resources"), Path.Combine(RepoRoot, "stubs", "Server"));
         }
-        s_kServer.CmmState = 1;
+        s_kServer.Reset();
         return s_kServer;
+    }
+
+    public static void StopServer()
+    {
+        if (s_kServer != null)
+        {
+            s_kServer.Stop();
+            s_kServer = null;
+        }
     }
 
     // Runs frames (1 ms apart, for the game's threads and sockets) until done or the seconds pass.

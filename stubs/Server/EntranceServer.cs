@@ -19,7 +19,9 @@ public class EntranceServer
 {
     public readonly int Port;
     public readonly NetServers Net;
-    public int CmmState = 1;
+    // The CMM state (/cmm_state, the server info's CMMServer) and the version of res/V.txt.
+    public int CmmState;
+    public string Version;
 
     readonly string m_Cdn;
     readonly string m_Root;
@@ -47,10 +49,17 @@ public class EntranceServer
             list.AppendFormat("{0}|{1}|{2}|0|1|{3}|0\n", Path.GetFileName(dir), name, md5, zip.Length);
         }
         m_ResList = list.ToString();
+        Reset();
         Net = new NetServers(Path.Combine(serverDir, "bans.json"), 0, 0, 0);
         m_Listener.Prefixes.Add(m_Root);
         m_Listener.Start();
         new Thread(Serve) { IsBackground = true }.Start();
+    }
+
+    public void Reset()
+    {
+        CmmState = 1;
+        Version = File.ReadAllText(Path.Combine(m_Cdn, "V.txt"));
     }
 
     public void Stop()
@@ -204,7 +213,7 @@ public class EntranceServer
         string[] parts = path.Split('/');
         if (path == "res/V.txt")
         {
-            return File.ReadAllBytes(Path.Combine(m_Cdn, "V.txt"));
+            return Encoding.UTF8.GetBytes(Version);
         }
         if (parts.Length == 4 && parts[0] == "res" && parts[2] == "Android")
         {

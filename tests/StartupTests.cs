@@ -1,0 +1,482 @@
+// The start (issue 4): GameCreate -> Game -> GameInit against the server stand-in -> login view.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class StartupTests : TestEnv
+{
+    public StartupTests()
+    {
+        Singleton<GameInit>.Release();
+        Singleton<GameCfgManager>.Release();
+        Singleton<SYSServerSystem>.Release();
+        Singleton<ConfigSystem>.Release();
+        Singleton<LocaleController>.Release();
+        Singleton<UT_IniConfigSystem>.Release();
+        StartServer();
+    }
+
+    static GameInit Init { get { return Singleton<GameInit>.Instance(); } }
+
+    static string Data(string name) { return Path.Combine(Application.persistentDataPath, name); }
+
+    // The first scene: the boot object holding GameCreate and UIGameInit.
+    static void StartGame()
+    {
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene/Start"));
+    }
+
+    static UILoginViewNew View() { return UnityEngine.Object.FindObjectOfType<UILoginViewNew>(); }
+
+    static bool LoginShown()
+    {
+        UILoginViewNew v = View();
+        return v != null && Game.Instance().IsInitialized && v.m_kBtnLogin.activeSelf;
+    }
+
+    static UILoginViewNew Boot()
+    {
+        StartGame();
+        Assert.True(RunUntil(LoginShown, 30));
+        EngineLoop.Frame();
+        return View();
+    }
+
+    static UILoginViewNew WaitMsgBox()
+    {
+        StartGame();
+        Assert.True(RunUntil(() => View() != null && View().m_kMsgBox.activeSelf, 30));
+        return View();
+    }
+
+    static void Click(GameObject go)
+    {
+        go.SendMessage("OnClick");
+        EngineLoop.Frame();
+    }
+
+    static GameObject Find(string path) { return GameObject.Find(path); }
+
+    // Runs a Lua chunk through ScriptMgr (a downloaded copy under persistentDataPath takes the place of Resources/Lua).
+    static object[] Lua(string chunk)
+    {
+        Directory.CreateDirectory(Data("Lua"));
+        File.WriteAllText(Data("Lua/startup_test.lua"), chunk);
+        return Singleton<ScriptMgr>.Instance().LoadLuaScript("startup_test");
+    }
+
+    [Fact]
+    public void S1_GameCreateBootsTheGameAndItsServices()
+    {
+        StartGame();
+        EngineLoop.Frame();
+        Assert.NotNull(Game.Instance());
+        Assert.NotNull(Find("RemoteCtrl").GetComponent<RemoteCtrl>());
+        Assert.NotNull(Find("CallbackObject").GetComponent<SdkCallback>());
+        Assert.NotNull(Game.Instance().UiCamera);
+        Assert.NotNull(Find("UIFront_Camera"));
+        Assert.NotNull(Game.Instance().LogUploader);
+        Assert.Equal("0", File.ReadAllText(Data("DF.txt")));
+    }
+
+    [Fact]
+    public void S9_LogoThenLoginView()
+    {
+        StartGame();
+        EngineLoop.Run(2);
+        Assert.NotNull(Find("UI_Logo_Prefab"));
+        Assert.Null(View());
+        Assert.False(Game.Instance().InitStartFlag);
+        Assert.True(RunUntil(() => Game.Instance().InitStartFlag, 20));
+        EngineLoop.Frame();
+        Assert.True(Time.time >= 3.5f);
+        Assert.Null(Find("UI_Logo_Prefab"));
+        Assert.NotNull(View());
+    }
+
+    // S3, S22, X14 and the acceptance: each state against the server, files downloaded, checked and
+    // unpacked, Lua booted; a second run finds them and downloads nothing.
+    [Fact]
+    public void S3_InitRunsEveryStateAndASecondRunSkipsTheDownload()
+    {
+        UILoginViewNew v = Boot();
+        Assert.Equal(CLIENT_INIT_STATE.CIS_Init_Finish, Init.State);
+        Assert.Equal("1.0.0", Init.BuildInVersion.VersionString);
+        Assert.Equal("1.0.1", Init.CurrentVersion.VersionString);
+        Assert.Equal("1.0.1", File.ReadAllText(Data("V.txt")));
+        Assert.Equal("1.0.1", File.ReadAllText(Data("resV.txt")));
+        Assert.Equal("1", File.ReadAllText(Data("DF.txt")));
+        Assert.True(Init.GetDownloadDesc().TotalDownloadableSize > 0);
+        Assert.True(Singleton<ScriptMgr>.Instance().initialized);
+        Assert.NotNull(Game.Instance().GetShadowPool());
+        Assert.NotNull(Game.Instance().GetComponent<SceneEventListener>());
+        Assert.Equal("1001", Init.SvnVersion);
+        Assert.Equal("Stand-in 1", v.m_kLabSelectServerName.text);
+
+        Game.Instance().UpdateServerInfoAgain();
+        Assert.True(RunUntil(() => Game.Instance().IsInitialized, 30));
+        Assert.Equal(0, Init.GetDownloadDesc().TotalDownloadableSize);
+        Assert.Equal("1.0.1", Init.CurrentVersion.VersionString);
+    }
+
+    // S11 and the acceptance: with the server stopped the GetServerInfo box; Retry once it is back.
+    [Fact]
+    public void S11_ServerDownShowsTheErrorBoxAndRetryWorks()
+    {
+        StopServer();
+        UILoginViewNew v = WaitMsgBox();
+        Assert.Equal(CLIENT_INIT_ERROR_STATE.FailedToAccessEntrance, Init.ErrorState);
+        Assert.Equal(string.Format(v.GetLocalString("GetServerInfoFail"), 1), v.m_kLabMsgBox.text);
+        Assert.Equal(v.GetLocalString("Retry"), v.m_kLblConfirm.text);
+        StartServer();
+        Click(v.m_kBtnConfirm);
+        Assert.True(RunUntil(LoginShown, 30));
+        Assert.False(View().m_kMsgBox.activeSelf);
+    }
+
+    [Fact]
+    public void S10_LoginViewStringsReloadAndEscape()
+    {
+        UILoginViewNew v = Boot();
+        Assert.NotEqual("N/A", v.GetLocalString("EnterGame"));
+        Assert.Equal(v.GetLocalString("EnterGame"), v.m_kLblEnter.text);
+        Assert.Equal("N/A", v.GetLocalString("NoSuchKey"));
+        Assert.Equal(v.GetLocalString("Notice1") + "\n" + v.GetLocalString("Notice2"), v.m_kLblNotice.text);
+
+        // Escape closes the open panel (the announcement); Game leaves Escape alone in the first scene.
+        GameObject ann = Find("UI_Announcement");
+        Input.SetKey(KeyCode.Escape, true);
+        EngineLoop.Frame();
+        Input.SetKey(KeyCode.Escape, false);
+        EngineLoop.Frame();
+        Assert.False(ann.activeSelf);
+        Assert.False(EngineLoop.QuitRequested);
+
+        MessageHelper.Broadcast(MessageName.MN_RELOAD_LOGIN_VIEW);
+        Assert.False(v.m_kBtnLogin.activeSelf);
+        Assert.False(v.m_kBtnSelectServer.activeSelf);
+    }
+
+    [Fact]
+    public void S12_S14_UserAgreementGatesTheLogin()
+    {
+        UILoginViewNew v = Boot();
+        // First run: the agreement opens once the announcement is closed.
+        Click(Find("UI_Announcement/BtnClose"));
+        EngineLoop.Frame();
+        Assert.True(Find("UI_UserAgreements").activeSelf);
+
+        v.m_kToggleUserAgreement.value = false;
+        Assert.True(v.m_kBtnLogin.GetComponentsInChildren<UIWidget>().All(w => w.Greyed));
+        Click(v.m_kBtnLogin);
+        Assert.True(v.m_kMsgBox.activeSelf);
+        Assert.Equal(v.GetLocalString("NeedUserAgreement"), v.m_kLabMsgBox.text);
+        Assert.Equal(1, PlayerPrefs.GetInt("pp2_m_sUserAgreementKey"));
+    }
+
+    [Fact]
+    public void S13_ServerListSelectsAServer()
+    {
+        UILoginViewNew v = Boot();
+        Click(v.m_kBtnSelectServer);
+        EngineLoop.Frame();
+        Assert.True(Find("UI_Select_Server").activeSelf);
+        Click(Find("UI_Select_Server/Grid/Server2"));
+        EngineLoop.Frame();
+        Assert.Equal(2, Singleton<SYSServerSystem>.Instance().SelectServerID);
+        Assert.Equal("Stand-in 2", v.m_kLabSelectServerName.text);
+        Assert.Null(Find("UI_Select_Server"));
+    }
+
+    [Fact]
+    public void S17_AnnouncementListsTheNotices()
+    {
+        Boot();
+        EngineLoop.Frame();
+        UIAnnouncement ann = Find("UI_Announcement").GetComponent<UIAnnouncement>();
+        Transform[] rows = ann.m_kGridItems.transform.Cast<Transform>().ToArray();
+        Assert.Equal(2, rows.Length);
+        Assert.Equal("[493730]Welcome", rows[0].Find("Label_Title").GetComponent<UILabel>().text);
+        Assert.True(rows[0].Find("Tex_New").gameObject.activeSelf);
+        Assert.False(rows[1].Find("Tex_New").gameObject.activeSelf);
+        Click(rows[1].Find("Label_Title").gameObject);
+        Assert.Equal("[6a3831]Resources 1.0.1 are downloaded at the start.", ann.m_kContent.text);
+        Assert.Equal("[493730]Update", rows[1].Find("Label_Title").GetComponent<UILabel>().text);
+    }
+
+    // S15: during maintenance the servers can't be entered; the poll shows when the platform opens.
+    [Fact]
+    public void S15_MaintenanceThenCmmOpen()
+    {
+        StartServer().CmmState = ConnectionState.Maintainance;
+        UILoginViewNew v = Boot();
+        Click(v.m_kBtnLogin);
+        Assert.Equal(v.GetLocalString("ServerMantainance"), v.m_kLabMsgBox.text);
+        Click(v.m_kBtnConfirm);
+        StartServer();
+        Assert.True(RunUntil(() => v.m_kMsgBox.activeSelf, 30));
+        Assert.Equal(v.GetLocalString("CmmOpen"), v.m_kLabMsgBox.text);
+    }
+
+    [Fact]
+    public void S16_NewerMajorVersionOpensTheUpgradeView()
+    {
+        StartServer().Version = "2.0.0";
+        StartGame();
+        Assert.True(RunUntil(() => Find("UI_Upgrade_View") != null, 30));
+        EngineLoop.Frame();
+        Assert.Equal(CLIENT_INIT_ERROR_STATE.VersionOld, Init.ErrorState);
+        Assert.Equal(View().GetLocalString("ConfirmUpgrade"), Find("UI_Upgrade_View/Button").GetComponent<UILabel>().text);
+        Assert.False(Game.Instance().IsInitialized);
+    }
+
+    [Theory]
+    [InlineData("0.9.0", CLIENT_INIT_ERROR_STATE.VersionNew, "VersionNew")]
+    [InlineData("0.0.0", CLIENT_INIT_ERROR_STATE.ZeroVersionInV, null)]
+    public void CheckVersion_ServerVersionGivesItsError(string server, CLIENT_INIT_ERROR_STATE error, string box)
+    {
+        StartServer().Version = server;
+        UILoginViewNew v = WaitMsgBox();
+        Assert.Equal(error, Init.ErrorState);
+        Assert.Equal(box == null ? string.Format(v.GetLocalString("GetServerInfoFail"), (int)error) : v.GetLocalString(box), v.m_kLabMsgBox.text);
+    }
+
+    // A minor version the server does not force: the start goes on and downloads up to it.
+    [Fact]
+    public void CheckVersion_UnforcedMinorVersionGoesOn()
+    {
+        StartServer().Version = "1.1.0";
+        Boot();
+        Assert.Equal("1.1.0", Init.CurrentVersion.VersionString);
+        Assert.Equal("1.0.1", File.ReadAllText(Data("resV.txt")));
+    }
+
+    // A new package: the files an older version downloaded (a Lua override) go, and the update comes again.
+    [Fact]
+    public void ExtractAssets_NewPackageDropsOlderDownloads()
+    {
+        File.WriteAllText(Data("V.txt"), "0.9.0");
+        Directory.CreateDirectory(Data("Lua"));
+        File.WriteAllText(Data("Lua/main.lua"), "error('old')");
+        Boot();
+        Assert.False(File.Exists(Data("Lua/main.lua")));
+        Assert.Equal("1.0.1", File.ReadAllText(Data("V.txt")));
+    }
+
+    // A Lua update that fails to load: the InitSystem error box, whose button quits.
+    [Fact]
+    public void InitSystem_BrokenLuaShowsTheErrorAndQuits()
+    {
+        File.WriteAllText(Data("V.txt"), "1.0.1");
+        Directory.CreateDirectory(Data("Lua"));
+        File.WriteAllText(Data("Lua/main.lua"), "return {");
+        UILoginViewNew v = WaitMsgBox();
+        Assert.Equal(CLIENT_INIT_ERROR_STATE.FailedToAnalyzeLua, Init.ErrorState);
+        Assert.Equal(string.Format(v.GetLocalString("InitSystemFail"), (int)CLIENT_INIT_ERROR_STATE.LuaLoaderError), v.m_kLabMsgBox.text);
+        Assert.Contains("main", Init.LastErrorMsg1);
+        Click(v.m_kBtnConfirm);
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    // The download waits for the player's confirmation of its size unless C turns the dialog off.
+    [Fact]
+    public void DownloadUab_WaitsForTheConfirmation()
+    {
+        typeof(GameCfgManager).GetProperty("DontShowDownloadConfirmDialog").SetValue(Singleton<GameCfgManager>.Instance(), false);
+        UILoginViewNew v = WaitMsgBox();
+        Assert.True(Init.IsAskingToConfirmDownload);
+        Assert.Equal(CLIENT_INIT_STATE.DownloadUab, Init.State);
+        Assert.Contains("KB", v.m_kLabMsgBox.text);
+        Click(v.m_kBtnConfirm);
+        Assert.True(RunUntil(LoginShown, 30));
+        Assert.Equal("1.0.1", Init.CurrentVersion.VersionString);
+    }
+
+    [Fact]
+    public void S5_S4_SceneLoadThenEscapeAsksToQuit()
+    {
+        BootGame();
+        ELevel changed = ELevel.ELV_NONE;
+        Action<ELevel> onChanged = l => changed = l;
+        MessageHelper.AddListener(MessageName.MN_SceneChanged, onChanged);
+        Game.Instance().LoadScene(ELevel.LVL_Capital);
+        Assert.True(Game.Instance().IsLoadingScene());
+        Assert.True(RunUntil(() => Game.Instance().GetCurScene() == ELevel.LVL_Capital, 10));
+        MessageHelper.RemoveListener(MessageName.MN_SceneChanged, onChanged);
+        Assert.Equal(ELevel.LVL_Capital, changed);
+        Assert.Equal(Game.LOAD_SCENE_RATIO, Game.Instance().GetLoadingPercent());
+
+        Input.SetKey(KeyCode.Escape, true);
+        EngineLoop.Frame();
+        Input.SetKey(KeyCode.Escape, false);
+        Assert.True(RunUntil(() => EngineLoop.QuitRequested, 5));
+    }
+
+    [Fact]
+    public void S7_QuitRequestQuitsOnlyOnOk()
+    {
+        BootGame();
+        Game.Instance().RequestQuitGame(1);
+        Assert.False(EngineLoop.QuitRequested);
+        Game.Instance().RequestQuitGame(0);
+        Assert.True(EngineLoop.QuitRequested);
+    }
+
+    [Fact]
+    public void S6_SceneTypeOfTheServersLevelType()
+    {
+        SYSSceneHelp help = Singleton<SYSSceneHelp>.Instance();
+        Assert.Equal(SceneType.ST_WILD, help.GetPlayerSceneType((int)SceneMainType.SCENE_WILD));
+        Assert.True(help.IsInBattleScene((int)SceneMainType.SCENE_ARENA_DECIDE));
+        Assert.True(help.IsInCityScene((int)SceneMainType.SCENE_LEAGUE_CAMP));
+        Assert.False(help.IsInGameScene((int)SceneMainType.SCENE_BATTLE_CLIENT));
+        Assert.Equal(SceneType.ST_NONE, help.GetPlayerSceneType(0));
+    }
+
+    [Fact]
+    public void S8_S21_LuaReadsVersionsAndLoadsResources()
+    {
+        BootGame();
+        object[] r = Lua("cs.SetCache(false) cs.SetAssetBundleRefLimit(0) return cs.GetGameVersion(), cs.GetResVersion(), cs.LoadPrefab('UI/Prefab/UI_Logo_Prefab')");
+        Assert.Equal("1.0.0", r[0]);
+        Assert.Equal("1.0.1", r[1]);
+        Assert.NotNull(((GameObject)r[2]).GetComponent<UITexture>());
+        Assert.False(ResourceMgr.NeedCache);
+        ResourceMgr.NeedCache = true;
+
+        // A downloaded bundle stands in for a resource; loading it counts, and past the limit the frame collects.
+        Directory.CreateDirectory(Data("Config"));
+        File.WriteAllText(Data("Config/local.uab"), "{ \"local.txt\": \"[login]\\r\\nhide_user_agreement=1\" }");
+        int refs = AssetBundleLoader.RefCount;
+        Assert.Equal("[login]\r\nhide_user_agreement=1", ResourceMgr.LoadText("Config/local"));
+        Assert.Equal(refs + 1, AssetBundleLoader.RefCount);
+        EngineLoop.Frame();
+        Assert.Equal(0, AssetBundleLoader.RefCount);
+        AssetBundleLoader.RefCountLimit = 50;
+    }
+
+    // X10: the local INI (here a downloaded copy) hides the agreement on the login view.
+    [Fact]
+    public void X10_LocalIniHidesTheUserAgreement()
+    {
+        LocalCfgMgr.Init();
+        Assert.Equal(0, Singleton<UT_IniConfigSystem>.Instance().GetIntValue("login", "hide_user_agreement", 5));
+        Directory.CreateDirectory(Data("Config"));
+        File.WriteAllText(Data("Config/local.uab"), "{ \"local.txt\": \"[login]\\r\\nhide_user_agreement=1\" }");
+        Singleton<UT_IniConfigSystem>.Release();
+        UILoginViewNew v = Boot();
+        Assert.False(v.m_kRootUserAgreement.activeSelf);
+    }
+
+    [Fact]
+    public void S18_LanOverlayAndDebugButtons()
+    {
+        Boot();
+        Singleton<SYSServerSystem>.Instance().BeConnectLan = true;
+        EngineLoop.Run(2);
+        CommandHelper helper = Find("UI_Command_Prefab").GetComponent<CommandHelper>();
+        UIEventListener.Get(helper.m_kDebugBtn).onClick(helper.m_kDebugBtn);
+        EngineLoop.Frame();
+        UIDebugBtn debug = helper.GetComponentInChildren<UIDebugBtn>();
+        UIEventListener.Get(debug.m_kBtnDebug).onClick(debug.m_kBtnDebug);
+        UIEventListener.Get(debug.m_kBtnCommand).onClick(debug.m_kBtnCommand);
+        Assert.True(Singleton<ConfigSystem>.Instance().GetBool(ConfigSystem.ConfigType.CommandHelper_Flag, false));
+        Assert.NotNull(debug.m_kCommand);
+        Assert.Equal("Help on", debug.m_kBtnCommand.GetComponentInChildren<UILabel>(true).text);
+        Assert.False(debug.m_kPanelDebug.activeSelf);
+        Singleton<SYSServerSystem>.Instance().BeConnectLan = false;
+    }
+
+    [Fact]
+    public void S19_ConfigAndServerUrls()
+    {
+        GameCfgManager cfg = Singleton<GameCfgManager>.Instance();
+        Assert.Equal("http://127.0.0.1:18620/entrance", cfg.EntranceUrl);
+        Assert.Equal(GameCfgManager.RegionLanguage.SimpleChinese, cfg.Language);
+        Assert.True(cfg.DontShowDownloadConfirmDialog);
+        Assert.False(cfg.DontShowLogo);
+        BootGame();
+        string cdn = "http://127.0.0.1:18620/cdn/res/";
+        Assert.Equal(cdn + "V.txt", cfg.MajorVersionUrl);
+        Assert.Equal(cdn + Singleton<LocaleController>.Instance().GetCurrentLocale(true) + "/Android/", cfg.AssetBundlesUrl);
+        Assert.Equal("http://127.0.0.1:18620/cmm_state", cfg.getUrl("cmm_state_url"));
+        Assert.Equal("", cfg.getUrl("nothing"));
+    }
+
+    [Fact]
+    public void S20_CdnChoiceAndSwitch()
+    {
+        ForgetCdns();
+        CdnStrategy.SetCdn(new[] { "http://a/", "http://b/" });
+        Assert.Equal("http://b/", CdnStrategy.GetCdn());
+        Assert.Equal("http://a/", CdnStrategy.SwitchCdn());
+        Assert.Equal("{\"http://a/\":1,\"http://b/\":2}", PlayerPrefs.GetString("CdnInfo"));
+        ForgetCdns();
+    }
+
+    static void ForgetCdns()
+    {
+        System.Reflection.BindingFlags flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static;
+        ((System.Collections.IDictionary)typeof(CdnStrategy).GetField("_cdnTable", flags).GetValue(null)).Clear();
+        typeof(CdnStrategy).GetField("_currentCdn", flags).SetValue(null, null);
+    }
+
+    // S22: the resource list and a resumed, checked download of its archive.
+    [Fact]
+    public void S22_ListAndResumedCheckedDownload()
+    {
+        string url = "http://127.0.0.1:18620/cdn/res/en/Android/";
+        string dir = Data("dl");
+        HttpDownloader2 list = new HttpDownloader2(url + GameInit.RES_LIST_NAME);
+        list.Download(dir);
+        Assert.True(list.Success);
+        HotBytesInfo info = new HotBytesInfo();
+        info.Load(list.DownloadFileFullPath);
+        HotBytesItem item = info.HotBytesList[0];
+        Assert.Equal(100001, info.NewestVerison.VersionCode);
+
+        byte[] whole = new System.Net.WebClient().DownloadData(url + item.Name);
+        File.WriteAllBytes(Path.Combine(dir, item.Name + ".download"), whole.Take(10).ToArray());
+        HttpDownloader2 d = new HttpDownloader2(url + item.Name, item.Checksum, item.Size);
+        d.Download(dir);
+        Assert.True(d.Success);
+        Assert.Equal(whole, File.ReadAllBytes(d.DownloadFileFullPath));
+        Assert.False(File.Exists(d.DownloadFileFullPath + ".download"));
+    }
+
+    [Fact]
+    public void X7_TypedPrefsRefuseTheWrongType()
+    {
+        ConfigSystem cs = Singleton<ConfigSystem>.Instance();
+        cs.SetInt(ConfigSystem.ConfigType.Account_GameServerID, 5);
+        Assert.Equal(5, cs.GetInt(ConfigSystem.ConfigType.Account_GameServerID));
+        Assert.Equal(string.Empty, cs.GetString(ConfigSystem.ConfigType.Account_GameServerID));
+    }
+
+    [Fact]
+    public void X11_LocaleChoiceAndStringsTable()
+    {
+        LocaleController lc = Singleton<LocaleController>.Instance();
+        Assert.Equal(new[] { ELanguage.zh_CN, ELanguage.en }, lc.IncludedLocales.ToArray());
+        File.WriteAllText(Data("DF.txt"), "1");
+        File.WriteAllText(Data("V.txt"), "1.0.1");
+        Assert.True(lc.SetLocale(ELanguage.en));
+        Assert.False(File.Exists(Data("DF.txt")));
+        Assert.False(File.Exists(Data("V.txt")));
+        Assert.Equal(ELanguage.en, lc.GetCurrentLocale(true));
+        Assert.Equal("Strings_en", I18nResourcesMgr.GetStringsName());
+        Assert.False(lc.SetLocale(ELanguage.ko));
+    }
+
+    [Fact]
+    public void X14_VersionStringsAndCodes()
+    {
+        Assert.Equal(102003, new GameVersion("1.2.3").VersionCode);
+        Assert.Equal("1.2.3", new GameVersion(102003).VersionString);
+        Assert.Equal(0, new GameVersion(false).VersionCode);
+        new GameVersion("1.0.7").Save(Data("V.txt"));
+        Assert.Equal(100007, new GameVersion(false).VersionCode);
+    }
+}
