@@ -120,6 +120,8 @@ public class GameInit : Singleton<GameInit>
         {
             Debug.Log("GameInit: " + State);
             float start = Time.realtimeSinceStartup;
+            // Each state lasts a frame at least, so the login view shows it (and its progress bar).
+            yield return null;
             yield return _RunState(State);
             while (ErrorState != CLIENT_INIT_ERROR_STATE.None && count == m_nInitCount)
             {

@@ -115,8 +115,11 @@ public class StartupTests : TestEnv
         Assert.Equal("1001", Init.SvnVersion);
         Assert.Equal("Stand-in 1", v.m_kLabSelectServerName.text);
 
-        Game.Instance().UpdateServerInfoAgain();
-        Assert.True(RunUntil(() => Game.Instance().IsInitialized, 30));
+        // The next run, on the same data folder.
+        EngineLoop.Reset();
+        Singleton<GameInit>.Release();
+        Singleton<SYSServerSystem>.Release();
+        Boot();
         Assert.Equal(0, Init.GetDownloadDesc().TotalDownloadableSize);
         Assert.Equal("1.0.1", Init.CurrentVersion.VersionString);
     }
