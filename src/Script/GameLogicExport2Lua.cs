@@ -5,6 +5,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using LuaInterface;
+using JalnovexFrameWork.Net;
 using StorySystem;
 using UnityEngine;
 
@@ -978,7 +979,7 @@ namespace Script
                 System.String name;
                 translator.GetByType<System.String>(L, 1, out name);
                 UnityEngine.PlayerPrefs.DeleteKey(name);
-                return 1;
+                return 0;
             }
             catch (System.Exception e)
             {

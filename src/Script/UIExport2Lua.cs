@@ -583,8 +583,8 @@ namespace Script
                 translator.GetByType<int>(L, 2, out width);
                 int height;
                 translator.GetByType<int>(L, 3, out height);
-                uitexture.width = height;
-                uitexture.height = width;
+                uitexture.width = width;
+                uitexture.height = height;
                 return 0;
             }
             catch (System.Exception e)
@@ -1127,7 +1127,7 @@ namespace Script
                     }
                 };
                 uw.enabled = true;
-                return 1;
+                return 0;
             }
             catch (System.Exception e)
             {
@@ -1436,7 +1436,7 @@ namespace Script
                             uitexture.MakePixelPerfect();
                         }
                     }    
-                    return 1;
+                    return 0;
                 }
                 else
                 {
@@ -1480,7 +1480,7 @@ namespace Script
                             uitexture.MakePixelPerfect();
                         }
                     }
-                    return 1;
+                    return 0;
                 }
                 return 0;
             }
@@ -2764,7 +2764,11 @@ namespace Script
                     bMakePixelPerfect = false;
                 }
 
-                bool ret = RenderUtility.LoadUITexture(tex,path, (RenderUtility.MATERIALTYPE)type, null, bMakePixelPerfect);
+                bool ret = RenderUtility.LoadUITexture(tex,path, (RenderUtility.MATERIALTYPE)type);
+                if (ret && bMakePixelPerfect)
+                {
+                    tex.MakePixelPerfect();
+                }
                 LuaDLL.lua_pushboolean(L, ret);
                 return 1;
             }
@@ -2936,7 +2940,7 @@ namespace Script
                     }
                 });
 
-                return 1;
+                return 0;
             }
             catch (System.Exception e)
             {
@@ -3319,7 +3323,7 @@ namespace Script
                 string filePath;
                 translator.GetByType<string>(L, 6, out filePath);
 
-                UT_CaptureCameraParam param = new UT_CaptureCameraParam(planeObj, new Vector2(width, height), key, type, filePath);
+                UT_CaptureCameraParam param = new UT_CaptureCameraParam(planeObj, new Vector2(width, height), filePath, type, key);
                 MessageHelper.Broadcast<UT_CaptureCameraParam>(MessageName.MN_CAPTURE_SCREEN, param);
 
                 return 0; 
@@ -3401,7 +3405,7 @@ namespace Script
                     translator.GetByType<Camera>(L, 4, out cameraToCatch);
                 }
 
-                MessageHelper.Broadcast<string, int, string, Camera>(MessageName.MN_CAPTURE_FULLSCREEN, key, type, filePath, cameraToCatch);
+                MessageHelper.Broadcast<string, int, string, Camera>(MessageName.MN_CAPTURE_FULLSCREEN, filePath, type, key, cameraToCatch);
 
                 return 0;
             }

@@ -73,7 +73,15 @@ namespace UnityEngine
         // anything else that is missing is null, as in Unity.
         static Object Placeholder(string path, Type type)
         {
-            return null;
+            if (type != typeof(Font) && type != typeof(AudioClip)) return null;
+            Object asset;
+            if (!s_Cache.TryGetValue(path, out asset) || !type.IsInstanceOfType(asset))
+            {
+                string name = Path.GetFileName(path);
+                // A clip is one second of silence.
+                s_Cache[path] = asset = type == typeof(Font) ? (Object)new Font(name) : AudioClip.Create(name, 44100, 1, 44100, false);
+            }
+            return asset;
         }
 
         public static Object[] LoadAll(string root, string path, Type type)
@@ -380,6 +388,15 @@ namespace UnityEngine
             {
                 object o = Activator.CreateInstance(t, true);
                 SetFields(o, v, root, where);
+                // Unity's serializer leaves no list or array of a [Serializable] object null.
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                {
+                    bool isList = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                    if ((f.FieldType.IsArray || isList) && f.GetValue(o) == null && ObjectCloner.IsSerialized(f))
+                    {
+                        f.SetValue(o, isList ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(f.FieldType.GetElementType(), 0));
+                    }
+                }
                 return o;
             }
             throw new ArgumentException("unsupported value for " + t.Name);
