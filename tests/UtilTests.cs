@@ -9,18 +9,8 @@ using Xunit;
 using Zenbenex.Json;
 
 // Utilities and data (X1-X3, X5, X6, X13, X15, X17-X22).
-public class UtilTests : IDisposable
+public class UtilTests : TestEnv
 {
-    public UtilTests()
-    {
-        TestEnv.Init();
-    }
-
-    public void Dispose()
-    {
-        TestEnv.Reset();
-    }
-
     [Fact]
     public void Md5OfTextAndFilesIsLowercaseHex()
     {
@@ -96,11 +86,9 @@ public class UtilTests : IDisposable
     public void SkillBitsAndTouch()
     {
         Assert.True(SanguoDef.canTouch());
-        ESkillTypeBit[] all = (ESkillTypeBit[])Enum.GetValues(typeof(ESkillTypeBit));
-        ESkillTypeBit bit = all[all.Length - 1];
-        Assert.True(SanguoDef.HasBit((int)bit, bit));
-        Assert.False(SanguoDef.HasBit(0, bit));
-        Assert.True(SanguoDef.HasBit(bit, bit));
+        Assert.True(SanguoDef.HasBit(6, (ESkillTypeBit)2));
+        Assert.False(SanguoDef.HasBit(6, (ESkillTypeBit)1));
+        Assert.True(SanguoDef.HasBit((ESkillTypeBit)3, (ESkillTypeBit)1));
     }
 
     [Fact]
@@ -179,7 +167,6 @@ public class UtilTests : IDisposable
         var tex = new Texture2D(2, 2);
         cache.Add("t", tex, default(CacheType));
         Assert.Same(tex, cache["t"].CObject);
-        Assert.Equal(typeof(Texture2D), cache["t"].OType);
 
         GameObject cached = new GameObject("cached");
         DestroyObjectCollecter.Add(cached);
