@@ -2,6 +2,7 @@
 // client's TCP framing. N_ENTER_GAME (1) is accepted when its jsonParam matches the key of the
 // player's last login, and answered with the entered player's N_ENTER_GAME; a wrong one closes the
 // link. CS_LOGOUT (2) is answered and closes the link. Other messages are sent back.
+using System.Collections.Generic;
 using System.IO;
 using ProtoBuf;
 
@@ -24,6 +25,9 @@ public class GameServer
     readonly TcpService m_Tcp;
     readonly LoginService m_Login;
 
+    // The types of the messages received, in order.
+    public readonly List<int> Received = new List<int>();
+
     public int Port { get { return m_Tcp.Port; } }
 
     public GameServer(int port, LoginService login)
@@ -39,6 +43,7 @@ public class GameServer
 
     bool OnMessage(Stream s, int type, byte[] body)
     {
+        lock (Received) Received.Add(type);
         if (type == N_ENTER_GAME)
         {
             EnterGame req = Serializer.Deserialize<EnterGame>(new MemoryStream(body));
