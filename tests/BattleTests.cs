@@ -7,25 +7,17 @@ using UnityEngine;
 using Xunit;
 
 // Battle: troops and their units' state machines, bullets, chains and arrows (issue 8, B1-B23).
-public class BattleTests : IDisposable
+public class BattleTests : TestEnv
 {
     const WarriorGroupAction IDLE = WarriorGroupAction.GA_IDLE, MOVE = WarriorGroupAction.GA_MOVE,
         H2H = WarriorGroupAction.GA_HAND2HAND_ATTACK, SHOOT = WarriorGroupAction.GA_GONGBING_SHEJI;
 
     readonly Battlefield m_kBF;
     readonly BattleWarriors m_kWarriors;
-    readonly string m_strRoot;
     LuaTable m_kScript;
 
     public BattleTests()
     {
-        EngineLoop.Reset();
-        m_strRoot = AppDomain.CurrentDomain.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(m_strRoot, "Resources")))
-        {
-            m_strRoot = Path.GetDirectoryName(m_strRoot.TrimEnd('/', '\\'));
-        }
-        EngineLoop.Init(Path.Combine(m_strRoot, "Resources"), Path.Combine(Path.GetTempPath(), "battle-tests"));
         if (Game.Instance() == null)
         {
             new GameObject("Game").AddComponent<Game>();
@@ -42,22 +34,13 @@ public class BattleTests : IDisposable
         m_kWarriors = m_kBF.GetWarriors();
     }
 
-    public void Dispose()
-    {
-        EngineLoop.Reset();
-    }
-
     // Calls fn of tests/Lua/battle.lua, loaded through the game's ScriptMgr.
     object[] Lua(string fn, params object[] args)
     {
         if (m_kScript == null)
         {
-            string dir = Path.Combine(Application.persistentDataPath, "Lua");
-            Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(m_strRoot, "tests", "Lua", "battle.lua"), Path.Combine(dir, "battle.lua"), true);
-            ScriptMgr mgr = Singleton<ScriptMgr>.Instance();
-            mgr.Init("main");
-            m_kScript = (LuaTable)mgr.LoadLuaScript("battle")[0];
+            LuaEnv.WriteScript("battle", File.ReadAllText(Path.Combine(RepoRoot, "tests", "Lua", "battle.lua")));
+            m_kScript = (LuaTable)LuaEnv.Boot().LoadLuaScript("battle")[0];
         }
         LuaFunction f;
         m_kScript.Get<string, LuaFunction>(fn, out f);
