@@ -580,8 +580,9 @@ public class BattleTests : TestEnv
         ChainLighting[] bolts = ch.GetComponentsInChildren<ChainLighting>(true);
         ChainLighting first = Array.Find(bolts, b => b.gameObject.activeSelf);
         Assert.Same(near, first.target);
+        EngineLoop.Run(6);
         Assert.Equal(0, first.GetComponent<LineRenderer>().positionCount);
-        EngineLoop.Run(20);
+        EngineLoop.Run(14);
         LineRenderer line = first.GetComponent<LineRenderer>();
         Assert.Equal(near.position + Vector3.up * 2, line.GetPosition(line.positionCount - 1));
         Assert.True(Until(() => !ch.gameObject.activeSelf, 90));
