@@ -11,48 +11,40 @@ using TiledMap;
 using UnityEngine;
 using Xunit;
 
-public class TiledTests : IDisposable
+public class TiledTests : TestEnv
 {
     const string StartMap = "cs.SetTileManager(true) cs.LoadTileScene('Tiled/scene', 'Tiled/tiled_data', 'Tiled/userprop', '') ";
     // AddUserProps(id, type, x, z, path, resid, size, hasview, kingdom, firing, bindName, level, isDamage, csvId)
     const string City7 = "cs.AddUserProps(7, 2, 12, 12, '', 1, 2, true, 1, 0, true, 1, false, 0) ";
 
     readonly GameObject m_kCam;
-    readonly LuaState m_kLua;
+    readonly LuaFunction m_kRun;
 
     public TiledTests()
     {
-        string dir = AppDomain.CurrentDomain.BaseDirectory;
-        while (!Directory.Exists(Path.Combine(dir, "Resources")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        EngineLoop.Init(Path.Combine(dir, "Resources"), Path.Combine(Path.GetTempPath(), "tiled-tests"));
-        EngineLoop.Reset();
         Screen.SetSize(800, 600);
         m_kCam = new GameObject("Camera");
         m_kCam.tag = "MainCamera";
         m_kCam.AddComponent<Camera>();
         m_kCam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        m_kLua = new LuaState();
-        LuaStatic.NewTable(m_kLua.L, "cs");
-        foreach (string export in new[] { "Script.TiledExport2Lua", "Script.GeometryExport2Lua" })
-        {
-            typeof(TiledManager).Assembly.GetType(export).GetMethod("Reg").Invoke(null, new object[] { m_kLua.L });
-        }
-        LuaDLL.lua_pop(m_kLua.L, 1);
+        string dir = Path.Combine(Application.persistentDataPath, "Lua");
+        Directory.CreateDirectory(dir);
+        File.Copy(Path.Combine(RepoRoot, "tests", "Lua", "tiled.lua"), Path.Combine(dir, "tiled.lua"), true);
+        ScriptMgr mgr = Singleton<ScriptMgr>.Instance();
+        mgr.Init("main");
+        ((LuaTable)mgr.LoadLuaScript("tiled")[0]).Get<string, LuaFunction>("run", out m_kRun);
     }
 
-    public void Dispose()
+    public override void Dispose()
     {
         Lua("cs.SetTileManager(false) cs.SetPathManager(false) cs.ReleaseUserPropClickFunc() cs.SetTiledCallback(nil, nil)");
-        m_kLua.Close();
-        EngineLoop.Reset();
+        Singleton<ScriptMgr>.Instance().ReleaseLuaState();
+        base.Dispose();
     }
 
     object[] Lua(string code)
     {
-        return m_kLua.DoString(Encoding.UTF8.GetBytes(code), "test", null);
+        return m_kRun.Call(code);
     }
 
     // Puts the camera 20 above (x, z), looking down: it sees about 30 × 23 units of the ground.
@@ -115,6 +107,18 @@ public class TiledTests : IDisposable
         Lua("clicked = nil cs.ReleaseUserPropClickFunc()");
         city.SendMessage("OnClick");
         Assert.Null(Lua("return clicked")[0]);
+    }
+
+    [Fact]
+    public void T2_T9_LoadedUserPropsThatBindANameAreToldToTheLuaSystem()
+    {
+        Look(21f, 21f);
+        Lua(StartMap + "loaded = {} systems.tiled = { onload = function(t, id) loaded[#loaded + 1] = t * 100 + id end } "
+            + "cs.UpdateTileScene() cs.AddUserProps(8, 1, 10, 10, '', 2, 1, true, 0, 0, false, 0, false, 0) cs.UpdateTileScene()");
+        Assert.Equal(0.0, Lua("return #loaded")[0]);
+
+        Lua("cs.SetTiledCallback('tiled', 'onload')" + City7 + "cs.UpdateTileScene()");
+        Assert.Equal(new object[] { 207.0 }, Lua("return table.unpack(loaded)"));
     }
 
     [Fact]
@@ -278,7 +282,7 @@ public class TiledTests : IDisposable
     [Fact]
     public void T16_DividTerrainWritesTheGroundAsFourObjFilesOnD()
     {
-        string dir = Path.Combine(Path.GetTempPath(), "tiled-obj");
+        string dir = Path.Combine(DataRoot, "tiled-obj");
         Directory.CreateDirectory(Path.Combine(dir, "c:/obj"));
         string cwd = Directory.GetCurrentDirectory();
         Directory.SetCurrentDirectory(dir);
