@@ -18,7 +18,8 @@
 //             Values: numbers, strings, bools; enums by name ("A|B" for flags) or number; [x,y],
 //             [x,y,z], [x,y,z,w] for Vector2/3/4; [r,g,b] or [r,g,b,a] for Color/Color32 (0..1);
 //             [x,y,z] Euler degrees for Quaternion; [x,y,w,h] for Rect; arrays for T[] and List<T>;
-//             objects for [Serializable] classes and structs (AnimationCurve: {"keys": [{"time": 0,
+//             objects for [Serializable] classes and structs (their lists and arrays left out come out
+//             empty, as Unity's serializer gives them; AnimationCurve: {"keys": [{"time": 0,
 //             "value": 0, "inTangent": 0, "outTangent": 0}, ...]});
 //             "@path": a GameObject of the same prefab by path from the root ("@" alone is the root),
 //             given as the field's type: GameObject, Transform or the Component of that type on it;
