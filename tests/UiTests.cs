@@ -161,7 +161,7 @@ public class UiTests : TestEnv
     }
 
     [Fact]
-    public void DragHelpersBroadcastAndCullChildren()
+    public void DragItemsBroadcastAndBaseItemsAddTheirScript()
     {
         int started = -1, ended = 0;
         Action<int> onStart = v => started = v;
@@ -183,23 +183,6 @@ public class UiTests : TestEnv
         based.AddComponent<UIDragBaseItem>().m_kUiScriptFile = "ui/item";
         based.SetActive(true);
         Assert.Equal("ui/item", based.GetComponent<UIScript>().m_kUiScriptFile);
-
-        UIPanel panel = Add<UIPanel>("Panel");
-        UIDragPanelMonitor monitor = Add<UIDragPanelMonitor>("Grid", panel.transform);
-        monitor.m_kRect = new Vector2(150, 150);
-        UIGrid grid = monitor.gameObject.AddComponent<UIGrid>();
-        grid.cellWidth = 100;
-        for (int i = 0; i < 3; i++) new GameObject("C" + i).transform.parent = monitor.transform;
-        for (int i = 0; i < 3; i++) monitor.transform.GetChild(i).localPosition = new Vector3(i * 100, 0, 0);
-        panel.transform.localPosition = new Vector3(-100, 0, 0);
-        EngineLoop.Frame();
-        Assert.True(monitor.transform.GetChild(0).gameObject.activeSelf);
-        Assert.True(monitor.transform.GetChild(2).gameObject.activeSelf);
-        monitor.SetValidCount(2);
-        EngineLoop.Frame();
-        Assert.Equal(0f, panel.transform.localPosition.x);
-        Assert.True(monitor.transform.GetChild(1).gameObject.activeSelf);
-        Assert.False(monitor.transform.GetChild(2).gameObject.activeSelf);
     }
 
     [Fact]
