@@ -5,8 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text;
-using LuaInterface;
 using TiledMap;
 using UnityEngine;
 using Xunit;
@@ -18,7 +16,6 @@ public class TiledTests : TestEnv
     const string City7 = "cs.AddUserProps(7, 2, 12, 12, '', 1, 2, true, 1, 0, true, 1, false, 0) ";
 
     readonly GameObject m_kCam;
-    readonly LuaFunction m_kRun;
 
     public TiledTests()
     {
@@ -27,12 +24,7 @@ public class TiledTests : TestEnv
         m_kCam.tag = "MainCamera";
         m_kCam.AddComponent<Camera>();
         m_kCam.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
-        string dir = Path.Combine(Application.persistentDataPath, "Lua");
-        Directory.CreateDirectory(dir);
-        File.Copy(Path.Combine(RepoRoot, "tests", "Lua", "tiled.lua"), Path.Combine(dir, "tiled.lua"), true);
-        ScriptMgr mgr = Singleton<ScriptMgr>.Instance();
-        mgr.Init("main");
-        ((LuaTable)mgr.LoadLuaScript("tiled")[0]).Get<string, LuaFunction>("run", out m_kRun);
+        LuaEnv.Boot();
     }
 
     public override void Dispose()
@@ -42,9 +34,9 @@ public class TiledTests : TestEnv
         base.Dispose();
     }
 
-    object[] Lua(string code)
+    static object[] Lua(string code)
     {
-        return m_kRun.Call(code);
+        return LuaEnv.Run(code);
     }
 
     // Puts the camera 20 above (x, z), looking down: it sees about 30 × 23 units of the ground.
