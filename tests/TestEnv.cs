@@ -4,6 +4,9 @@
 // server stand-in that the game's start-up needs.
 using System;
 using System.IO;
+using System.Reflection;
+using System.Text;
+using LuaInterface;
 using UnityEngine;
 using Xunit;
 
@@ -81,5 +84,42 @@ public class TestEnv : IDisposable
             dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
         }
         return dir;
+    }
+}
+
+// Lua through ScriptMgr for every area's tests: Boot runs ScriptMgr.Init on Resources/Lua with the
+// entry script, Run executes a chunk in its state (args as ...), Get reads an expression back,
+// WriteScript puts a script where ResourceMgr.LoadLua finds downloaded updates.
+public static class LuaEnv
+{
+    public const string Entry = "main";
+
+    public static ScriptMgr Boot()
+    {
+        Singleton<ScriptMgr>.Instance().ReleaseLuaState();
+        Singleton<ScriptMgr>.Release();
+        Singleton<ScriptMgr>.Instance().Init(Entry);
+        return Singleton<ScriptMgr>.Instance();
+    }
+
+    public static object[] Run(string chunk, params object[] args)
+    {
+        LuaState state = (LuaState)typeof(ScriptMgr).GetField("m_scriptState", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Singleton<ScriptMgr>.Instance());
+        object[] f = state.DoString(Encoding.UTF8.GetBytes("return function(...) " + chunk + "\nend"), "test", null);
+        return ((LuaFunction)f[0]).Call(args);
+    }
+
+    public static object Get(string expr)
+    {
+        object[] r = Run("return " + expr);
+        return r == null ? null : r[0];
+    }
+
+    public static void WriteScript(string name, string text)
+    {
+        string path = Path.Combine(Application.persistentDataPath, "Lua/" + name + ".lua");
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
     }
 }
