@@ -194,8 +194,8 @@ return t";
     public void CoroutineRunnerCallsBackAfterNestedYield()
     {
         LuaEnv.Boot();
-        Coroutine_Runner r = new GameObject("runner").AddComponent<Coroutine_Runner>();
-        LuaEnv.Run("local r, y = ...; r:YieldAndCallback(y, function() done = true end)", r, Frames(3));
+        GameObject game = ResourceMgr.LoadUIResources("Misc/Prefab/g_GameSingleton");
+        LuaEnv.Run("local go, y = ...; go:GetComponent('Coroutine_Runner'):YieldAndCallback(y, function() done = true end)", game, Frames(3));
         EngineLoop.Run(2);
         Assert.Null(LuaEnv.Get("done"));
         EngineLoop.Run(1);
