@@ -1,8 +1,12 @@
 // Shared by every area's tests: each test (xunit makes one instance per test) gets the engine on
 // the repository's Resources/ and a fresh data folder (Application's paths, PlayerPrefs), and
-// leaves the engine reset. The engine is global, so tests run one at a time.
+// leaves the engine reset. The engine is global, so tests run one at a time. StartServer gives the
+// server stand-in that the game's start-up needs.
 using System;
 using System.IO;
+using System.Reflection;
+using System.Text;
+using LuaInterface;
 using UnityEngine;
 using Xunit;
 
@@ -13,6 +17,52 @@ public class TestEnv : IDisposable
     public static readonly string RepoRoot = FindRoot();
 
     public string DataRoot { get; private set; }
+
+    static EntranceServer s_kServer;
+
+    // The server stand-in (on the port of Resources/C.txt), started once for the test run; the game's
+    // start-up (GameInit) runs against it.
+    public static EntranceServer StartServer()
+    {
+        if (s_kServer == null)
+        {
+            s_kServer = new EntranceServer(Path.Combine(RepoRoot, "Resources"), Path.Combine(RepoRoot, "stubs", "Server"));
+        }
+        s_kServer.Reset();
+        return s_kServer;
+    }
+
+    public static void StopServer()
+    {
+        if (s_kServer != null)
+        {
+            s_kServer.Stop();
+            s_kServer = null;
+        }
+    }
+
+    // Runs frames (1 ms apart, for the game's threads and sockets) until done or the seconds pass.
+    public static bool RunUntil(Func<bool> done, float seconds)
+    {
+        System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+        while (!done())
+        {
+            if (clock.Elapsed.TotalSeconds > seconds) return false;
+            EngineLoop.Frame();
+            System.Threading.Thread.Sleep(1);
+        }
+        return true;
+    }
+
+    // A Game object through its start-up (GameInit against the server stand-in) up to IsInitialized.
+    public static Game BootGame()
+    {
+        StartServer();
+        Game game = new GameObject("Game").AddComponent<Game>();
+        game.InitStartFlag = true;
+        Assert.True(RunUntil(() => game.IsInitialized, 30f));
+        return game;
+    }
 
     public TestEnv()
     {
@@ -43,5 +93,42 @@ public class TestEnv : IDisposable
             dir = Path.GetDirectoryName(dir.TrimEnd(Path.DirectorySeparatorChar));
         }
         return dir;
+    }
+}
+
+// Lua through ScriptMgr for every area's tests: Boot runs ScriptMgr.Init on Resources/Lua with the
+// entry script, Run executes a chunk in its state (args as ...), Get reads an expression back,
+// WriteScript puts a script where ResourceMgr.LoadLua finds downloaded updates.
+public static class LuaEnv
+{
+    public const string Entry = "main";
+
+    public static ScriptMgr Boot()
+    {
+        Singleton<ScriptMgr>.Instance().ReleaseLuaState();
+        Singleton<ScriptMgr>.Release();
+        Singleton<ScriptMgr>.Instance().Init(Entry);
+        return Singleton<ScriptMgr>.Instance();
+    }
+
+    public static object[] Run(string chunk, params object[] args)
+    {
+        LuaState state = (LuaState)typeof(ScriptMgr).GetField("m_scriptState", BindingFlags.NonPublic | BindingFlags.Instance)
+            .GetValue(Singleton<ScriptMgr>.Instance());
+        object[] f = state.DoString(Encoding.UTF8.GetBytes("return function(...) " + chunk + "\nend"), "test", null);
+        return ((LuaFunction)f[0]).Call(args);
+    }
+
+    public static object Get(string expr)
+    {
+        object[] r = Run("return " + expr);
+        return r == null ? null : r[0];
+    }
+
+    public static void WriteScript(string name, string text)
+    {
+        string path = Path.Combine(Application.persistentDataPath, "Lua/" + name + ".lua");
+        Directory.CreateDirectory(Path.GetDirectoryName(path));
+        File.WriteAllText(path, text);
     }
 }
