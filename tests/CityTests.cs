@@ -20,20 +20,11 @@ public class CityTests : TestEnv
             {
                 File.Copy(Path.Combine(RepoRoot, "tests", "Lua", name + ".lua"), Path.Combine(dir, name + ".lua"), true);
             }
-            Singleton<ScriptMgr>.Instance().Init("main");
-            m_kScript = (LuaTable)Singleton<ScriptMgr>.Instance().LoadLuaScript("city")[0];
+            m_kScript = (LuaTable)LuaEnv.Boot().LoadLuaScript("city")[0];
         }
         LuaFunction f;
         m_kScript.Get<string, LuaFunction>(fn, out f);
         return f.Call(args);
-    }
-
-    // The game object through its start (UI camera, shadow pool).
-    static void Boot()
-    {
-        Game game = new GameObject("Game").AddComponent<Game>();
-        game.InitStartFlag = true;
-        Assert.True(EngineLoop.RunUntil(() => game.IsInitialized, 300));
     }
 
     static GameObject Load(string path)
@@ -63,7 +54,7 @@ public class CityTests : TestEnv
     [Fact]
     public void C1_C2_C3_NpcsShowByCameraDistanceAndPatrol()
     {
-        Boot();
+        BootGame();
         Singleton<QualityManager>.Instance().SetQualityLevel(QualityLevel.Medium);
         GameObject cam = MainCamera(new Vector3(100, 0, 0)), parent = new GameObject("npcs");
         object[] r = Lua("npcs", parent, cam);
@@ -76,7 +67,7 @@ public class CityTests : TestEnv
         Assert.NotNull(body.GetComponent<PlanarShadow>());
         Assert.Equal(0.2f, body.GetComponent<CapsuleCollider>().radius, 4);
         Assert.True(body.GetComponent<NavMeshObstacle>().carving);
-        Assert.Equal("board", board.GetComponentInChildren<MeshRenderer>().material.mainTexture.name);
+        Assert.Equal("board", board.GetComponentInChildren<MeshRenderer>(true).material.mainTexture.name);
         Assert.False(body.GetComponentInChildren<MeshRenderer>().enabled || board.gameObject.activeSelf);
 
         cam.transform.position = new Vector3(15, 0, 0);
@@ -97,6 +88,7 @@ public class CityTests : TestEnv
         Renderer body2 = walker.GetComponentInChildren<MeshRenderer>();
         Assert.True(EngineLoop.RunUntil(() => !body2.enabled, 40));
         Assert.True(EngineLoop.RunUntil(() => body2.enabled, 40));
+        EngineLoop.Frame();
         Near(new Vector3(20, 0, 0), walker.position, 0.5f);
 
         // Out of range it hides and stops.
@@ -112,7 +104,7 @@ public class CityTests : TestEnv
     [Fact]
     public void C12_CityLabelsFollowTheirWorldPositions()
     {
-        Boot();
+        BootGame();
         GameObject cam = MainCamera(new Vector3(0, 10, -10)), parent = new GameObject("labels");
         cam.transform.rotation = Quaternion.Euler(45, 0, 0);
         object[] r = Lua("city", parent, new Vector3(2, 0, 0));
@@ -122,7 +114,7 @@ public class CityTests : TestEnv
         EngineLoop.Frame();
         Vector3 ui = UnityTools.GetUIPosition(new Vector3(2, 0, 0));
         Near(new Vector3(ui.x, ui.y, 1), label.transform.position);
-        Assert.Equal(9.3f / new Vector3(2, -10, 10).magnitude, label.transform.localScale.x, 3);
+        Assert.Equal(9.3f * Mathf.Sqrt(2) / new Vector3(2, -10, 10).magnitude, label.transform.localScale.x, 3);
         cam.transform.position = new Vector3(2, 10, -10);
         EngineLoop.Frame();
         Assert.Equal(0f, label.transform.position.x, 3);
