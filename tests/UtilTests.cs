@@ -235,11 +235,11 @@ public class UtilTests : TestEnv
         camGo.tag = "MainCamera";
         Camera cam = camGo.AddComponent<Camera>();
         camGo.transform.position = new Vector3(0, 10, 0);
-        camGo.transform.rotation = Quaternion.Euler(30, 0, 0);
+        camGo.transform.rotation = Quaternion.Euler(60, 0, 0);
         Vector3 focal = UnityTools.CalFocalPos(cam, 0);
         Assert.Equal(0f, focal.y, 3);
-        Assert.Equal(17.32f, focal.z, 2);
-        Assert.Equal(focal, UnityTools.CalFocalPos(new Vector3(0, 10, 0), new Vector3(30, 0, 0)));
+        Assert.Equal(5.77f, focal.z, 2);
+        Assert.Equal(focal, UnityTools.CalFocalPos(new Vector3(0, 10, 0), new Vector3(60, 0, 0)));
 
         Bounds box = UnityTools.CalFrustumIntersectPlaneBox(cam, 0);
         Vector3[] corners = UnityTools.CalFrustumIntersectCorners(cam, 0);
