@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
@@ -11,19 +10,21 @@ using LuaInterface;
 using UnityEngine;
 using Xunit;
 
-// The game booted as the first scene boots it (GameCreate), against the server stand-in in-process.
+// The game booted through its start-up against the shared server stand-in; the SDK signs in a
+// user of this test alone.
 public class NetEnv : TestEnv
 {
     protected EntranceServer Server;
+    protected readonly string User = "u" + Guid.NewGuid().ToString("N").Substring(0, 8);
     protected readonly List<string> Logs = new List<string>();
 
     public NetEnv()
     {
-        Environment.SetEnvironmentVariable("SDK_USER", "alice");
-        Server = new EntranceServer(Path.Combine(RepoRoot, "Resources"), Path.Combine(RepoRoot, "stubs", "Server"));
+        Environment.SetEnvironmentVariable("SDK_USER", User);
         Application.logMessageReceived += OnLog;
-        new GameObject("GameCreate").AddComponent<GameCreate>();
-        Assert.True(Until(() => Game.Instance() != null && Game.Instance().IsInitialized && Singleton<ScriptMgr>.Instance().initialized, 20000));
+        Server = StartServer();
+        BootGame();
+        Assert.True(Singleton<ScriptMgr>.Instance().initialized);
     }
 
     public override void Dispose()
@@ -31,9 +32,8 @@ public class NetEnv : TestEnv
         Application.logMessageReceived -= OnLog;
         Singleton<NetworkSystem>.Instance().Disconnect();
         Singleton<NetSystem>.Instance().Dispose();
-        Server.Stop();
-        base.Dispose();
         Environment.SetEnvironmentVariable("SDK_USER", null);
+        base.Dispose();
     }
 
     void OnLog(string msg, string trace, LogType type)
@@ -46,17 +46,9 @@ public class NetEnv : TestEnv
         lock (Logs) return Logs.Contains(msg);
     }
 
-    // Frames (with real time for the sockets) until done.
-    protected static bool Until(Func<bool> done, int ms = 5000)
+    protected static bool Until(Func<bool> done, float seconds = 5f)
     {
-        Stopwatch sw = Stopwatch.StartNew();
-        while (!done())
-        {
-            if (sw.ElapsedMilliseconds > ms) return false;
-            EngineLoop.Frame();
-            Thread.Sleep(2);
-        }
-        return true;
+        return RunUntil(done, seconds);
     }
 
     // Runs a Lua chunk in the game's state (through the game's loader); returns its results.
@@ -115,8 +107,8 @@ public class NetTests : NetEnv
         Login();
         Assert.True(Until(() => LuaValue("entered") != null));
         Assert.True((bool)LuaValue("cs.IsNetworkConnected()"));
-        Assert.Equal(10001, Game.Instance().m_iUID);
-        Assert.True(Logged("login success!!!  uid = 10001, playerId = 100010"));
+        int uid = Game.Instance().m_iUID;
+        Assert.True(Logged(string.Format("login success!!!  uid = {0}, playerId = {1}", uid, uid * 10)));
     }
 
     [Fact]
@@ -141,12 +133,14 @@ public class NetTests : NetEnv
         MessageHelper.AddListener(MessageName.MN_NOTIFY_LOGIN_FAIL, onFail);
         Lua("cs.Logout()");
         Assert.True(Until(() => !Singleton<SdkInterface>.Instance().IsLogined()));
-        Environment.SetEnvironmentVariable("SDK_USER", "bob");
+        int first = Game.Instance().m_iUID;
+        Environment.SetEnvironmentVariable("SDK_USER", User + "b");
         Login();
         Assert.True(Until(() => state == 7));
         Lua("cs.ResetUserMac()");
         Lua("cs.Login(0, true)");
-        Assert.True(Until(() => Game.Instance().m_iUID == 10002));
+        Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
+        Assert.NotEqual(first, Game.Instance().m_iUID);
         MessageHelper.RemoveListener(MessageName.MN_NOTIFY_LOGIN_FAIL, onFail);
     }
 
@@ -164,9 +158,9 @@ public class NetTests : NetEnv
     [Fact]
     public void UnreachableGameServerSendsNothing()
     {
-        Server.Net.Game.Stop();
+        Singleton<SYSServerSystem>.Instance().GetConnectionInfo().Set("127.0.0.1", 1, 1);
         Login();
-        Assert.True(Until(() => Logged("ConnectServer 127.0.0.1|port:" + Server.Net.Game.Port)));
+        Assert.True(Until(() => Logged("ConnectServer 127.0.0.1|port:1")));
         EngineLoop.Run(30);
         Assert.False(Singleton<NetworkSystem>.Instance().Connected);
         Assert.True(Singleton<SYSLogin>.Instance().IsAskingForLogin);
@@ -195,12 +189,12 @@ public class NetTests : NetEnv
     }
 
     [Fact]
-    public void ServerDroppingTheLinkReachesLuaOnDisconnect()
+    public void LinkClosedByTheServerReachesLuaOnDisconnect()
     {
         Lua("dropped = false; systems.system_player.on_disconnect = function() dropped = true end");
         Login();
         Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
-        Server.Net.Game.Stop();
+        Lua("cs.Send(2)");
         Assert.True(Until(() => (bool)LuaValue("dropped")));
     }
 
@@ -249,7 +243,7 @@ public class NetTests : NetEnv
         {
             byte[] frame = { 0, 0, 0, 5, 0, 5, (byte)'a', (byte)'b', (byte)'c' };
             c.GetStream().Write(frame, 0, 5);
-            Until(() => false, 200);
+            Until(() => false, 0.2f);
             c.GetStream().Write(frame, 5, 4);
             Assert.True(Until(() => LuaValue("got") != null));
         }
@@ -299,7 +293,7 @@ public class NetTests : NetEnv
             + "cs.ConnectBattleServer('udp', '127.0.0.1', " + relayPort + ", function() ok = true end, function() end)");
         Assert.True(Until(() => (bool)LuaValue("ok")));
         Lua("for i = 1, 20 do cs.SendToBattleServer(3, tostring(i)) end");
-        Assert.True(Until(() => Convert.ToInt64(LuaValue("#got")) == 20, 15000));
+        Assert.True(Until(() => Convert.ToInt64(LuaValue("#got")) == 20, 15f));
         Assert.Equal("1 2 3 4 5 6 7 8 9 10 11 12 13 14 15 16 17 18 19 20", LuaValue("table.concat(got, ' ')"));
         relay.Close();
     }
@@ -307,12 +301,22 @@ public class NetTests : NetEnv
     [Fact]
     public void RemoteCtrlRegistersForwardsLogsAndFeedsLua()
     {
-        Lua("switches = nil; remote_handlers[0] = function(json) switches = json end");
-        Assert.True(Until(() => Server.Net.Remote.Devices.Count == 1 && LuaValue("switches") != null));
-        Assert.Equal(Singleton<SdkInterface>.Instance().CallSdkMethodReturnString(SdkExtensionMethod.GetUniqueDeviceId), Server.Net.Remote.Devices[0]);
-        Assert.True(RemoteCtrl.Instance.unityLogSwitch);
-        Debug.Log("to the LAN");
-        Assert.True(Until(() => { lock (Server.Net.Remote.Lines) return Server.Net.Remote.Lines.Contains("to the LAN"); }));
+        // After the start-up the link stays only on a LAN build.
+        Singleton<SYSServerSystem>.Instance().BeConnectLan = true;
+        try
+        {
+            Lua("switches = nil; remote_handlers[0] = function(json) switches = json end");
+            RemoteCtrl ctrl = new GameObject("RemoteCtrl").AddComponent<RemoteCtrl>();
+            string id = Singleton<SdkInterface>.Instance().CallSdkMethodReturnString(SdkExtensionMethod.GetUniqueDeviceId);
+            Assert.True(Until(() => Server.Net.Remote.Devices.Contains(id) && LuaValue("switches") != null));
+            Assert.True(ctrl.unityLogSwitch);
+            UnityEngine.Debug.Log("to the LAN " + User);
+            Assert.True(Until(() => { lock (Server.Net.Remote.Lines) return Server.Net.Remote.Lines.Contains("to the LAN " + User); }));
+        }
+        finally
+        {
+            Singleton<SYSServerSystem>.Instance().BeConnectLan = false;
+        }
     }
 
     [Fact]
@@ -330,7 +334,7 @@ public class NetTests : NetEnv
     {
         HttpRequest req = new HttpRequest("http://127.0.0.1:1/none", HttpRequest.RequestMethod.GET, null, 1);
         Game.Instance().StartCoroutine(req.Send());
-        Assert.True(Until(() => req.Done, 20000));
+        Assert.True(Until(() => req.Done, 20f));
         Assert.False(req.Success);
     }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using JalnovexFrameWork.Net;
 using LuaInterface;
 using UnityEngine;
 using Xunit;
