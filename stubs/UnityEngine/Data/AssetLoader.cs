@@ -18,8 +18,8 @@
 //             Values: numbers, strings, bools; enums by name ("A|B" for flags) or number; [x,y],
 //             [x,y,z], [x,y,z,w] for Vector2/3/4; [r,g,b] or [r,g,b,a] for Color/Color32 (0..1);
 //             [x,y,z] Euler degrees for Quaternion; [x,y,w,h] for Rect; arrays for T[] and List<T>;
-//             objects for [Serializable] classes and structs (their lists and arrays left out come out
-//             empty, as Unity's serializer gives them; AnimationCurve: {"keys": [{"time": 0,
+//             objects for [Serializable] classes and structs (the lists and arrays of scripts and of
+//             such objects left out come out empty, as Unity's serializer gives them; AnimationCurve: {"keys": [{"time": 0,
 //             "value": 0, "inTangent": 0, "outTangent": 0}, ...]});
 //             "@path": a GameObject of the same prefab by path from the root ("@" alone is the root),
 //             given as the field's type: GameObject, Transform or the Component of that type on it;
@@ -253,6 +253,7 @@ namespace UnityEngine
                         comp = (Component)Activator.CreateInstance(type, true);
                         comp.m_GameObject = go;
                         go.m_Components.Add(comp);
+                        if (comp is MonoBehaviour) FillEmptyCollections(comp);
                     }
                     Behaviour b = comp as Behaviour;
                     if ((object)b != null && Has(c, "enabled")) b.m_Enabled = (bool)c["enabled"];
@@ -389,8 +390,18 @@ namespace UnityEngine
             {
                 object o = Activator.CreateInstance(t, true);
                 SetFields(o, v, root, where);
-                // Unity's serializer leaves no list or array of a [Serializable] object null.
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                FillEmptyCollections(o);
+                return o;
+            }
+            throw new ArgumentException("unsupported value for " + t.Name);
+        }
+
+        // Unity's serializer leaves no serialized list or array of a script or [Serializable] object null.
+        static void FillEmptyCollections(object o)
+        {
+            for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            {
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     bool isList = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
                     if ((f.FieldType.IsArray || isList) && f.GetValue(o) == null && ObjectCloner.IsSerialized(f))
@@ -398,9 +409,7 @@ namespace UnityEngine
                         f.SetValue(o, isList ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(f.FieldType.GetElementType(), 0));
                     }
                 }
-                return o;
             }
-            throw new ArgumentException("unsupported value for " + t.Name);
         }
 
         static object ParseEnum(string s, Type t)
