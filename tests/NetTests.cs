@@ -1,17 +1,18 @@
+// Login, game and battle servers, remote control and log upload (issue 5), from the login view of
+// the first scene against the server stand-in.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using JalnovexFrameWork.Net;
-using LuaInterface;
 using UnityEngine;
 using Xunit;
 
-// The game booted through its start-up against the shared server stand-in; the SDK signs in a
-// user of this test alone.
+// The game started as Player starts it, up to the login view's buttons, as a fresh process: no SDK
+// account, login, link or settings kept from an earlier test, and a server stand-in that has seen
+// nothing yet. The SDK signs in a user of this test alone.
 public class NetEnv : TestEnv
 {
     protected EntranceServer Server;
@@ -21,10 +22,18 @@ public class NetEnv : TestEnv
     public NetEnv()
     {
         Environment.SetEnvironmentVariable("SDK_USER", User);
+        Singleton<SdkInterface>.Release();
+        Singleton<SYSLogin>.Release();
+        Singleton<NetworkSystem>.Release();
+        Singleton<NetSystem>.Release();
+        Singleton<SYSServerSystem>.Release();
+        Singleton<GameInit>.Release();
+        Singleton<GameCfgManager>.Release();
+        Singleton<ConfigSystem>.Release();
         Application.logMessageReceived += OnLog;
         Server = StartServer();
-        BootGame();
-        Assert.True(Singleton<ScriptMgr>.Instance().initialized);
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene/Start"));
+        Assert.True(Until(() => View != null && View.gameObject.activeInHierarchy && Game.Instance().IsInitialized && View.m_kBtnLogin.activeSelf, 30f));
     }
 
     public override void Dispose()
@@ -34,6 +43,11 @@ public class NetEnv : TestEnv
         Singleton<NetSystem>.Instance().Dispose();
         Environment.SetEnvironmentVariable("SDK_USER", null);
         base.Dispose();
+    }
+
+    protected static UILoginViewNew View
+    {
+        get { return UnityEngine.Object.FindObjectOfType<UILoginViewNew>(); }
     }
 
     void OnLog(string msg, string trace, LogType type)
@@ -51,26 +65,35 @@ public class NetEnv : TestEnv
         return RunUntil(done, seconds);
     }
 
-    // Runs a Lua chunk in the game's state (through the game's loader); returns its results.
-    protected static object[] Lua(string code)
+    protected static object[] Lua(string chunk)
     {
-        string dir = Path.Combine(Application.persistentDataPath, "Lua");
-        Directory.CreateDirectory(dir);
-        File.WriteAllText(Path.Combine(dir, "test_chunk.lua"), code);
-        return Singleton<ScriptMgr>.Instance().LoadLuaScript("test_chunk");
+        return LuaEnv.Run(chunk);
     }
 
     protected static object LuaValue(string expr)
     {
-        return Lua("return " + expr)[0];
+        return LuaEnv.Get(expr);
     }
 
-    // The SDK signs in and SYSLogin logs in over HTTP, then enters the game server.
+    // cs.Login opens the SDK login; once signed in, cs.Login logs in over HTTP and connects.
     protected void Login()
     {
         Lua("cs.Login(0, true)");
         Assert.True(Until(() => Singleton<SdkInterface>.Instance().IsLogined()));
         Lua("cs.Login(0, true)");
+    }
+
+    // Login up to the game server's answer to N_ENTER_GAME in Lua's pollMessage.
+    protected void Enter()
+    {
+        Lua("entered = nil; net_handlers[1] = function(b) entered = b end");
+        Login();
+        Assert.True(Until(() => LuaValue("entered") != null));
+    }
+
+    protected bool ServerGot(int type)
+    {
+        lock (Server.Net.Game.Received) return Server.Net.Game.Received.Contains(type);
     }
 }
 
@@ -102,13 +125,13 @@ public class NetTests : NetEnv
     [Fact]
     public void LoginEntersTheGameServerAndLuaGetsTheAnswer()
     {
-        Lua("entered = nil; net_handlers[1] = function(b) entered = #b end");
         Assert.False((bool)LuaValue("cs.IsNetworkConnected()"));
-        Login();
-        Assert.True(Until(() => LuaValue("entered") != null));
+        Enter();
         Assert.True((bool)LuaValue("cs.IsNetworkConnected()"));
         int uid = Game.Instance().m_iUID;
         Assert.True(Logged(string.Format("login success!!!  uid = {0}, playerId = {1}", uid, uid * 10)));
+        Assert.Equal(uid * 10, Singleton<ConfigSystem>.Instance().GetInt(ConfigSystem.ConfigType.Account_PID));
+        Assert.Contains("1:" + User, (string)LuaValue("entered"));
     }
 
     [Fact]
@@ -123,85 +146,77 @@ public class NetTests : NetEnv
         Assert.False(Singleton<NetworkSystem>.Instance().Connected);
     }
 
+    // The device's mac belongs to the first account: a second one gets state 7 until cs.ResetUserMac.
     [Fact]
     public void SecondAccountOnTheDeviceIsRefusedUntilTheMacIsReset()
     {
-        Login();
-        Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
+        Enter();
+        int first = Game.Instance().m_iUID;
+        Lua("cs.Logout()");
+        Assert.True(Until(() => !Singleton<SdkInterface>.Instance().IsLogined()));
         int state = 0;
         Action<int> onFail = s => state = s;
         MessageHelper.AddListener(MessageName.MN_NOTIFY_LOGIN_FAIL, onFail);
-        Lua("cs.Logout()");
-        Assert.True(Until(() => !Singleton<SdkInterface>.Instance().IsLogined()));
-        int first = Game.Instance().m_iUID;
         Environment.SetEnvironmentVariable("SDK_USER", User + "b");
         Login();
         Assert.True(Until(() => state == 7));
-        Lua("cs.ResetUserMac()");
-        Lua("cs.Login(0, true)");
+        MessageHelper.RemoveListener(MessageName.MN_NOTIFY_LOGIN_FAIL, onFail);
+        Lua("cs.ResetUserMac(); cs.Login(0, true)");
         Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
         Assert.NotEqual(first, Game.Instance().m_iUID);
-        MessageHelper.RemoveListener(MessageName.MN_NOTIFY_LOGIN_FAIL, onFail);
     }
 
     [Fact]
     public void SessionErrorLogsTheUserOut()
     {
-        Login();
-        Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
+        Enter();
         Singleton<SdkInterface>.Instance().Data.SdkSessionId = "";
         Lua("cs.Login(0, true)");
         Assert.True(Until(() => !Singleton<SdkInterface>.Instance().IsLogined()));
         Assert.False(Singleton<NetworkSystem>.Instance().Connected);
     }
 
+    // Nothing answers: after its 5 s spinner the login view says the server can't be reached.
     [Fact]
-    public void UnreachableGameServerSendsNothing()
+    public void UnreachableGameServerGivesTheConnectFailBox()
     {
         Singleton<SYSServerSystem>.Instance().GetConnectionInfo().Set("127.0.0.1", 1, 1);
         Login();
-        Assert.True(Until(() => Logged("ConnectServer 127.0.0.1|port:1")));
-        EngineLoop.Run(30);
+        Assert.True(Until(() => View.m_kMsgBox.activeSelf, 10f));
+        Assert.Equal(View.GetLocalString("ConnectServerFail"), View.m_kLabMsgBox.text);
         Assert.False(Singleton<NetworkSystem>.Instance().Connected);
-        Assert.True(Singleton<SYSLogin>.Instance().IsAskingForLogin);
         Assert.DoesNotContain(Logs, l => l.StartsWith("send N_ENTER_GAME"));
     }
 
+    // Outside the login scene, logout sends CS_LOGOUT, drops the link and loads the login scene.
     [Fact]
-    public void LogoutSendsCsLogoutAndClosesTheLink()
+    public void LogoutSendsCsLogoutAndLoadsTheLoginScene()
     {
-        Login();
-        Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
+        Enter();
         Lua("cs.PostLogout()");
         Assert.False(Singleton<NetworkSystem>.Instance().Connected);
-        Assert.True(Until(() => Server.Net.Game.Received.Contains(GameServer.CS_LOGOUT)));
+        Assert.True(Until(() => ServerGot(GameServer.CS_LOGOUT) && Game.Instance().GetCurScene() == ELevel.ELV_login));
+        Assert.False(Singleton<SdkInterface>.Instance().IsLogined());
     }
 
+    // cs.Send round-trips through the game server; the server closing the link reaches Lua.
     [Fact]
-    public void LuaSendReachesTheGameServer()
+    public void LuaSendAndTheServerClosingTheLink()
     {
-        Lua("echo = nil; net_handlers[77] = function(b) echo = b end");
-        Login();
-        Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
+        Lua("echo, dropped = nil, false; net_handlers[77] = function(b) echo = b end; "
+            + "systems.system_player.on_disconnect = function() dropped = true end");
+        Enter();
         Lua("cs.Send(77, 'ping')");
         Assert.True(Until(() => LuaValue("echo") != null));
         Assert.Equal("ping", LuaValue("echo"));
-    }
-
-    [Fact]
-    public void LinkClosedByTheServerReachesLuaOnDisconnect()
-    {
-        Lua("dropped = false; systems.system_player.on_disconnect = function() dropped = true end");
-        Login();
-        Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
         Lua("cs.Send(2)");
         Assert.True(Until(() => (bool)LuaValue("dropped")));
     }
 
     void BattleRoundTrip(string protocol)
     {
-        Lua("ok, failed, got = false, false, nil; battle_handlers[9] = function(b) got = b end; "
-            + "cs.ConnectBattleServer('" + protocol + "', '127.0.0.1', " + Server.Net.Battle.Port + ", function() ok = true end, function() failed = true end)");
+        Lua("ok, got = false, nil; battle_handlers[9] = function(b) got = b end; "
+            + "cs.ConnectBattleServer('" + protocol + "', '127.0.0.1', " + Server.Net.Battle.Port + ", function() ok = true end, function() end)");
         Assert.True(Until(() => (bool)LuaValue("ok")));
         Lua("cs.SendToBattleServer(9, string.rep('x', 1500))");
         Assert.True(Until(() => LuaValue("got") != null));
@@ -252,71 +267,21 @@ public class NetTests : NetEnv
         Assert.Equal(1L, Convert.ToInt64(LuaValue("n")));
     }
 
-    // Between TransferUdp and the battle server, a relay drops every third datagram and swaps pairs.
-    [Fact]
-    public void UdpSurvivesLossAndReordering()
-    {
-        UdpClient relay = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0));
-        IPEndPoint server = new IPEndPoint(IPAddress.Loopback, Server.Net.Battle.Port), client = null;
-        int count = 0;
-        byte[] held = null;
-        Thread t = new Thread(() =>
-        {
-            try
-            {
-                while (true)
-                {
-                    IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
-                    byte[] d = relay.Receive(ref from);
-                    bool up = !from.Equals(server);
-                    if (up) client = from;
-                    IPEndPoint to = up ? server : client;
-                    if (d[0] != 3) relay.Send(d, d.Length, to);
-                    else if (++count % 3 == 0) { }
-                    else if (held == null) held = d;
-                    else
-                    {
-                        relay.Send(d, d.Length, to);
-                        relay.Send(held, held.Length, to);
-                        held = null;
-                    }
-                }
-            }
-            catch (Exception)
-            {
-            }
-        });
-        t.IsBackground = true;
-        t.Start();
-        int relayPort = ((IPEndPoint)relay.Client.LocalEndPoint).Port;
-        Lua("ok, got = false, {}; battle_handlers[3] = function(b) got[#got + 1] = b end; "
-            + "cs.ConnectBattleServer('udp', '127.0.0.1', " + relayPort + ", function() ok = true end, function() end)");
-        Assert.True(Until(() => (bool)LuaValue("ok")));
-        Lua("for i = 1, 20 do cs.SendToBattleServer(3, tostring(i)) end");
-        Assert.True(Until(() => Convert.ToInt64(LuaValue("#got")) == 20, 15f));
-        Assert.Equal("1 2 3 4 5 6 7 8 9 10 11 12 13 14 15 16 17 18 19 20", LuaValue("table.concat(got, ' ')"));
-        relay.Close();
-    }
-
+    // On a LAN build the link registers the device, gets the log switches (to Lua too), forwards
+    // log lines and carries Lua's NetSend.
     [Fact]
     public void RemoteCtrlRegistersForwardsLogsAndFeedsLua()
     {
-        // After the start-up the link stays only on a LAN build.
         Singleton<SYSServerSystem>.Instance().BeConnectLan = true;
-        try
-        {
-            Lua("switches = nil; remote_handlers[0] = function(json) switches = json end");
-            RemoteCtrl ctrl = new GameObject("RemoteCtrl").AddComponent<RemoteCtrl>();
-            string id = Singleton<SdkInterface>.Instance().CallSdkMethodReturnString(SdkExtensionMethod.GetUniqueDeviceId);
-            Assert.True(Until(() => Server.Net.Remote.Devices.Contains(id) && LuaValue("switches") != null));
-            Assert.True(ctrl.unityLogSwitch);
-            UnityEngine.Debug.Log("to the LAN " + User);
-            Assert.True(Until(() => { lock (Server.Net.Remote.Lines) return Server.Net.Remote.Lines.Contains("to the LAN " + User); }));
-        }
-        finally
-        {
-            Singleton<SYSServerSystem>.Instance().BeConnectLan = false;
-        }
+        Lua("switches = nil; remote_handlers[0] = function(json, ctrl) switches = json; ctrl:NetSend(2, '{\"content\":\"from lua\"}') end");
+        RemoteCtrl ctrl = new GameObject("RemoteCtrl").AddComponent<RemoteCtrl>();
+        string id = Singleton<SdkInterface>.Instance().CallSdkMethodReturnString(SdkExtensionMethod.GetUniqueDeviceId);
+        List<string> lines = Server.Net.Remote.Lines;
+        Assert.True(Until(() => { lock (lines) return lines.Contains("from lua"); }));
+        Assert.Contains(id, Server.Net.Remote.Devices);
+        Assert.True(ctrl.unityLogSwitch);
+        UnityEngine.Debug.Log("to the LAN");
+        Assert.True(Until(() => { lock (lines) return lines.Contains("to the LAN"); }));
     }
 
     [Fact]

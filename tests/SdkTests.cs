@@ -1,3 +1,5 @@
+// The SDK bridge and platform calls (issue 6) against the Java-side stand-ins, from the login view
+// of the first scene.
 using System;
 using System.Collections.Generic;
 using JalnovexFrameWork.Net;
@@ -23,7 +25,7 @@ public class SdkTests : NetEnv
     public void GameAwakeTakesTheDeviceValues()
     {
         Assert.False(string.IsNullOrEmpty(ClientLogUploader.Ticket));
-        Assert.Equal("alice", ClientLogUploader.Hid);
+        Assert.Equal(User, ClientLogUploader.Hid);
         Assert.Equal(SystemInfo.deviceUniqueIdentifier, ClientLogUploader.LocalId);
         Assert.StartsWith("-1|-1|-1|-1|-1|", ClientLogUploader.DeviceInfo);
         Assert.NotNull(GameObject.Find("CallbackObject").GetComponent<SdkCallback>());
@@ -49,18 +51,20 @@ public class SdkTests : NetEnv
         Assert.Equal(0L, Convert.ToInt64(LuaValue("cs.GetZoneId()")));
         Lua("cs.Login(0, true)");
         Assert.True(Until(() => (bool)LuaValue("cs.IsSDKLogined()")));
-        Assert.Equal("alice", Singleton<SdkInterface>.Instance().Data.SdkUId);
+        Assert.Equal(User, Singleton<SdkInterface>.Instance().Data.SdkUId);
     }
 
+    // The login button with the SDK signed out opens the SDK login; its answer lets the login go on
+    // up to the game server's answer in Lua.
     [Fact]
     public void LoginButtonOpensTheSdkLoginThenLogsIn()
     {
-        Assert.True(Until(() => GameObject.Find("UI_Login_View(Clone)") != null || GameObject.FindObjectOfType<UILoginViewNew>() != null));
-        UILoginViewNew view = GameObject.FindObjectOfType<UILoginViewNew>();
-        Assert.True(Until(() => view.m_kBtnLogin.activeInHierarchy));
-        view.m_kBtnLogin.SendMessage("OnClick");
-        Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
-        Assert.True(Singleton<SdkInterface>.Instance().IsLogined());
+        Lua("entered = nil; net_handlers[1] = function(b) entered = b end");
+        View.m_kBtnLogin.SendMessage("OnClick");
+        Assert.True(Singleton<SdkInterface>.Instance().InSdkView);
+        Assert.False(Singleton<SdkInterface>.Instance().IsLogined());
+        Assert.True(Until(() => LuaValue("entered") != null));
+        Assert.Equal(User, Singleton<SdkInterface>.Instance().Data.SdkUId);
     }
 
     [Fact]
@@ -118,14 +122,7 @@ public class SdkTests : NetEnv
     {
         Recorder java = new Recorder();
         AndroidJavaClass.Register("com.alveto.papasg.Utils", java);
-        try
-        {
-            Lua("cs.LoadWebview('http://127.0.0.1/page', 'on_page_closed')");
-        }
-        finally
-        {
-            AndroidDevice.Install();
-        }
+        Lua("cs.LoadWebview('http://127.0.0.1/page', 'on_page_closed')");
         Assert.Equal("loadWebView", java.Calls[0][0]);
         Assert.Equal(new object[] { "on_page_closed", "http://127.0.0.1/page" }, (object[])java.Calls[0][1]);
     }
@@ -141,17 +138,21 @@ public class SdkTests : NetEnv
     [Fact]
     public void SdkLogoutReachesGameLogout()
     {
-        Login();
-        Assert.True(Until(() => Singleton<NetworkSystem>.Instance().Connected));
+        Enter();
+        string ticket = ClientLogUploader.Ticket;
         Lua("cs.Logout()");
         Assert.True(Until(() => !Singleton<SdkInterface>.Instance().IsLogined()));
         Assert.Equal("", Singleton<SdkInterface>.Instance().Data.SdkUId);
+        Assert.NotEqual(ticket, ClientLogUploader.Ticket);
         Assert.False(Singleton<NetworkSystem>.Instance().Connected);
     }
 
+    // Escape outside the first scene: the SDK's exit dialog; only its confirmation quits.
     [Fact]
     public void EscapeGoesThroughTheSdkExitDialog()
     {
+        Game.Instance().LoadScene(ELevel.LVL_Capital);
+        Assert.True(Until(() => Game.Instance().GetCurScene() == ELevel.LVL_Capital));
         SdkCallback cb = GameObject.Find("CallbackObject").GetComponent<SdkCallback>();
         cb.OnSdkExit("{\"code\":1,\"data\":\"{\\\"msg\\\":\\\"stay\\\"}\"}");
         EngineLoop.Frame();

@@ -60,6 +60,7 @@ public class EntranceServer
     {
         CmmState = 1;
         Version = File.ReadAllText(Path.Combine(m_Cdn, "V.txt"));
+        if (Net != null) Net.Reset();
     }
 
     public void Stop()

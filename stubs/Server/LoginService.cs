@@ -31,6 +31,15 @@ public class LoginService
         foreach (string name in bans.Keys) m_Bans[name] = DateTime.Parse((string)bans[name]);
     }
 
+    public void Reset()
+    {
+        lock (this)
+        {
+            m_Accounts.Clear();
+            m_MacOwners.Clear();
+        }
+    }
+
     static string Text(JsonData j, string key)
     {
         return j.Keys.Contains(key) && j[key] != null ? j[key].ToString() : "";

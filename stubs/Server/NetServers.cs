@@ -25,6 +25,17 @@ public class NetServers
         Remote = new RemoteCtrlServer(remotePort);
     }
 
+    // Forgets what was received and the accounts, as a fresh start does.
+    public void Reset()
+    {
+        lock (Logs) Logs.Clear();
+        lock (BattleExceptions) BattleExceptions.Clear();
+        lock (Game.Received) Game.Received.Clear();
+        lock (Remote.Lines) Remote.Lines.Clear();
+        lock (Remote.Devices) Remote.Devices.Clear();
+        Login.Reset();
+    }
+
     public void Stop()
     {
         Game.Stop();
