@@ -342,13 +342,14 @@ public class BattleTests : TestEnv
         Warrior b = Add(2, ESIDE.SIDE_RED, 0, 10);
         Act(b, SHOOT, 1);
         EngineLoop.Run(2);
+        Unit u = b.GetUnitAt(0);
+        Vector3 hit = u.GetPos();
         Act(a, WarriorGroupAction.GA_TUJI, 2);
         EngineLoop.Run(1);
-        Unit u = b.GetUnitAt(0);
         Assert.Equal(StateID.UNIT_SID_SUFFER_TUJI, u.GetCurrentStateID());
         Assert.Equal("hit", u.GetAnimationName());
-        Assert.InRange(Flat(u.GetKickBackTarget() - u.GetPos()), 6.5f, 23f);
-        Assert.True(u.GetKickBackTarget().z > u.GetPos().z);
+        Assert.InRange(Flat(u.GetKickBackTarget() - hit), 6.9f, 22.9f);
+        Assert.True(u.GetKickBackTarget().z > hit.z);
         Assert.True(Until(() => u.GetCurrentStateID() != StateID.UNIT_SID_SUFFER_TUJI, 12));
 
         Act(a, WarriorGroupAction.GA_YINGJI, 2);
@@ -359,13 +360,13 @@ public class BattleTests : TestEnv
         Assert.Equal(StateID.UNIT_SID_SUFFER_YINGJI, u.GetCurrentStateID());
         Assert.True(Until(() => u.GetCurrentStateID() != StateID.UNIT_SID_SUFFER_YINGJI, 6));
 
-        Vector3 trap = b.GetPos() + new Vector3(-10, 0, 0);
+        Vector3 trap = b.GetPos() + new Vector3(-10, 0, 0), start = u.GetPos();
         b.SetAction(WarriorGroupAction.GA_BACK, WarriorGroupAction.GA_BACK, 0, trap.x, trap.z, 0.5f, 5);
         EngineLoop.Run(1);
         Assert.Equal(StateID.UNIT_SID_SUFFER_TRAP, u.GetCurrentStateID());
-        Vector3 back = u.GetKickBackTarget() - u.GetPos();
+        Vector3 back = u.GetKickBackTarget() - start;
         Assert.InRange(Flat(back), 4.9f, 15.1f);
-        Assert.True(Vector3.Angle(back, u.GetPos() - trap) < 25.5f);
+        Assert.True(Vector3.Angle(back, start - trap) < 25.5f);
         Assert.True(Until(() => u.GetCurrentStateID() == StateID.UNIT_SID_FOLLOW || u.GetCurrentStateID() == StateID.UNIT_SID_IDLE, 20));
     }
 

@@ -239,7 +239,7 @@ namespace UnityEngine
         {
             if (s_Clip == null) return;
             int freq = s_Clip.frequency, total = s_Clip.samples;
-            int target = (int)((Time.realtimeSinceStartup - s_Start) * freq);
+            int target = Mathf.RoundToInt((Time.realtimeSinceStartup - s_Start) * freq);
             if (!s_Loop) target = Math.Min(target, total);
             if (target <= s_Written) return;
             int from = Math.Max(s_Written, target - total);
