@@ -267,19 +267,20 @@ public class NetTests : NetEnv
         Assert.Equal(1L, Convert.ToInt64(LuaValue("n")));
     }
 
-    // On a LAN build the link registers the device, gets the log switches (to Lua too), forwards
-    // log lines and carries Lua's NetSend.
+    // On a LAN build the link registers the device, gets the log switches, hands the server's
+    // messages to Lua, forwards log lines and carries Lua's NetSend.
     [Fact]
     public void RemoteCtrlRegistersForwardsLogsAndFeedsLua()
     {
         Singleton<SYSServerSystem>.Instance().BeConnectLan = true;
-        Lua("switches = nil; remote_handlers[0] = function(json, ctrl) switches = json; ctrl:NetSend(2, '{\"content\":\"from lua\"}') end");
+        Lua("remote_handlers[1] = function(json, ctrl) ctrl:NetSend(2, '{\"content\":\"from lua\"}') end");
         RemoteCtrl ctrl = new GameObject("RemoteCtrl").AddComponent<RemoteCtrl>();
         string id = Singleton<SdkInterface>.Instance().CallSdkMethodReturnString(SdkExtensionMethod.GetUniqueDeviceId);
         List<string> lines = Server.Net.Remote.Lines;
-        Assert.True(Until(() => { lock (lines) return lines.Contains("from lua"); }));
+        Assert.True(Until(() => ctrl.unityLogSwitch));
         Assert.Contains(id, Server.Net.Remote.Devices);
-        Assert.True(ctrl.unityLogSwitch);
+        ctrl.NetSend(1, "{}");
+        Assert.True(Until(() => { lock (lines) return lines.Contains("from lua"); }));
         UnityEngine.Debug.Log("to the LAN");
         Assert.True(Until(() => { lock (lines) return lines.Contains("to the LAN"); }));
     }

@@ -79,10 +79,7 @@ namespace Net
                 socket.Close();
                 socket = null;
             }
-            if (threadRead != null && threadRead != Thread.CurrentThread)
-            {
-                threadRead.Abort();
-            }
+            // Closing the socket ends the read thread's receive, and with it the thread.
             threadRead = null;
         }
 

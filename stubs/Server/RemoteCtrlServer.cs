@@ -1,6 +1,7 @@
 // Server stand-in: the LAN remote-control endpoint that RemoteCtrl registers with (the server
 // info's "remote_ctrl" host:port). A registration {"guid"} is answered with the log switches
-// (unity log on, Lua log off); forwarded log lines {"content"} are kept in Lines.
+// (unity log on, Lua log off), a player info message is answered with itself, and forwarded log
+// lines {"content"} are kept in Lines.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -35,6 +36,10 @@ public class RemoteCtrlServer
             reply["unityLogSwitch"] = 1;
             reply["luaLogSwitch"] = 0;
             TcpService.Write(s, 0, Encoding.UTF8.GetBytes(reply.ToJson()));
+        }
+        else if (type == 1)
+        {
+            TcpService.Write(s, 1, body);
         }
         else if (type == 2)
         {
