@@ -5,6 +5,9 @@
 systems = { system_player = {}, system_misc = {} }
 -- pollMessage(type, bytes) calls net_handlers[type](bytes)
 net_handlers = {}
+-- The game server's answer to N_ENTER_GAME (1) is only logged: the game's own scripts, which go on
+-- from the login view, are not part of this project.
+net_handlers[1] = function(bytes) print("N_ENTER_GAME answered: " .. #bytes .. " bytes") end
 -- processMsg_BattleServer(type, bytes) calls battle_handlers[type](bytes)
 battle_handlers = {}
 -- event_dispatch(type, ...) calls event_handlers[type](...)
