@@ -123,6 +123,7 @@ public class GameInit : Singleton<GameInit>
             // Each state lasts a frame at least, so the login view shows it (and its progress bar).
             yield return null;
             yield return _RunState(State);
+            bool bFailed = ErrorState != CLIENT_INIT_ERROR_STATE.None;
             while (ErrorState != CLIENT_INIT_ERROR_STATE.None && count == m_nInitCount)
             {
                 yield return null;
@@ -131,7 +132,7 @@ public class GameInit : Singleton<GameInit>
             {
                 yield break;
             }
-            if (!m_bRetry)
+            if (!bFailed)
             {
                 Debug.Log(string.Format("GameInit: {0} done in {1:F2}s", State, Time.realtimeSinceStartup - start));
                 ++State;
@@ -140,11 +141,8 @@ public class GameInit : Singleton<GameInit>
         Debug.Log("GameInit: " + State);
     }
 
-    bool m_bRetry;
-
     IEnumerator _RunState(CLIENT_INIT_STATE state)
     {
-        m_bRetry = false;
         switch (state)
         {
             case CLIENT_INIT_STATE.ExtractAssets: return _ExtractAssets();
@@ -163,7 +161,6 @@ public class GameInit : Singleton<GameInit>
         Debug.LogError(string.Format("GameInit: {0} failed, {1}: {2}", State, error, msg));
         LastErrorMsg1 = msg;
         ErrorState = error;
-        m_bRetry = true;
     }
 
     /// <summary>A new package: the files an older version downloaded give way to the built-in ones.</summary>
@@ -279,7 +276,6 @@ public class GameInit : Singleton<GameInit>
             item.IsDownloaded = local.HotBytesList.Exists(x => x.Name == item.Name && x.VersionCode == item.VersionCode && x.IsDownloaded);
         }
         m_kResList.Save(_DataPath(RES_LIST_NAME));
-        m_kResList.Load(_DataPath(RES_LIST_NAME));
         m_kToDownload = m_kResList.HotBytesList.FindAll(x => !x.IsDownloaded
             && x.VersionCode > CurrentVersion.VersionCode && x.VersionCode <= m_kServerVersion.VersionCode);
         m_kToDownload.ForEach(x => m_kDownloadDesc.TotalDownloadableSize += x.Size);
@@ -351,7 +347,7 @@ public class GameInit : Singleton<GameInit>
                 }
                 File.Delete(file);
                 item.IsDownloaded = true;
-                m_kResList.Save(item);
+                m_kResList.Save(_DataPath(RES_LIST_NAME));
             }
             catch (Exception e)
             {
@@ -398,11 +394,7 @@ public class GameInit : Singleton<GameInit>
         {
             yield return null;
         }
-        if (ErrorState != CLIENT_INIT_ERROR_STATE.None)
-        {
-            m_bRetry = true;
-        }
-        else
+        if (ErrorState == CLIENT_INIT_ERROR_STATE.None)
         {
             Debug.Log("Lua booted: " + ENTRY_SCRIPT);
         }

@@ -4,7 +4,6 @@
  * callback on the main thread, then hands every received message to Lua's processMsg_BattleServer.
  */
 using System;
-using System.Net;
 using LuaInterface;
 using Net;
 
@@ -22,25 +21,8 @@ public class NetSystem : Singleton<NetSystem>
         m_kOnFail = onFail;
         m_bConnectDone = false;
         m_kTransfer = protocol == NetProtocol.Tcp ? (Transfer)new TransferTcp() : new TransferUdp();
-        IPAddress ip;
-        if (!IPAddress.TryParse(host, out ip))
-        {
-            try
-            {
-                ip = Array.Find(Dns.GetHostAddresses(host), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
-            }
-            catch (Exception)
-            {
-                ip = null;
-            }
-        }
-        if (ip == null)
-        {
-            m_bConnectDone = true;
-            return;
-        }
         Transfer t = m_kTransfer;
-        t.Connect(new IPEndPoint(ip, port), () => m_bConnectDone = t == m_kTransfer);
+        t.Connect(host, port, () => m_bConnectDone = t == m_kTransfer);
     }
 
     public void Send(int msgType, byte[] msg)

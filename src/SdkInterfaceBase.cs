@@ -56,20 +56,22 @@ namespace SdkUnifiedApi
             }
         }
 
-        protected string _CallSdkApiReturnString(string apiName, params object[] args)
+        R _CallSdkApiReturn<R>(string apiName, params object[] args)
         {
             using (AndroidJavaObject obj = new AndroidJavaObject(SDK_JAVA_CLASS))
             {
-                return obj.Call<string>(apiName, args);
+                return obj.Call<R>(apiName, args);
             }
+        }
+
+        protected string _CallSdkApiReturnString(string apiName, params object[] args)
+        {
+            return _CallSdkApiReturn<string>(apiName, args);
         }
 
         protected int _CallSdkApiReturnInt(string apiName, params object[] args)
         {
-            using (AndroidJavaObject obj = new AndroidJavaObject(SDK_JAVA_CLASS))
-            {
-                return obj.Call<int>(apiName, args);
-            }
+            return _CallSdkApiReturn<int>(apiName, args);
         }
 
         public bool IsLogined()
@@ -90,10 +92,7 @@ namespace SdkUnifiedApi
 
         public bool HasExit()
         {
-            using (AndroidJavaObject obj = new AndroidJavaObject(SDK_JAVA_CLASS))
-            {
-                return obj.Call<bool>("HasExit");
-            }
+            return _CallSdkApiReturn<bool>("HasExit");
         }
 
         public void PreExit()

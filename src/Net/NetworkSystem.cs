@@ -6,7 +6,6 @@
  */
 using System;
 using System.IO;
-using System.Net;
 
 namespace JalnovexFrameWork.Net
 {
@@ -34,21 +33,7 @@ namespace JalnovexFrameWork.Net
             m_kOnConnected = onConnected;
             var t = new global::Net.TransferTcp();
             m_kTransfer = t;
-            IPAddress ip;
-            try
-            {
-                ip = IPAddress.TryParse(host, out ip) ? ip : Array.Find(Dns.GetHostAddresses(host), a => a.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork);
-            }
-            catch (Exception)
-            {
-                ip = null;
-            }
-            if (ip == null)
-            {
-                m_bConnectDone = true;
-                return;
-            }
-            t.Connect(new IPEndPoint(ip, port), () => m_bConnectDone = t == m_kTransfer);
+            t.Connect(host, port, () => m_bConnectDone = t == m_kTransfer);
         }
 
         public void SendPb(ProtocolType type, object message)

@@ -4,6 +4,7 @@
  * is reported through error, which drops the link.
  */
 using System;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using UnityEngine;
@@ -68,7 +69,27 @@ namespace Net
         {
         }
 
-        public abstract void Connect(System.Net.IPEndPoint remote, Action cb);
+        public abstract void Connect(IPEndPoint remote, Action cb);
+
+        // host is an IPv4 address or a name; cb runs at once when the name does not resolve.
+        public void Connect(string host, int port, Action cb)
+        {
+            IPAddress ip;
+            try
+            {
+                ip = IPAddress.TryParse(host, out ip) ? ip : Array.Find(Dns.GetHostAddresses(host), a => a.AddressFamily == AddressFamily.InterNetwork);
+            }
+            catch (Exception)
+            {
+                ip = null;
+            }
+            if (ip == null)
+            {
+                cb();
+                return;
+            }
+            Connect(new IPEndPoint(ip, port), cb);
+        }
 
         public void Disconnect()
         {
