@@ -111,8 +111,7 @@ public class BattleWarriors
 
         foreach (int nIndex in removedWarriors)
         {
-            m_kWarriors[nIndex].ReleaseResource();
-            m_kWarriors.Remove(nIndex);
+            RemoveWarrior(nIndex);
         }
     }
 

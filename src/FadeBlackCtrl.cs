@@ -17,11 +17,13 @@ public class FadeBlackCtrl : MonoBehaviour
 
     private FadeOP m_eOP = FadeOP.FO_NONE;
     private float m_fTime;
+    private Renderer[] m_akRenderers;
 
     public void SetFadeOP(FadeOP eOP)
     {
         m_eOP = eOP;
         m_fTime = 0;
+        m_akRenderers = GetComponentsInChildren<Renderer>();
     }
 
     void Update()
@@ -33,7 +35,7 @@ public class FadeBlackCtrl : MonoBehaviour
         m_fTime += Time.deltaTime;
         float t = Mathf.Clamp01(m_fTime / m_fFadeTime);
         float fLight = m_eOP == FadeOP.FO_FADE_OUT ? 1 - t : t;
-        foreach (Renderer kRenderer in GetComponentsInChildren<Renderer>())
+        foreach (Renderer kRenderer in m_akRenderers)
         {
             Color kColor = kRenderer.material.color;
             kRenderer.material.color = new Color(fLight, fLight, fLight, kColor.a);
