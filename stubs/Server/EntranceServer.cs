@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Net;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using LitJson;
@@ -44,13 +43,11 @@ public class EntranceServer
             string name = "res_" + Path.GetFileName(dir) + ".zip";
             byte[] zip = Zip(dir);
             m_Archives[name] = zip;
-            string md5;
-            using (MD5 h = MD5.Create()) md5 = BitConverter.ToString(h.ComputeHash(zip)).Replace("-", "").ToLowerInvariant();
-            list.AppendFormat("{0}|{1}|{2}|0|1|{3}|0\n", Path.GetFileName(dir), name, md5, zip.Length);
+            list.AppendFormat("{0}|{1}|{2}|0|1|{3}|0\n", Path.GetFileName(dir), name, LoginService.Md5(zip), zip.Length);
         }
         m_ResList = list.ToString();
-        Reset();
         Net = new NetServers(Path.Combine(serverDir, "bans.json"), 0, 0, 0);
+        Reset();
         m_Listener.Prefixes.Add(m_Root);
         m_Listener.Start();
         new Thread(Serve) { IsBackground = true }.Start();
@@ -60,7 +57,7 @@ public class EntranceServer
     {
         CmmState = 1;
         Version = File.ReadAllText(Path.Combine(m_Cdn, "V.txt"));
-        if (Net != null) Net.Reset();
+        Net.Reset();
     }
 
     public void Stop()
@@ -116,9 +113,7 @@ public class EntranceServer
         info["run_mode"] = "Release";
         info["check_flag"] = "1";
         info["minor_force_update"] = "1";
-        Net.AddServerInfo(info, m_Root);
-        JsonData cmm = info["CMMServer"];
-        cmm["State"] = CmmState;
+        Net.AddServerInfo(info, m_Root, CmmState);
         return info.ToJson();
     }
 

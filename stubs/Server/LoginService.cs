@@ -47,9 +47,14 @@ public class LoginService
 
     public static string Md5(string s)
     {
+        return Md5(Encoding.UTF8.GetBytes(s));
+    }
+
+    public static string Md5(byte[] data)
+    {
         using (MD5 md5 = MD5.Create())
         {
-            return BitConverter.ToString(md5.ComputeHash(Encoding.UTF8.GetBytes(s))).Replace("-", "").ToLowerInvariant();
+            return BitConverter.ToString(md5.ComputeHash(data)).Replace("-", "").ToLowerInvariant();
         }
     }
 

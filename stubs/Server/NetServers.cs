@@ -44,12 +44,12 @@ public class NetServers
     }
 
     // The server info's entries for these parts; root is the entrance's "http://host:port/".
-    public void AddServerInfo(JsonData info, string root)
+    public void AddServerInfo(JsonData info, string root, int cmmState)
     {
         JsonData cmm = new JsonData();
         cmm["IP"] = "127.0.0.1";
         cmm["Port"] = Game.Port;
-        cmm["State"] = 1;
+        cmm["State"] = cmmState;
         info["CMMServer"] = cmm;
         info["login_url"] = root + "login";
         info["stat_url"] = root + "log";

@@ -19,6 +19,7 @@ namespace UnityEngine
             string[][] pending;
             lock (s_Messages)
             {
+                if (s_Messages.Count == 0) return;
                 pending = s_Messages.ToArray();
                 s_Messages.Clear();
             }

@@ -399,15 +399,12 @@ namespace UnityEngine
         // Unity's serializer leaves no serialized list or array of a script or [Serializable] object null.
         static void FillEmptyCollections(object o)
         {
-            for (Type t = o.GetType(); t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+            foreach (FieldInfo f in ObjectCloner.SerializedFields(o.GetType()))
             {
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                bool isList = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
+                if ((f.FieldType.IsArray || isList) && f.GetValue(o) == null && ObjectCloner.IsSerialized(f))
                 {
-                    bool isList = f.FieldType.IsGenericType && f.FieldType.GetGenericTypeDefinition() == typeof(List<>);
-                    if ((f.FieldType.IsArray || isList) && f.GetValue(o) == null && ObjectCloner.IsSerialized(f))
-                    {
-                        f.SetValue(o, isList ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(f.FieldType.GetElementType(), 0));
-                    }
+                    f.SetValue(o, isList ? Activator.CreateInstance(f.FieldType) : Array.CreateInstance(f.FieldType.GetElementType(), 0));
                 }
             }
         }
