@@ -65,7 +65,7 @@ public class AudioTests : TestEnv
 
         // A new start reads the stored switches.
         FxEnv.Lua("audio", "switch", "music", false);
-        typeof(AudioPlayer).GetField("ms_kAudioPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        FxEnv.ForgetAudioPlayer();
         FxEnv.Lua("audio", "replay");
         Assert.False(AudioPlayer.Instance().IsPlaying(AUDIO_TYPE.AT_SCENE_BGM));
         Assert.True(AudioPlayer.Instance().IsPlaying(AUDIO_TYPE.AT_WARRIOR_TEMP));
@@ -92,7 +92,7 @@ public class AudioTests : TestEnv
     [Fact]
     public void A8_A9_VoiceMessageRecordedConvertedRecognized()
     {
-        FxEnv.Boot();
+        BootGame();
         Assert.Equal(false, FxEnv.Lua("audio", "record", 5, 8000)[0]);
         Assert.Equal(true, FxEnv.Lua("audio", "record", 5, 8000)[0]);
         Assert.Equal(false, FxEnv.Lua("audio", "record", 5, 8000)[0]);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using Geometries;
 using LuaInterface;
 using UnityEngine;
@@ -39,12 +38,9 @@ public class BattleTests : TestEnv
     {
         if (m_kScript == null)
         {
-            LuaEnv.WriteScript("battle", File.ReadAllText(Path.Combine(RepoRoot, "tests", "Lua", "battle.lua")));
-            m_kScript = (LuaTable)LuaEnv.Boot().LoadLuaScript("battle")[0];
+            m_kScript = LuaEnv.Module("battle");
         }
-        LuaFunction f;
-        m_kScript.Get<string, LuaFunction>(fn, out f);
-        return f.Call(args) ?? new object[0];
+        return LuaEnv.Call(m_kScript, fn, args) ?? new object[0];
     }
 
     // The battle of tests/Lua/battle.lua in place of the one the constructor made.

@@ -1,4 +1,3 @@
-using System.IO;
 using LuaInterface;
 using UnityEngine;
 using UnityEngine.AI;
@@ -14,17 +13,9 @@ public class CityTests : TestEnv
     {
         if (m_kScript == null)
         {
-            string dir = Path.Combine(Application.persistentDataPath, "Lua");
-            Directory.CreateDirectory(dir);
-            foreach (string name in new[] { "city", "city_name" })
-            {
-                File.Copy(Path.Combine(RepoRoot, "tests", "Lua", name + ".lua"), Path.Combine(dir, name + ".lua"), true);
-            }
-            m_kScript = (LuaTable)LuaEnv.Boot().LoadLuaScript("city")[0];
+            m_kScript = LuaEnv.Module("city", "city_name");
         }
-        LuaFunction f;
-        m_kScript.Get<string, LuaFunction>(fn, out f);
-        return f.Call(args);
+        return LuaEnv.Call(m_kScript, fn, args);
     }
 
     static GameObject Load(string path)

@@ -51,7 +51,7 @@ public class EffectTests : TestEnv
     [Fact]
     public void E6_E7_ShadowsFollowUnits()
     {
-        FxEnv.Boot();
+        BootGame();
         Singleton<QualityManager>.Instance().SetQualityLevel(QualityLevel.Medium);
         GameObject go = Load("Unit");
         go.transform.position = new Vector3(3, 1, 4);
@@ -82,10 +82,8 @@ public class EffectTests : TestEnv
     [Fact]
     public void E8_ScreenEffectsRunOverFrames()
     {
-        FxEnv.Boot();
-        GameObject cam = new GameObject("Main Camera");
-        cam.tag = "MainCamera";
-        cam.AddComponent<Camera>();
+        BootGame();
+        GameObject cam = Cam("Main Camera", "MainCamera").gameObject;
         FastMobilePostProcessing.FastMobileBloomDOF blur = cam.AddComponent<FastMobilePostProcessing.FastMobileBloomDOF>();
         Battlefield bf = Battlefield.Create(false);
         bf.GetFormationManager().AddFormation(2, 1, 1, 1, "xz|a-1|0|0", "2");
@@ -143,7 +141,7 @@ public class EffectTests : TestEnv
     [Fact]
     public void E19_CapturesStoredByKeyAndSaved()
     {
-        FxEnv.Boot();
+        BootGame();
         Camera ui = Game.Instance().UiCamera;
         GameObject plane = new GameObject("Plane");
         plane.transform.localScale = Vector3.one * (2f / Screen.height);
@@ -492,7 +490,7 @@ public class EffectTests : TestEnv
         EngineLoop.Frame();
         Assert.True(body.enabled);
 
-        FxEnv.Boot();
+        BootGame();
         Singleton<QualityManager>.Instance().SetQualityLevel(QualityLevel.Low);
         GameObject npc = ResourceMgr.SyncLoadResource("Effect/Test/Unit", true, false);
         npc.transform.position = new Vector3(5, 0, 0);
@@ -520,38 +518,33 @@ public class EffectTests : TestEnv
     }
 }
 
-// Game, audio and Lua state for the effect and audio tests (TestEnv starts the engine).
+// Quality, audio and Lua state for the effect and audio tests (TestEnv starts the engine).
 static class FxEnv
 {
     public static void Start()
     {
         s_kScript = null;
         Singleton<QualityManager>.Release();
+        ForgetAudioPlayer();
+    }
+
+    // The next AudioPlayer.Instance() makes a new player, as a new start of the game does.
+    public static void ForgetAudioPlayer()
+    {
         typeof(AudioPlayer).GetField("ms_kAudioPlayer", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
     }
 
-    // The game object through its start, up to the shadow pool.
-    public static void Boot()
-    {
-        TestEnv.BootGame();
-    }
-
+    static string s_kName;
     static LuaTable s_kScript;
 
-    // Calls fn of the test script tests/Lua/<script>.lua, run through ScriptMgr.
+    // Calls fn of the test script tests/Lua/<script>.lua, loaded once per test (Start forgets it).
     public static object[] Lua(string script, string fn, params object[] args)
     {
-        ScriptMgr mgr = Singleton<ScriptMgr>.Instance();
-        string dir = Path.Combine(Application.persistentDataPath, "Lua");
-        if (!File.Exists(Path.Combine(dir, script + ".lua")))
+        if (s_kScript == null || s_kName != script)
         {
-            Directory.CreateDirectory(dir);
-            File.Copy(Path.Combine(TestEnv.RepoRoot, "tests", "Lua", script + ".lua"), Path.Combine(dir, script + ".lua"));
-            mgr.Init("main");
-            s_kScript = (LuaTable)mgr.LoadLuaScript(script)[0];
+            s_kScript = LuaEnv.Module(script);
+            s_kName = script;
         }
-        LuaFunction f;
-        s_kScript.Get<string, LuaFunction>(fn, out f);
-        return f.Call(args);
+        return LuaEnv.Call(s_kScript, fn, args);
     }
 }

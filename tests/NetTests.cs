@@ -32,8 +32,7 @@ public class NetEnv : TestEnv
         Singleton<ConfigSystem>.Release();
         Application.logMessageReceived += OnLog;
         Server = StartServer();
-        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene/Start"));
-        Assert.True(Until(() => View != null && View.gameObject.activeInHierarchy && Game.Instance().IsInitialized && View.m_kBtnLogin.activeSelf, 30f));
+        StartToLogin();
     }
 
     public override void Dispose()
@@ -43,11 +42,6 @@ public class NetEnv : TestEnv
         Singleton<NetSystem>.Instance().Dispose();
         Environment.SetEnvironmentVariable("SDK_USER", null);
         base.Dispose();
-    }
-
-    protected static UILoginViewNew View
-    {
-        get { return UnityEngine.Object.FindObjectOfType<UILoginViewNew>(); }
     }
 
     void OnLog(string msg, string trace, LogType type)
@@ -182,8 +176,8 @@ public class NetTests : NetEnv
     {
         Singleton<SYSServerSystem>.Instance().GetConnectionInfo().Set("127.0.0.1", 1, 1);
         Login();
-        Assert.True(Until(() => View.m_kMsgBox.activeSelf, 10f));
-        Assert.Equal(View.GetLocalString("ConnectServerFail"), View.m_kLabMsgBox.text);
+        Assert.True(Until(() => LoginView().m_kMsgBox.activeSelf, 10f));
+        Assert.Equal(LoginView().GetLocalString("ConnectServerFail"), LoginView().m_kLabMsgBox.text);
         Assert.False(Singleton<NetworkSystem>.Instance().Connected);
         Assert.DoesNotContain(Logs, l => l.StartsWith("send N_ENTER_GAME"));
     }

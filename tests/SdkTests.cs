@@ -60,7 +60,7 @@ public class SdkTests : NetEnv
     public void LoginButtonOpensTheSdkLoginThenLogsIn()
     {
         Lua("entered = nil; net_handlers[1] = function(b) entered = b end");
-        View.m_kBtnLogin.SendMessage("OnClick");
+        LoginView().m_kBtnLogin.SendMessage("OnClick");
         Assert.True(Singleton<SdkInterface>.Instance().InSdkView);
         Assert.False(Singleton<SdkInterface>.Instance().IsLogined());
         Assert.True(Until(() => LuaValue("entered") != null));

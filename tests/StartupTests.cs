@@ -22,33 +22,18 @@ public class StartupTests : TestEnv
 
     static string Data(string name) { return Path.Combine(Application.persistentDataPath, name); }
 
-    // The first scene: the boot object holding GameCreate and UIGameInit.
-    static void StartGame()
-    {
-        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene/Start"));
-    }
-
-    static UILoginViewNew View() { return UnityEngine.Object.FindObjectOfType<UILoginViewNew>(); }
-
-    static bool LoginShown()
-    {
-        UILoginViewNew v = View();
-        return v != null && Game.Instance().IsInitialized && v.m_kBtnLogin.activeSelf;
-    }
-
     static UILoginViewNew Boot()
     {
-        StartGame();
-        Assert.True(RunUntil(LoginShown, 30));
+        StartToLogin();
         EngineLoop.Frame();
-        return View();
+        return LoginView();
     }
 
     static UILoginViewNew WaitMsgBox()
     {
         StartGame();
-        Assert.True(RunUntil(() => View() != null && View().m_kMsgBox.activeSelf, 30));
-        return View();
+        Assert.True(RunUntil(() => LoginView() != null && LoginView().m_kMsgBox.activeSelf, 30));
+        return LoginView();
     }
 
     static void Click(GameObject go)
@@ -58,14 +43,6 @@ public class StartupTests : TestEnv
     }
 
     static GameObject Find(string path) { return GameObject.Find(path); }
-
-    // Runs a Lua chunk through ScriptMgr (a downloaded copy under persistentDataPath takes the place of Resources/Lua).
-    static object[] Lua(string chunk)
-    {
-        Directory.CreateDirectory(Data("Lua"));
-        File.WriteAllText(Data("Lua/startup_test.lua"), chunk);
-        return Singleton<ScriptMgr>.Instance().LoadLuaScript("startup_test");
-    }
 
     [Fact]
     public void S1_GameCreateBootsTheGameAndItsServices()
@@ -87,13 +64,13 @@ public class StartupTests : TestEnv
         StartGame();
         EngineLoop.Run(2);
         Assert.NotNull(Find("UI_Logo_Prefab"));
-        Assert.Null(View());
+        Assert.Null(LoginView());
         Assert.False(Game.Instance().InitStartFlag);
         Assert.True(RunUntil(() => Game.Instance().InitStartFlag, 20));
         EngineLoop.Frame();
         Assert.True(Time.time >= 3.5f);
         Assert.Null(Find("UI_Logo_Prefab"));
-        Assert.NotNull(View());
+        Assert.NotNull(LoginView());
     }
 
     // S3, S22, X14 and the acceptance: each state against the server, files downloaded, checked and
@@ -136,7 +113,7 @@ public class StartupTests : TestEnv
         StartServer();
         Click(v.m_kBtnConfirm);
         Assert.True(RunUntil(LoginShown, 30));
-        Assert.False(View().m_kMsgBox.activeSelf);
+        Assert.False(LoginView().m_kMsgBox.activeSelf);
     }
 
     [Fact]
@@ -231,7 +208,7 @@ public class StartupTests : TestEnv
         Assert.True(RunUntil(() => Find("UI_Upgrade_View") != null, 30));
         EngineLoop.Frame();
         Assert.Equal(CLIENT_INIT_ERROR_STATE.VersionOld, Init.ErrorState);
-        Assert.Equal(View().GetLocalString("ConfirmUpgrade"), Find("UI_Upgrade_View/Button").GetComponent<UILabel>().text);
+        Assert.Equal(LoginView().GetLocalString("ConfirmUpgrade"), Find("UI_Upgrade_View/Button").GetComponent<UILabel>().text);
         Assert.False(Game.Instance().IsInitialized);
     }
 
@@ -342,7 +319,7 @@ public class StartupTests : TestEnv
     public void S8_S21_LuaReadsVersionsAndLoadsResources()
     {
         BootGame();
-        object[] r = Lua("cs.SetCache(false) cs.SetAssetBundleRefLimit(0) return cs.GetGameVersion(), cs.GetResVersion(), cs.LoadPrefab('UI/Prefab/UI_Logo_Prefab')");
+        object[] r = LuaEnv.Run("cs.SetCache(false) cs.SetAssetBundleRefLimit(0) return cs.GetGameVersion(), cs.GetResVersion(), cs.LoadPrefab('UI/Prefab/UI_Logo_Prefab')");
         Assert.Equal("1.0.0", r[0]);
         Assert.Equal("1.0.1", r[1]);
         Assert.NotNull(((GameObject)r[2]).GetComponent<UITexture>());

@@ -64,6 +64,32 @@ public class TestEnv : IDisposable
         return game;
     }
 
+    // The first scene, as Player starts the game: the boot object holding GameCreate and UIGameInit.
+    public static void StartGame()
+    {
+        UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene/Start"));
+    }
+
+    public static UILoginViewNew LoginView()
+    {
+        return UnityEngine.Object.FindObjectOfType<UILoginViewNew>();
+    }
+
+    // The login view shown, with its login button, on the initialized game.
+    public static bool LoginShown()
+    {
+        UILoginViewNew v = LoginView();
+        return v != null && v.gameObject.activeInHierarchy && Game.Instance().IsInitialized && v.m_kBtnLogin.activeSelf;
+    }
+
+    // StartGame, then frames until LoginShown (30 s at most).
+    public static UILoginViewNew StartToLogin()
+    {
+        StartGame();
+        Assert.True(RunUntil(LoginShown, 30f));
+        return LoginView();
+    }
+
     public TestEnv()
     {
         DataRoot = Path.Combine(Path.GetTempPath(), "gametest-" + Guid.NewGuid().ToString("N"));
@@ -98,7 +124,8 @@ public class TestEnv : IDisposable
 
 // Lua through ScriptMgr for every area's tests: Boot runs ScriptMgr.Init on Resources/Lua with the
 // entry script, Run executes a chunk in its state (args as ...), Get reads an expression back,
-// WriteScript puts a script where ResourceMgr.LoadLua finds downloaded updates.
+// WriteScript puts a script where ResourceMgr.LoadLua finds downloaded updates, Module loads test
+// scripts of tests/Lua through a fresh Boot and Call calls a function of the table it returns.
 public static class LuaEnv
 {
     public const string Entry = "main";
@@ -130,5 +157,22 @@ public static class LuaEnv
         string path = Path.Combine(Application.persistentDataPath, "Lua/" + name + ".lua");
         Directory.CreateDirectory(Path.GetDirectoryName(path));
         File.WriteAllText(path, text);
+    }
+
+    // Writes tests/Lua/<name>.lua for each name, boots and returns the table the first one returns.
+    public static LuaTable Module(params string[] names)
+    {
+        foreach (string name in names)
+        {
+            WriteScript(name, File.ReadAllText(Path.Combine(TestEnv.RepoRoot, "tests", "Lua", name + ".lua")));
+        }
+        return (LuaTable)Boot().LoadLuaScript(names[0])[0];
+    }
+
+    public static object[] Call(LuaTable module, string fn, params object[] args)
+    {
+        LuaFunction f;
+        module.Get<string, LuaFunction>(fn, out f);
+        return f.Call(args);
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using LuaInterface;
 using UnityEngine;
 using Xunit;
@@ -265,19 +264,12 @@ public class UiTests : TestEnv
 
     void Script(string name)
     {
-        string dir = Path.Combine(Application.persistentDataPath, "Lua");
-        Directory.CreateDirectory(dir);
-        File.Copy(Path.Combine(RepoRoot, "tests", "Lua", name + ".lua"), Path.Combine(dir, name + ".lua"), true);
-        ScriptMgr mgr = Singleton<ScriptMgr>.Instance();
-        mgr.Init("main");
-        m_Script = (LuaTable)mgr.LoadLuaScript(name)[0];
+        m_Script = LuaEnv.Module(name);
     }
 
     void Step(string fn, params object[] args)
     {
-        LuaFunction f;
-        m_Script.Get<string, LuaFunction>(fn, out f);
-        f.Call(args);
+        LuaEnv.Call(m_Script, fn, args);
     }
 
     static void Touches(params Touch[] touches)

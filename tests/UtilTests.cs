@@ -133,7 +133,7 @@ public class UtilTests : TestEnv
         Assert.Equal(6, c.distance);
         Assert.Equal(2, c.prevVertIndex);
         Assert.Equal(8, d.distance);
-        Assert.Equal(3, a.distance + 3);
+        Assert.Equal(0, a.distance);
 
         g.SetEdgeCost(13, 0);
         new Dijkstra.Dijkstra(g, 4);
