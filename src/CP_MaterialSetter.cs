@@ -8,7 +8,7 @@ internal class CP_MaterialSetter : QualitySetterBehavior
 
    public override void UseQualityLevel(QualityLevel currentQuality)
     {
-        QualityLevel curQuality = QualityManager.Instance().CurrentQualityLevel;
+        QualityLevel curQuality = currentQuality;
         Renderer[] allChild = GetComponentsInChildren<Renderer>();
         for(int i = 0, icnt = allChild.Length; i < icnt; ++i)
         {

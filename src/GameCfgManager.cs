@@ -66,11 +66,9 @@ public class GameCfgManager : Singleton<GameCfgManager>
     {
         get
         {
-            if (_majorVersionUrl == null)
-            {
-                int index = ResourceRootUrl.LastIndexOf("/");
-				_majorVersionUrl = ResourceRootUrl.Substring(0, index + 1) + "V.txt";
-            }
+            // Follows ResourceRootUrl, which a CDN switch changes.
+            int index = ResourceRootUrl.LastIndexOf("/");
+			_majorVersionUrl = ResourceRootUrl.Substring(0, index + 1) + "V.txt";
             return _majorVersionUrl;
         }
     }

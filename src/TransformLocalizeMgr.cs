@@ -26,11 +26,11 @@ public class TransformLocalizeMgr : MonoBehaviour
     public static string[] SUPPORT_LANGUAGES = new string[SUPPORT_LANGUAGE_COUNT] {
         "Simple Chinese",
         "Traditional Chinese",
+        "English",
+        "Vietnam",
         "Japanese",
         "Korean",
         "Thailand",
-        "English",
-        "Vietnam",
     };
 
     public List<TransformData> mTransformDataList;

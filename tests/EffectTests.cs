@@ -200,6 +200,7 @@ public class EffectTests : TestEnv
         Assert.Equal(0, QualitySettings.GetQualityLevel());
         Assert.True(tiers.transform.Find("Mid").gameObject.activeSelf);
         Assert.False(tiers.transform.Find("High").gameObject.activeSelf);
+        Assert.Equal("mtl", tiers.transform.Find("Low").GetComponent<Renderer>().sharedMaterial.name);
 
         object[] info = FxEnv.Lua("fx", "device");
         Assert.Equal(SystemInfo.graphicsDeviceName, info[0]);

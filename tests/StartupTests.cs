@@ -102,6 +102,7 @@ public class StartupTests : TestEnv
     }
 
     // S11 and the acceptance: with the server stopped the GetServerInfo box; Retry once it is back.
+    // It is back with a dead CDN, which the game takes first: Retry switches to the other one.
     [Fact]
     public void S11_ServerDownShowsTheErrorBoxAndRetryWorks()
     {
@@ -110,9 +111,14 @@ public class StartupTests : TestEnv
         Assert.Equal(CLIENT_INIT_ERROR_STATE.FailedToAccessEntrance, Init.ErrorState);
         Assert.Equal(string.Format(v.GetLocalString("GetServerInfoFail"), 1), v.m_kLabMsgBox.text);
         Assert.Equal(v.GetLocalString("Retry"), v.m_kLblConfirm.text);
-        StartServer();
+        EntranceServer server = StartServer();
+        server.CdnList = new[] { server.CdnList[0], "http://127.0.0.1:1/cdn/" };
+        Click(v.m_kBtnConfirm);
+        Assert.True(RunUntil(() => v.m_kMsgBox.activeSelf, 30));
+        Assert.Equal(CLIENT_INIT_ERROR_STATE.FailedToAccessV, Init.ErrorState);
         Click(v.m_kBtnConfirm);
         Assert.True(RunUntil(LoginShown, 30));
+        Assert.Equal(CLIENT_INIT_STATE.CIS_Init_Finish, Init.State);
         Assert.False(LoginView().m_kMsgBox.activeSelf);
     }
 

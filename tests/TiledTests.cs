@@ -196,17 +196,20 @@ public class TiledTests : TestEnv
     }
 
     [Fact]
-    public void T12_PathsFollowTheCheapestEdgesAndNoneReachesACutOffVertex()
+    public void T12_PathsFollowTheCheapestOpenEdgesAndNoneReachesACutOffVertex()
     {
+        // AddPathEdge(id, a, b): a new edge is blocked until SetPathEdgeCost(id, cost) opens it.
         Lua("cs.SetPathManager(true) v = {} for i = 1, 5 do v[i] = cs.AddPathVertex(i) end "
-            + "cs.AddPathEdge(1, v[1], v[2]) cs.AddPathEdge(1, v[2], v[3]) cs.AddPathEdge(5, v[1], v[3]) cs.AddPathEdge(1, v[3], v[4])");
+            + "cs.AddPathEdge(1, v[1], v[2]) cs.AddPathEdge(2, v[2], v[3]) cs.AddPathEdge(3, v[1], v[3]) cs.AddPathEdge(4, v[3], v[4])");
+        Assert.Null(Lua("return cs.FindPath(1, 4)")[0]);
+        Lua("cs.SetPathEdgeCost(1, 1) cs.SetPathEdgeCost(2, 1) cs.SetPathEdgeCost(3, 5) cs.SetPathEdgeCost(4, 1)");
         Assert.Equal(new object[] { 1.0, 2.0, 3.0, 4.0 }, Lua("return cs.GetPathVertList(cs.FindPath(1, 4))"));
         Assert.Equal(new object[] { 4.0, 3.0, 2.0, 1.0 }, Lua("return cs.GetPathVertList(cs.FindPath(4, 1))"));
         Assert.Null(Lua("return cs.FindPath(1, 5)")[0]);
 
-        // A cost of 0 blocks an edge: here all of them, as Lua's edges share one id.
-        Lua("cs.SetPathEdgeCost(-1, 0)");
-        Assert.Null(Lua("return cs.FindPath(1, 2)")[0]);
+        // A cost of 0 closes edge 2 alone: the path goes round it.
+        Lua("cs.SetPathEdgeCost(2, 0)");
+        Assert.Equal(new object[] { 1.0, 3.0, 4.0 }, Lua("return cs.GetPathVertList(cs.FindPath(1, 4))"));
     }
 
     [Fact]

@@ -94,10 +94,13 @@ public class UtilTests : TestEnv
     [Fact]
     public void TransformTakesTheEnabledEntryOfTheConfiguredLanguage()
     {
+        // The config C, as a downloaded bundle, sets language 2 (English).
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "C.uab"), "{ \"C.txt\": \"http://127.0.0.1/entrance\\r\\n2\" }");
+        Singleton<GameCfgManager>.Release();
         GameObject go = new GameObject("L");
         go.AddComponent<BoxCollider>();
         var mgr = go.AddComponent<TransformLocalizeMgr>();
-        string lang = TransformLocalizeMgr.SUPPORT_LANGUAGES[(int)Singleton<GameCfgManager>.Instance().Language];
+        string lang = "English";
         mgr.mTransformDataList = new List<TransformData>
         {
             new TransformData { language = "x", isEnabled = true, scale = Vector3.one },
@@ -118,6 +121,7 @@ public class UtilTests : TestEnv
         };
         EngineLoop.Frame();
         Assert.Equal(new Vector3(5, 0, 0), other.transform.localPosition);
+        Singleton<GameCfgManager>.Release();
     }
 
     [Fact]

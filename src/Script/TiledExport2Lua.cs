@@ -489,7 +489,7 @@ namespace Script
 				Dijkstra.Vertex v1;tolua_Lua_ObjectTranslator.GetByType(L, 2, out v1);
 				Dijkstra.Vertex v2;tolua_Lua_ObjectTranslator.GetByType(L, 3, out v2);
 				
-				Singleton<TilePathManager>.Instance().AddEdge(-1,v1,v2,cost);
+				Singleton<TilePathManager>.Instance().AddEdge(cost,v1,v2,-1);
 				
                    
 				return 0;

@@ -4,7 +4,9 @@
 // version file res/V.txt, per locale the resource list res/<locale>/Android/hotbytes.txt
 // ("ver|name|md5|full|parts|size|0" lines) and its archives (one zip of Cdn/Update/<version code>/
 // each, with ranges for resumed downloads), the announcement ann/Notice.txt; /cmm_state answers
-// {"state"}. Other paths go to NetServers (login, log, game and battle servers).
+// {"state"}. Other paths go to NetServers (login, log, game and battle servers). A settings file
+// (SettingsFile, see README), read on every request, sets the CMM state, the game servers' state
+// and the CDN list.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,9 +20,14 @@ public class EntranceServer
 {
     public readonly int Port;
     public readonly NetServers Net;
-    // The CMM state (/cmm_state, the server info's CMMServer) and the version of res/V.txt.
+    // The CMM state (/cmm_state, the server info's CMMServer), the game servers' state, the server
+    // info's cdn_list and the version of res/V.txt.
     public int CmmState;
+    public int ServerState;
+    public string[] CdnList;
     public string Version;
+    // A JSON file of "cmm_state", "server_state" and "cdn_list", or null.
+    public string SettingsFile;
 
     readonly string m_Cdn;
     readonly string m_Root;
@@ -56,6 +63,8 @@ public class EntranceServer
     public void Reset()
     {
         CmmState = 1;
+        ServerState = 1;
+        CdnList = new[] { m_Root + "cdn/" };
         Version = File.ReadAllText(Path.Combine(m_Cdn, "V.txt"));
         Net.Reset();
     }
@@ -94,14 +103,12 @@ public class EntranceServer
             JsonData s = new JsonData();
             s["ID"] = i + 1;
             s["Name"] = names[i];
-            s["State"] = 1;
+            s["State"] = ServerState;
             servers.Add(s);
         }
         info["GameServer"] = servers;
         info["res_url"] = "res/1001";
-        JsonData cdn = new JsonData();
-        cdn.Add(m_Root + "cdn/");
-        info["cdn_list"] = cdn;
+        info["cdn_list"] = JsonMapper.ToObject(JsonMapper.ToJson(CdnList));
         info["ann_url"] = "ann/Notice.txt";
         info["upgrade_view_url"] = "ann/Upgrade.png";
         info["download_url"] = m_Root + "download";
@@ -115,6 +122,15 @@ public class EntranceServer
         info["minor_force_update"] = "1";
         Net.AddServerInfo(info, m_Root, CmmState);
         return info.ToJson();
+    }
+
+    void ReadSettings()
+    {
+        if (SettingsFile == null || !File.Exists(SettingsFile)) return;
+        JsonData s = JsonMapper.ToObject(File.ReadAllText(SettingsFile));
+        if (s.ContainsKey("cmm_state")) CmmState = (int)s["cmm_state"];
+        if (s.ContainsKey("server_state")) ServerState = (int)s["server_state"];
+        if (s.ContainsKey("cdn_list")) CdnList = JsonMapper.ToObject<string[]>(s["cdn_list"].ToJson());
     }
 
     void Serve()
@@ -140,6 +156,7 @@ public class EntranceServer
         HttpListenerResponse res = ctx.Response;
         try
         {
+            ReadSettings();
             byte[] body = new byte[0];
             if (req.HasEntityBody)
             {

@@ -1,7 +1,7 @@
 // Server stand-in: the LAN remote-control endpoint that RemoteCtrl registers with (the server
 // info's "remote_ctrl" host:port). A registration {"guid"} is answered with the log switches
 // (unity log on, Lua log off), a player info message is answered with itself, and forwarded log
-// lines {"content"} are kept in Lines.
+// lines {"content"} are kept in Lines and printed.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
@@ -44,6 +44,7 @@ public class RemoteCtrlServer
         else if (type == 2)
         {
             lock (Lines) Lines.Add((string)msg["content"]);
+            System.Console.WriteLine("remote log: " + msg["content"]);
         }
         return true;
     }
