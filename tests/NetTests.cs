@@ -266,7 +266,7 @@ public class NetTests : NetEnv
     [Fact]
     public void RemoteCtrlRegistersForwardsLogsAndFeedsLua()
     {
-        Singleton<SYSServerSystem>.Instance().BeConnectLan = true;
+        Lua("cs.Switch2Lan('" + Singleton<GameCfgManager>.Instance().EntranceUrl + "')");
         Lua("remote_handlers[1] = function(json, ctrl) ctrl:NetSend(2, '{\"content\":\"from lua\"}') end");
         RemoteCtrl ctrl = new GameObject("RemoteCtrl").AddComponent<RemoteCtrl>();
         string id = Singleton<SdkInterface>.Instance().CallSdkMethodReturnString(SdkExtensionMethod.GetUniqueDeviceId);

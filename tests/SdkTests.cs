@@ -2,6 +2,7 @@
 // of the first scene.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using JalnovexFrameWork.Net;
 using LuaInterface;
 using UnityEngine;
@@ -131,7 +132,14 @@ public class SdkTests : NetEnv
     public void OtherNativeQueries()
     {
         Assert.False(Platform.RequestPermission(Platform.PERMISSION_RECORD_AUDIO));
-        Assert.Equal(0f, Platform.GetBatteryLevel());
+        // K9: the level of the battery's intent, of this machine's battery or else on mains.
+        Directory.CreateDirectory(Path.Combine(DataRoot, "BAT0"));
+        File.WriteAllText(Path.Combine(DataRoot, "BAT0", "capacity"), "45\n");
+        UnityPlayerJava.PowerSupplyDir = DataRoot;
+        Assert.Equal(0.45f, Platform.GetBatteryLevel());
+        UnityPlayerJava.PowerSupplyDir = Path.Combine(DataRoot, "none");
+        Assert.Equal(1f, Platform.GetBatteryLevel());
+        UnityPlayerJava.PowerSupplyDir = "/sys/class/power_supply";
         Assert.Equal("Android", Platform.PLATFORM_NAME);
     }
 

@@ -356,12 +356,19 @@ public class StartupTests : TestEnv
         Assert.False(v.m_kRootUserAgreement.activeSelf);
     }
 
+    // S18, N10: the hot update's Lua switches to the LAN as it boots; the login view then carries the
+    // command overlay, and the remote-control link stays open after start-up, bringing messages to Lua.
     [Fact]
-    public void S18_LanOverlayAndDebugButtons()
+    public void S18_N10_LanSwitchAtBootGivesTheOverlayAndKeepsTheRemoteLink()
     {
+        File.WriteAllText(Data("V.txt"), "1.0.1");
+        LuaEnv.WriteScript("init", File.ReadAllText(Path.Combine(RepoRoot, "Resources", "Lua", "init.lua"))
+            + "\ncs.Switch2Lan('" + Singleton<GameCfgManager>.Instance().EntranceUrl + "')\nremote_handlers[1] = function(json) pinfo = json end\n");
         Boot();
-        Singleton<SYSServerSystem>.Instance().BeConnectLan = true;
-        EngineLoop.Run(2);
+        Assert.True(RunUntil(() => RemoteCtrl.Instance.unityLogSwitch, 10));
+        RemoteCtrl.Instance.NetSend(1, "{\"lv\":3}");
+        Assert.True(RunUntil(() => LuaEnv.Get("pinfo") != null, 10));
+        Assert.Equal("{\"lv\":3}", LuaEnv.Get("pinfo"));
         CommandHelper helper = Find("UI_Command_Prefab").GetComponent<CommandHelper>();
         UIEventListener.Get(helper.m_kDebugBtn).onClick(helper.m_kDebugBtn);
         EngineLoop.Frame();

@@ -1512,6 +1512,7 @@ namespace Script
 			if(LuaDLL.lua_gettop(L) >= 2)
 				translator.GetByType<string>(L, 2, out serverAddr);
 
+			Singleton<SYSServerSystem>.Instance().BeConnectLan = true;
 			Game.Instance().StartCoroutine(Game.Instance().ReloadServerList(lan, serverAddr));
 			return 0;
 		}
