@@ -169,10 +169,23 @@ return t";
         Assert.Equal("step wait", LuaEnv.Get("table.concat(fired, ' ')"));
     }
 
+    // Objects with a Lua click listener each (keys in Lua's keys), destroyed.
+    [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+    static void ListenAndDestroy(int n)
+    {
+        LuaEnv.Run("keys = {}");
+        for (int i = 0; i < n; i++)
+        {
+            GameObject go = new GameObject("gone" + i);
+            LuaEnv.Run("keys[#keys + 1] = add_ui_event(..., 0, function() end)", go);
+            UnityEngine.Object.Destroy(go);
+        }
+    }
+
     [Fact]
     public void UIEventsReachLuaOnlyForListenedIndexes()
     {
-        LuaEnv.Boot();
+        ScriptMgr mgr = LuaEnv.Boot();
         GameObject go = new GameObject("btn");
         LuaEnv.Run("local go = ... got = {} local f = function(idx) return function(g, v) got[#got + 1] = idx .. g.name .. tostring(v) end end "
             + "add_ui_event(go, 0, f(0)); add_ui_event(go, 9, f(9))", go);
@@ -188,6 +201,15 @@ return t";
         go.SendMessage("OnDrag", Vector2.one);
         EngineLoop.Run(20);
         Assert.Equal(2.0, Num(LuaEnv.Get("#got")));
+
+        // L10: once destroyed objects are collected, the next update unregisters their keys.
+        ListenAndDestroy(3);
+        EngineLoop.Frame();
+        LuaEnv.Run("collectgarbage()");
+        GC.Collect();
+        GC.WaitForPendingFinalizers();
+        mgr.Update(1, 0f, 0f, 0f);
+        Assert.Equal(0.0, Num(LuaEnv.Get("(function() local n = 0 for _, k in ipairs(keys) do if ui_listeners[k] then n = n + 1 end end return n end)()")));
     }
 
     [Fact]

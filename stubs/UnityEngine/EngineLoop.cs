@@ -383,9 +383,11 @@ namespace UnityEngine
                     due.Add(p.Key);
                     return true;
                 });
-                if (due.Count == 0) return;
+                if (due.Count == 0) break;
                 foreach (Object o in due) DestroyNow(o);
             }
+            // Destroyed objects leave the scene list, so nothing keeps them reachable.
+            SceneObjects();
         }
 
         internal static void DestroyNow(Object obj)
