@@ -18,7 +18,6 @@ public class GameCfgManager : Singleton<GameCfgManager>
     private string _spaceUrl;
     private string _loginUrl;
     private string _clientLogUrl;
-    private string _majorVersionUrl;
 
     #region Public Properties
 
@@ -68,8 +67,7 @@ public class GameCfgManager : Singleton<GameCfgManager>
         {
             // Follows ResourceRootUrl, which a CDN switch changes.
             int index = ResourceRootUrl.LastIndexOf("/");
-			_majorVersionUrl = ResourceRootUrl.Substring(0, index + 1) + "V.txt";
-            return _majorVersionUrl;
+            return ResourceRootUrl.Substring(0, index + 1) + "V.txt";
         }
     }
 
