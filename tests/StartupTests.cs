@@ -15,8 +15,7 @@ public class StartupTests : TestEnv
         Singleton<ConfigSystem>.Release();
         Singleton<LocaleController>.Release();
         Singleton<UT_IniConfigSystem>.Release();
-        Singleton<ScriptMgr>.Instance().ReleaseLuaState();
-        Singleton<ScriptMgr>.Release();
+        LuaEnv.Release();
         StartServer();
     }
 

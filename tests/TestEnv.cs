@@ -122,18 +122,25 @@ public class TestEnv : IDisposable
     }
 }
 
-// Lua through ScriptMgr for every area's tests: Boot runs ScriptMgr.Init on Resources/Lua with the
-// entry script, Run executes a chunk in its state (args as ...), Get reads an expression back,
-// WriteScript puts a script where ResourceMgr.LoadLua finds downloaded updates, Module loads test
-// scripts of tests/Lua through a fresh Boot and Call calls a function of the table it returns.
+// Lua through ScriptMgr for every area's tests: Release drops ScriptMgr and its state, Boot runs
+// ScriptMgr.Init on Resources/Lua with the entry script, Run executes a chunk in its state (args as
+// ...), Get reads an expression back, WriteScript puts a script where ResourceMgr.LoadLua finds
+// downloaded updates, Module loads test scripts of tests/Lua through a fresh Boot and Call calls a
+// function of the table it returns.
 public static class LuaEnv
 {
     public const string Entry = "main";
 
-    public static ScriptMgr Boot()
+    // No Lua state and no ScriptMgr, as in a fresh process.
+    public static void Release()
     {
         Singleton<ScriptMgr>.Instance().ReleaseLuaState();
         Singleton<ScriptMgr>.Release();
+    }
+
+    public static ScriptMgr Boot()
+    {
+        Release();
         Singleton<ScriptMgr>.Instance().Init(Entry);
         return Singleton<ScriptMgr>.Instance();
     }
