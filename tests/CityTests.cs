@@ -185,6 +185,8 @@ public class CityTests : TestEnv
         Near(new Vector3(4, 0, 0), V(r[3]));
         Near(CrossServerBattle.PathManager.INVAILED_POINT, V(r[4]));
         Assert.Equal(10.0, (double)r[5], 3);
+        Near(CrossServerBattle.PathManager.INVAILED_POINT, V(r[6]));
+        Near(CrossServerBattle.PathManager.INVAILED_POINT, V(r[7]));
         LineRenderer line = root.GetComponentInChildren<LineRenderer>();
         Assert.Equal(3, line.positionCount);
         Near(new Vector3(5, 0, 0), line.GetPosition(2));

@@ -69,6 +69,10 @@ namespace CrossServerBattle
             }
 
             pPath = GetPath(arCity[arCity.Count - 2], arCity[arCity.Count - 1]);
+            if(pPath == null || pPath.Nodes.Count < 2)
+            {
+                return INVAILED_POINT;
+            }
 
             Vector3 leaderPos = pPath.GetNode(pPath.Nodes.Count - 1);
             float length = Vector3.Distance(pPath.Nodes[pPath.Nodes.Count - 1], pPath.Nodes[pPath.Nodes.Count - 2]);
@@ -201,7 +205,7 @@ namespace CrossServerBattle
             if (!bExist)
             {
                 // An unknown pair is logged and yields null, which GetPosByProgress turns into
-                // INVAILED_POINT for the first leg.
+                // INVAILED_POINT.
                 Debug.LogError("Path Not Found SrcCity:" + iSrcCityId + " TarCity:" + iTarCityId);
                 return null;
             }

@@ -61,7 +61,10 @@ function T.routes(root)
         line:AddPoint(cs.GetCrossServerPosByDistance(1, 2, i * 0.5))
     end
     line:End()
-    return p, q, r, back, none, cs.GetCrossServerPathLength(2, 3)
+    -- the last leg has no route (2|4), or a route of one node (3|4)
+    local lost = cs.GetCrossServerPosByProgress(1, {1, 2, 4})
+    local short = cs.GetCrossServerPosByProgress(1, {2, 3, 4})
+    return p, q, r, back, none, cs.GetCrossServerPathLength(2, 3), lost, short
 end
 
 function T.city(parent, pos)
