@@ -168,6 +168,11 @@ public class CityTests : TestEnv
         Assert.Null(GameObject.Find("copies"));
         Assert.Equal(0, template.transform.childCount);
 
+        // A pool made without options spawns too.
+        XEngine.SpawnPool plain = XEngine.PoolManager.Instance().Create("plain", template);
+        Assert.NotNull(plain.Spawn());
+        XEngine.PoolManager.Instance().Delete(plain);
+
         // A pool object destroyed elsewhere (a scene change) leaves the manager.
         Object.Destroy(GameObject.Find("npcs"));
         EngineLoop.Frame();

@@ -147,7 +147,8 @@ namespace XEngine
             _arCreatedDelegates[strPoolName](pPool);
         }
 
-        private PoolOption _pDefaultOption = null;
+        // Without options a pool preloads nothing and has no limit.
+        private PoolOption _pDefaultOption = new PoolOption(0, 0, false);
 
         private static PoolManager _instance = null;
 
