@@ -10,13 +10,14 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// Pairs a spawned UI object with the world position it follows; pos stays in world space and is
-/// converted again on every refresh.
+/// Pairs a spawned UI object, and the pool it came from, with the world position it follows; pos
+/// stays in world space and is converted again on every refresh.
 /// </summary>
 public class CityUI
 {
     public GameObject pUI = null;
     public Vector3 pos = new Vector3();
+    public string strPool = null;
 
     public CityUI(GameObject ui,Vector3 vpos)
     {
@@ -123,7 +124,7 @@ public class CityUIManager : MonoBehaviour
         // Because the counter is pre-incremented, the first id is 1, so 0 never names a live item
         // and can serve as the failure value above.
         _GUID++;
-        _used.Add(_GUID, new CityUI(pItem, pos));
+        _used.Add(_GUID, new CityUI(pItem, pos) { strPool = strPoolName });
         return _GUID;
     }
 
@@ -188,7 +189,7 @@ public class CityUIManager : MonoBehaviour
             return;
         }
 
-        DeleteItem(iGUID);
+        XEngine.PoolManager.Instance().Despawn(_used[iGUID].strPool, _used[iGUID].pUI);
         _used.Remove(iGUID);
     }
 

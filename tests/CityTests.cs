@@ -113,6 +113,14 @@ public class CityTests : TestEnv
         // Deleted items go back hidden; after a clear new items still come.
         Assert.NotEqual(0.0, (double)Lua("city_delete", r[0], r[1])[0]);
         Assert.Equal(LayerMask.NameToLayer("Invisible"), label.layer);
+
+        // A hidden attack flag goes back to the flags' pool, which hands it out again.
+        CityUIManager manager = CityUIManager.Instance();
+        long id = manager.CreateAttackItem(parent, Vector3.zero);
+        GameObject flag = manager.GetItem(id);
+        manager.SetItemVisible(id, false);
+        Assert.False(flag.activeSelf);
+        Assert.Same(flag, manager.GetItem(manager.CreateAttackItem(parent, Vector3.zero)));
     }
 
     [Fact]
