@@ -6,6 +6,7 @@
  * and visibility steps to change where distance is measured and what hiding does.
  */
 using System;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.AI;
 
@@ -147,9 +148,9 @@ class DynamicNPC : MonoBehaviour
             string[] boxSize = strBoxColliderSize.Split(' ');
             if(boxSize != null && boxSize.Length >= 3)
             {
-                float sizeX = (float)Convert.ToDouble(boxSize[0]);
-                float sizeY = (float)Convert.ToDouble(boxSize[1]);
-                float sizeZ = (float)Convert.ToDouble(boxSize[2]);
+                float sizeX = (float)Convert.ToDouble(boxSize[0], CultureInfo.InvariantCulture);
+                float sizeY = (float)Convert.ToDouble(boxSize[1], CultureInfo.InvariantCulture);
+                float sizeZ = (float)Convert.ToDouble(boxSize[2], CultureInfo.InvariantCulture);
 
                 BoxCollider boxCollider = npcObject.AddComponent<BoxCollider>();
                 boxCollider.size = new Vector3(sizeX, sizeY, sizeZ);

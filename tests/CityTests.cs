@@ -1,3 +1,4 @@
+using System.Globalization;
 using LuaInterface;
 using UnityEngine;
 using UnityEngine.AI;
@@ -49,9 +50,14 @@ public class CityTests : TestEnv
         Singleton<QualityManager>.Instance().SetQualityLevel(QualityLevel.Medium);
         GameObject cam = MainCamera(new Vector3(100, 0, 0)), parent = new GameObject("npcs");
         object[] r = Lua("npcs", parent, cam);
-        GameObject npc = (GameObject)r[0], patrol = (GameObject)r[1], high = (GameObject)r[2];
+        GameObject npc = (GameObject)r[0], patrol = (GameObject)r[1], high = (GameObject)r[2], box = (GameObject)r[3];
         Assert.Equal(9, parent.GetComponent<StorySystem.DungeonNPC>().id);
+        // The box size "1 0.5 1" reads with a point whatever the machine's culture.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         EngineLoop.Frame();
+        CultureInfo.CurrentCulture = culture;
+        Assert.Equal(new Vector3(1, 0.5f, 1), box.transform.Find("npc").GetComponent<BoxCollider>().size);
         Transform body = npc.transform.Find("npc"), board = npc.transform.Find("function_board_prefab");
         Assert.True(body.gameObject.layer == 12 && body.tag == "NPC");
         Assert.NotNull(body.GetComponent<FakeShadow>());
@@ -353,6 +359,9 @@ public class CityTests : TestEnv
 
         source.GetComponent<Animation>().Play("run");
         EngineLoop.Run(3);
+        Assert.True(copy.GetComponent<Animation>().IsPlaying("run"));
+        // Past the first 1 s loop of the source, the copy still follows it.
+        EngineLoop.Run(45);
         Assert.True(copy.GetComponent<Animation>().IsPlaying("run"));
         source.GetComponent<Animation>().Stop();
         EngineLoop.Frame();

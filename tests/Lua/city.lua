@@ -6,8 +6,9 @@ function T.npcs(parent, cam)
     cs.AddFunctionBoardToNPC(npc, "City/Tex/board")
     local patrol = cs.LoadNonFunctionalNPC("City/NPC/npc", 0, 0, 0, 0, 1, 8, 20, parent, "City/Path/npc_path", 0.5, 0, 1, "walk", 1, 0, 0)
     local high = cs.LoadFunctionalNPC("City/NPC/npc", 5, 0, 0, 0, 1, 10, 20, parent, 3, 0, 0, "1 2 1")
+    local box = cs.LoadFunctionalNPC("City/NPC/npc", 5, 0, 0, 0, 1, 11, 20, parent, 1, 0, 0, "1 0.5 1")
     cs.AddDungeonNPC(parent, 9)
-    return npc, patrol, high
+    return npc, patrol, high, box
 end
 
 function T.remove_board(npc)
