@@ -5,6 +5,7 @@
  */
 using UnityEngine;
 using System.IO;
+using System.Globalization;
 
 public class DividTerrain : MonoBehaviour
 {
@@ -105,7 +106,7 @@ public class DividTerrain : MonoBehaviour
             for (int j = nStartColum; j <= nEndColum; ++j)
             {
                 Vector3 pos = m_kVertices[i * m_nDividPoints + j];
-                strVertices += string.Format("v {0} {1} {2}\n", pos.x, pos.y, pos.z);
+                strVertices += string.Format(CultureInfo.InvariantCulture, "v {0} {1} {2}\n", pos.x, pos.y, pos.z);
             }
         }
 
@@ -117,7 +118,7 @@ public class DividTerrain : MonoBehaviour
                 Vector2 uv = new Vector2();
                 uv.x = (float)j / (edges - 1);
                 uv.y = (float)i / (edges - 1);
-                strVertices += string.Format("vt {0} {1}\n", uv.x, uv.y);
+                strVertices += string.Format(CultureInfo.InvariantCulture, "vt {0} {1}\n", uv.x, uv.y);
             }
         }
 

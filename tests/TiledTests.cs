@@ -3,6 +3,7 @@
 // tiles (2,3), (10,10), (30,20), (20,35) of every chunk, tile (20,20) unreplaceable).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using TiledMap;
@@ -281,6 +282,9 @@ public class TiledTests : TestEnv
         Directory.CreateDirectory(Path.Combine(dir, "c:/obj"));
         string cwd = Directory.GetCurrentDirectory();
         Directory.SetCurrentDirectory(dir);
+        // OBJ numbers take a point whatever the machine's culture.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         try
         {
             GameObject ground = new GameObject("Ground");
@@ -300,6 +304,7 @@ public class TiledTests : TestEnv
         finally
         {
             Directory.SetCurrentDirectory(cwd);
+            CultureInfo.CurrentCulture = culture;
         }
     }
 }
