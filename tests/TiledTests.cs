@@ -72,8 +72,16 @@ public class TiledTests : TestEnv
         Assert.Contains(new Vector3(120f, 0f, 120f), Active("rock"));
 
         Lua("cs.SetTileManager(false)");
+        Assert.Empty(Active("tree"));
         EngineLoop.Frame();
         Assert.Null(GameObject.Find("Dynamic_Root"));
+    }
+
+    [Fact]
+    public void T7_LoadTilePlacesTheTilesItemsAtItsIndexTimesTheTileSize()
+    {
+        (Resources.Load("Tiled/tiled_data") as TiledData).LoadTile(2, 3);
+        Assert.Equal(new[] { new Vector3(4f, 0f, 6f) }, Active("tree"));
     }
 
     [Fact]
@@ -143,6 +151,12 @@ public class TiledTests : TestEnv
         Assert.Equal(new List<double> { 10000, 10000 }, Numbers(Lua("return cs.GetUserPropPosition(7)")));
         Assert.Empty(Lua("return cs.GetUserPropGameObject(7)") ?? new object[0]);
         Assert.False(city.activeSelf);
+
+        // A prop set to another tile overlaps there, and no longer where it was.
+        TileUserProps prop = new TileUserProps(new TiledUserPropData { m_xIndex = 1, m_zIndex = 1, m_eTiledItemSize = eTiledItemSize.eSize_1X1 });
+        prop.SetPos(10, 10);
+        Assert.True(prop.IsOverlap(10, 10, eTiledItemSize.eSize_1X1));
+        Assert.False(prop.IsOverlap(1, 1, eTiledItemSize.eSize_1X1));
     }
 
     [Fact]

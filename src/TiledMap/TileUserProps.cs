@@ -87,6 +87,7 @@ namespace TiledMap
         {
             m_xIndex = x;
             m_zIndex = z;
+            m_bound = _CreateBounds(new Vector3(x, 0f, z), m_eTiledItemSize);
         }
 
         public float GetX()

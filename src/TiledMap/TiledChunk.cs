@@ -81,7 +81,18 @@ namespace TiledMap
 
         public void UnLoadChunk()
         {
-            // Cull cannot run again until LoadChunk succeeds, because the node dictionary is gone.
+            // The loaded tiles give their objects back to the pool. Cull cannot run again until
+            // LoadChunk succeeds, because the node dictionary is gone.
+            if (m_kRunTimeNodes != null)
+            {
+                foreach (RunTimeTiledNode node in m_kRunTimeNodes.Values)
+                {
+                    if (node.IsLoaded())
+                    {
+                        node.UnLoadNode();
+                    }
+                }
+            }
             m_kRunTimeNodes = null;
             m_kTiledData = null;
             if (m_kTiledStaticProp != null)

@@ -187,11 +187,11 @@ namespace TiledMap
                 return;
             }
             // Here the node's indices select entries in m_kTiledItems. One prefab is created per
-            // index at (xIndex, 0, zIndex).
+            // index at the tile's position, its index times the tile size.
             for (int i = 0; i < node.m_nTiledItemIndex.Count; ++i)
             {
                 GameObject go = UnityEngine.Object.Instantiate(m_kTiledItems[node.m_nTiledItemIndex[i]].m_kTilePrefab) as GameObject;
-                go.transform.position = new Vector3(xIndex, 0.0f, zIndex);
+                go.transform.position = new Vector3(xIndex * TILE_X_SIZE, 0.0f, zIndex * TILE_Z_SIZE);
             }
         }
     }
