@@ -26,22 +26,26 @@ namespace Script {
  			string materialPath;
  			GameObject parent;
             trans = ObjectTranslator.FromState(L);
-            trans.GetByType(L, 1, out startX);
-            trans.GetByType(L, 2, out startZ);
-            trans.GetByType(L, 3, out endX);
-            trans.GetByType(L, 4, out endZ);
-            trans.GetByType(L, 5, out height);
-            trans.GetByType(L, 6, out materialPath);
-            trans.GetByType(L, 7, out parent);
+			try {
+				trans.GetByType(L, 1, out startX);
+				trans.GetByType(L, 2, out startZ);
+				trans.GetByType(L, 3, out endX);
+				trans.GetByType(L, 4, out endZ);
+				trans.GetByType(L, 5, out height);
+				trans.GetByType(L, 6, out materialPath);
+				trans.GetByType(L, 7, out parent);
 
-			Material mat = null;
-            if (materialPath != null)
-            {
-                mat = ResourceMgr.SyncLoadResource<Material>(materialPath,false,true) as Material;
-            }
+				Material mat = null;
+				if (materialPath != null)
+				{
+					mat = ResourceMgr.SyncLoadResource<Material>(materialPath,false,true) as Material;
+				}
 						
-			LineGeometry geometry = new LineGeometry(new Vector3(startX, height, startZ), new Vector3(endX, height, endZ), 1, 0.5f,0.5f, mat, parent);
-			return 0;
+				LineGeometry geometry = new LineGeometry(new Vector3(startX, height, startZ), new Vector3(endX, height, endZ), 1, 0.5f,0.5f, mat, parent);
+				return 0;
+			} catch (Exception e) {
+				return reportException(trans, L, e);
+			}
 		}
 		
 		public static void Reg(IntPtr L) {
