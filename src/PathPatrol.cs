@@ -129,7 +129,7 @@ class PathPatrol : MonoBehaviour
 
         cachedRenderers = gameObject.GetComponentsInChildren<Renderer>(true);
         // Negative intervals are clamped to 0.
-        interval = Mathf.Max(interval, 0.0f);
+        this.interval = Mathf.Max(interval, 0.0f);
         passedTime = 0.0f;
     }
 }

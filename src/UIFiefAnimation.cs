@@ -56,7 +56,7 @@ public class UIFiefAnimation : MonoBehaviour
         {
             index = m_kMovement.Count - 1;
             transform.localPosition = m_kMovement[index].position;
-            transform.localRotation = Quaternion.Euler(m_kRotation.x, m_kMovement[index].rotationY - 180, m_kRotation.z);
+            transform.localRotation = Quaternion.Euler(m_kRotation.x, m_kMovement[index - 1].rotationY - 180, m_kRotation.z);
             transform.localScale = m_kMovement[index].scale;
         }
 	}

@@ -142,6 +142,10 @@ namespace TiledMap
             if (m_kGo == null && m_hasView)
             {
                 m_kGo = tiledPool.GetUserProp(m_nResID, m_nID, m_nType, m_eTiledItemSize, m_kingdomIndex, m_level, m_nFiring, m_isDamage, m_nCsvID);
+                if (m_kGo == null)
+                {
+                    return;
+                }
                 float offset = 0f;
                 if (m_eTiledItemSize == eTiledItemSize.eSize_1X1)
                 {

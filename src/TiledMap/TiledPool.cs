@@ -142,6 +142,10 @@ namespace TiledMap
                 }
 
                 GameObject extraObj = LoadUserProp(propResID, id, iType);
+                if (extraObj == null)
+                {
+                    return null;
+                }
                 extraObj.transform.parent = m_kPropRootNode.transform;
                 RunTimeTiledGameObject extraProp = new RunTimeTiledGameObject(extraObj, itemSize, eTiledItemType.eTile_Props);
                 if (extraProp.GetKingdomController() != null)
@@ -161,6 +165,10 @@ namespace TiledMap
             }
 
             GameObject newObj = LoadUserProp(propResID, id, iType);
+            if (newObj == null)
+            {
+                return null;
+            }
             newObj.transform.parent = m_kPropRootNode.transform;
             pool = new List<RunTimeTiledGameObject>();
             RunTimeTiledGameObject newProp = new RunTimeTiledGameObject(newObj, itemSize, eTiledItemType.eTile_Props);
