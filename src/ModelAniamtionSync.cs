@@ -42,8 +42,9 @@ public class ModelAniamtionSync : MonoBehaviour
 				// Example: length 1.0, time 0.98, frame 0.033 at speed 1 gives 1.013 > 1.0, so the
 				// clip is about to end. A time under 0.033 means it has just wrapped. In both
 				// cases the copy stops, and it restarts the next frame. A looping clip's time keeps
-				// growing, so the time within the current cycle is compared.
-				float time = Mathf.Repeat (state.time, state.length);
+				// growing, so the time within the current cycle is compared (a clip of no length
+				// has no cycle).
+				float time = state.length > 0 ? Mathf.Repeat (state.time, state.length) : state.time;
 				if (time + (Time.deltaTime * state.speed) > state.length || time < Time.deltaTime * state.speed)
 				{
 					if (mSelfAnim.IsPlaying (state.name))
