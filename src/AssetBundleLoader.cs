@@ -31,7 +31,8 @@ public class AssetBundleLoader : IDisposable
     public T Load<T>(string assetName = null) where T : UnityEngine.Object
     {
         T ret = null;
-        _ab = LoadBundle();
+        if (_ab == null)
+            _ab = LoadBundle();
         if (_ab != null)
         {
             if (assetName == null)
@@ -46,7 +47,8 @@ public class AssetBundleLoader : IDisposable
     public T[] LoadAll<T>() where T : UnityEngine.Object
     {
         T[] ret = null;
-        _ab = LoadBundle();
+        if (_ab == null)
+            _ab = LoadBundle();
         if (_ab != null)
             ret = _ab.LoadAllAssets<T>();
 
@@ -56,7 +58,8 @@ public class AssetBundleLoader : IDisposable
     public UnityEngine.Object[] LoadAll()
     {
         UnityEngine.Object[] ret = null;
-        _ab = LoadBundle();
+        if (_ab == null)
+            _ab = LoadBundle();
         if (_ab != null)
             ret = _ab.LoadAllAssets();
 

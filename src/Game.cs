@@ -674,7 +674,9 @@ public class Game : MonoBehaviour
     }
     private void logListener(string condition, string stackTrace, LogType type)
     {
-        listLogs.Add(condition + "\n" + stackTrace + "\n");
+        // Kept only while StartLog's file logging drains them.
+        if (logEnabled)
+            listLogs.Add(condition + "\n" + stackTrace + "\n");
     }
     bool logEnabled = false;
     float lastSaveLogTime = 0;

@@ -116,14 +116,15 @@ public class GameCfgManager : Singleton<GameCfgManager>
             ClientLogUrl = cfgs[2];
         }
 
-        if (cfgs.Length > 3)
+        bool parsedFlag = false;
+        if (cfgs.Length > 3 && bool.TryParse(cfgs[3], out parsedFlag))
         {
-            DontShowDownloadConfirmDialog = bool.Parse(cfgs[3]);
+            DontShowDownloadConfirmDialog = parsedFlag;
         }
 
-        if (cfgs.Length > 4)
+        if (cfgs.Length > 4 && bool.TryParse(cfgs[4], out parsedFlag))
         {
-            DontShowLogo = bool.Parse(cfgs[4]);
+            DontShowLogo = parsedFlag;
         }
     }
 

@@ -166,7 +166,7 @@ class I18nResourcesMgr
         {
             return true;
         }
-        i18nName = string.Format("Assets/I18n/{0}/_Resources/{1}", _regionDir, name); 
+        i18nName = string.Format("Assets/I18n/{0}/_Resources/{1}", GetI18nDir(region), name); 
         i18nName = i18nName.Replace("/Recruit/", "/Recruit/Android/");
         string dir = System.IO.Path.GetDirectoryName(i18nName);
         if (System.IO.Directory.Exists(dir))

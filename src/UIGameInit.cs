@@ -66,6 +66,8 @@ public class UIGameInit : MonoBehaviour
 				{
 					m_FXGameObject = ResourceMgr.LoadUIResources ("UI/Prefab/UI_Logo_Prefab", false);
 					m_fFXTime = m_kSplashShowtime;
+					// A logo that fails to load is skipped.
+					_SkipShowLogo = m_FXGameObject == null;
 				}
 				//显示Login界面。
 				GameObject m_kPlaneLoginViewGo;

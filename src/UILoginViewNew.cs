@@ -645,13 +645,15 @@ public class UILoginViewNew : MonoBehaviour
 
 	void OnClickQQLogin(GameObject go)
 	{
-		this._CheckCanLogin();
+		if (!this._CheckCanLogin())
+			return;
 		Singleton<SdkInterface>.Instance().CallSdkMethod(SdkExtensionMethod.LoginAlternative, new object[] {"qq"});
 	}
 
 	void OnClickWeiXinLogin(GameObject go)
 	{
-		this._CheckCanLogin();
+		if (!this._CheckCanLogin())
+			return;
 		Singleton<SdkInterface>.Instance().CallSdkMethod(SdkExtensionMethod.LoginAlternative, new object[] {"wx"});
 	}
 
