@@ -45,10 +45,10 @@ public class HotBytesInfo
 
     public void Load(string filePath)
     {
+        FilePath = filePath;
         if (!File.Exists(filePath))
             return;
 
-        FilePath = filePath;
         HotBytesList.Clear();
         using (StreamReader sr = new StreamReader(filePath))
         {

@@ -130,7 +130,8 @@ public class HttpDownloader2 : IDisposable
             using (FileStream fs = new FileStream(tempFileFullPath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
             {             
                 DownloadedLength = fs.Length;
-                if (DownloadedLength < TotalLength)
+                // A TotalLength of -1 (no Content-Length in the HEAD response) downloads to the end.
+                if (DownloadedLength < TotalLength || TotalLength < 0)
                 {
                     //下载                                          
                     _CreateRequest(fs);
@@ -164,8 +165,11 @@ public class HttpDownloader2 : IDisposable
             }
             else if(errorCode == 0)
             {
-                // Code 5 marks a length mismatch that no exception from the request explained.
+                // Code 5 marks a length mismatch that no exception from the request explained. A
+                // file longer than TotalLength is deleted, so the next try starts from zero.
                 errorCode = 5;
+                if (DownloadedLength > TotalLength)
+                    File.Delete(tempFileFullPath);
             }           
 
             if (Success)
@@ -244,6 +248,12 @@ public class HttpDownloader2 : IDisposable
             _request.AddRange((int)DownloadedLength);         
 
             HttpWebResponse res = (HttpWebResponse)_request.GetResponse();
+            // A server that ignores the range sends the whole file, which replaces the partial one.
+            if (res.StatusCode != HttpStatusCode.PartialContent)
+            {
+                DownloadedLength = 0;
+                fs.SetLength(0);
+            }
             fs.Seek(DownloadedLength, SeekOrigin.Begin);
             using (Stream resStream = res.GetResponseStream())
             {
@@ -268,6 +278,8 @@ public class HttpDownloader2 : IDisposable
                 // length is 0 after the stream ends normally, or the size of the last unwritten
                 // chunk when stopped.
                 UnityEngine.Debug.Log(string.Format("[HttpDownloader] downloaded length: {0}, length: {1}.", DownloadedLength, length));
+                if (TotalLength < 0 && length == 0)
+                    TotalLength = DownloadedLength;
             }
         }
         catch (WebException e)
@@ -301,7 +313,7 @@ public class HttpDownloader2 : IDisposable
     {
         HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
         request.Method = "HEAD";
-        HttpWebResponse response = (HttpWebResponse)request.GetResponse();
-        return response.ContentLength;
+        using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
+            return response.ContentLength;
     }
 }
