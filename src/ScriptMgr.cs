@@ -62,6 +62,9 @@ public class ScriptMgr : Singleton<ScriptMgr>
         SafeLoadLuaScript("init");
 
         object[] rets = SafeLoadLuaScript(scriptBootstrap);
+        // A failed load is already handed to LuaErrorHandler.
+        if (rets == null)
+            return;
         m_scriptEntry = (LuaTable)rets[0];
 
         LuaFunction initFunction;

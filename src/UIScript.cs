@@ -396,8 +396,10 @@ public class UIScript : MonoBehaviour
 			return -1;
 		}
 		
-		UnityEngine.Coroutine coroutine = StartCoroutine(wait(sec, cb));
-		mapCoroutine[++coroutineIndex] = new System.WeakReference(coroutine);
+		// The routine is held weakly: the engine keeps it while it runs, unlike the Coroutine handle.
+		IEnumerator routine = wait(sec, cb);
+		StartCoroutine(routine);
+		mapCoroutine[++coroutineIndex] = new System.WeakReference(routine);
 		return coroutineIndex;
 	}
 	
@@ -414,8 +416,9 @@ public class UIScript : MonoBehaviour
 			return -1;
 		}
 		
-		UnityEngine.Coroutine coroutine = StartCoroutine(step(n, cb));
-		mapCoroutine[++coroutineIndex] = new System.WeakReference(coroutine);
+		IEnumerator routine = step(n, cb);
+		StartCoroutine(routine);
+		mapCoroutine[++coroutineIndex] = new System.WeakReference(routine);
 		return coroutineIndex;
 	}
 	
@@ -433,7 +436,7 @@ public class UIScript : MonoBehaviour
 			System.WeakReference wr = mapCoroutine[index];
 			if(null != wr && wr.IsAlive)
 			{
-				StopCoroutine(wr.Target as UnityEngine.Coroutine);
+				StopCoroutine(wr.Target as IEnumerator);
 			}
 			mapCoroutine.Remove(index);
 		}
