@@ -45,8 +45,7 @@ public class ClientLogUploader
     /// </summary>
     private Dictionary<int, LogInfomation> _pendingMap = new Dictionary<int, LogInfomation>();
     /// <summary>
-    /// Detail types already passed to Upload, recorded for every log type but only checked for
-    /// ECLT_GAMESTART_FLOW.
+    /// Detail types of ECLT_GAMESTART_FLOW already passed to Upload.
     /// </summary>
     private List<EClientDetailLogType> _gameInitStepList = new List<EClientDetailLogType>();
 
@@ -109,7 +108,8 @@ public class ClientLogUploader
         Game.Instance().StartCoroutine(_Upload(type, detailType));
 
         // The step is recorded even when the coroutine finds no content or the request fails.
-        _gameInitStepList.Add(detailType);
+        if (type == EClientLogType.ECLT_GAMESTART_FLOW)
+            _gameInitStepList.Add(detailType);
     }
 
     public void Upload(int type, int detailType = 0)
@@ -160,13 +160,13 @@ public class ClientLogUploader
                 Game.Instance().m_iUID,
                 Singleton<ConfigSystem>.Instance().GetInt(ConfigSystem.ConfigType.Account_PID),
                 Singleton<ConfigSystem>.Instance().GetInt(ConfigSystem.ConfigType.Account_GameServerID),
-                content,
+                Uri.EscapeDataString(content),
                 sign,
-                Hid,
-                LocalId,
-                Ticket,
+                Uri.EscapeDataString(Hid),
+                Uri.EscapeDataString(LocalId),
+                Uri.EscapeDataString(Ticket ?? string.Empty),
                 System.DateTime.Now.ToString("yyyyMMddHHmmss"),
-                logType == EClientLogType.ECLT_GAMESTART_FLOW ? "&device_info=" + DeviceInfo : string.Empty
+                logType == EClientLogType.ECLT_GAMESTART_FLOW ? "&device_info=" + Uri.EscapeDataString(DeviceInfo) : string.Empty
                 );
 
         return combinedUrl;

@@ -159,7 +159,7 @@ public class MessageDispatcher
     }
 }
 
-public class GameEventAttacher
+public class GameEventAttacher : System.IDisposable
 {
     public MessageDispatcher.GameEventFunc m_EventFunc;
     public int m_iEventType;
@@ -171,6 +171,15 @@ public class GameEventAttacher
         MessageDispatcher.Instance().RegeditEventFunc(iEventType, Func);
         m_EventFunc = Func;
         m_iEventType = iEventType;
+    }
+
+    // Release: the handler stops now, not when the finalizer runs.
+    public void Dispose()
+    {
+        System.GC.SuppressFinalize(this);
+        MessageDispatcher.Instance().UnRegeditEventFunc(m_iEventType, m_EventFunc);
+        m_EventFunc = null;
+        m_iEventType = 0;
     }
 
     ~GameEventAttacher()
