@@ -265,5 +265,13 @@ return t";
         Assert.Equal((double)CLIENT_INIT_ERROR_STATE.FailedToAnalyzeLua, Num(LuaEnv.Get("cs.GetClientInitErrorState()")));
         Singleton<ScriptMgr>.Instance().SafeLoadLuaScript("no_such_script");
         Assert.Contains("no_such_script", gi.LastErrorMsg2);
+
+        // An entry script that fails as it loads: the boot returns with the loader error.
+        Singleton<GameInit>.Release();
+        LuaEnv.WriteScript("main", "error('top')");
+        LuaEnv.Boot();
+        gi = Singleton<GameInit>.Instance();
+        Assert.Equal((int)CLIENT_INIT_ERROR_STATE.LuaLoaderError, gi.AnalyzeError);
+        Assert.Contains("top", gi.LastErrorMsg1);
     }
 }

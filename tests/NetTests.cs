@@ -321,6 +321,10 @@ public class NetTests : NetEnv
         MessageDispatcher.Instance().ProcessEvent(601);
         MessageDispatcher.Instance().UnRegeditMsgFunc(600, f);
         MessageDispatcher.Instance().ProcessMsg(600, new MemoryStream(new byte[] { 1 }));
+        // A released attacher's handler stops at once.
+        GameEventAttacher attacher = new GameEventAttacher(602, () => events++);
+        attacher.Dispose();
+        MessageDispatcher.Instance().ProcessEvent(602);
         Assert.Equal("hi", Encoding.UTF8.GetString(got));
         Assert.Equal(1, events);
         Assert.Equal(1, ((string)LuaValue("polled")).Length);

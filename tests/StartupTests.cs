@@ -74,6 +74,24 @@ public class StartupTests : TestEnv
         Assert.NotNull(LoginView());
     }
 
+    // A logo that fails to load (here missing from the resources) is skipped: the login view comes at once.
+    [Fact]
+    public void S9_MissingLogoGoesStraightToTheLoginView()
+    {
+        string from = Path.Combine(RepoRoot, "Resources"), res = Path.Combine(DataRoot, "Resources");
+        foreach (string f in Directory.GetFiles(from, "*", SearchOption.AllDirectories))
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(res + f.Substring(from.Length)));
+            File.Copy(f, res + f.Substring(from.Length));
+        }
+        File.Delete(Path.Combine(res, "UI/Prefab/UI_Logo_Prefab.prefab"));
+        EngineLoop.Init(res, DataRoot);
+        StartGame();
+        EngineLoop.Run(2);
+        Assert.True(Game.Instance().InitStartFlag);
+        Assert.True(LoginView().gameObject.activeSelf);
+    }
+
     // S3, S22, X14 and the acceptance: each state against the server, files downloaded, checked and
     // unpacked, Lua booted; a second run finds them and downloads nothing.
     [Fact]
@@ -144,6 +162,36 @@ public class StartupTests : TestEnv
         MessageHelper.Broadcast(MessageName.MN_RELOAD_LOGIN_VIEW);
         Assert.False(v.m_kBtnLogin.activeSelf);
         Assert.False(v.m_kBtnSelectServer.activeSelf);
+    }
+
+    // The HMT region finds a resource of the shared SM folder (the editor's layout: i18n.txt two
+    // folders above dataPath, Assets/I18n under the working folder).
+    [Fact]
+    public void S10_HmtRegionFindsSharedSmResources()
+    {
+        string i18n = Path.Combine(DataRoot, "Resources/External/i18n.txt"), cwd = Directory.GetCurrentDirectory();
+        Directory.CreateDirectory(Path.GetDirectoryName(i18n));
+        File.WriteAllText(i18n, "HMT");
+        foreach (string d in new[] { "zh_TW/ForceBuildInResource/_Resources", "zh_TW_HMT/ForceBuildInResource/_Resources", "zh_TW/_Resources/UI" })
+        {
+            Directory.CreateDirectory(Path.Combine(DataRoot, "Assets/I18n/" + d));
+        }
+        File.WriteAllText(Path.Combine(DataRoot, "Assets/I18n/zh_TW/_Resources/UI/Tex.png"), "");
+        EngineLoop.Init(Path.Combine(RepoRoot, "Resources"), Path.Combine(DataRoot, "x"));
+        Directory.SetCurrentDirectory(DataRoot);
+        string name = null;
+        try
+        {
+            I18nResourcesMgr.Init();
+            Assert.True(I18nResourcesMgr.GetResourceName("UI/Tex", ref name));
+        }
+        finally
+        {
+            Directory.SetCurrentDirectory(cwd);
+            File.Delete(i18n);
+            I18nResourcesMgr.Init();
+        }
+        Assert.Equal("Assets/I18n/zh_TW/_Resources/UI/Tex.png", name);
     }
 
     [Fact]
@@ -299,6 +347,8 @@ public class StartupTests : TestEnv
         EngineLoop.Frame();
         Input.SetKey(KeyCode.Escape, false);
         Assert.True(RunUntil(() => EngineLoop.QuitRequested, 5));
+        // File logging was never started: the log lines are not kept.
+        Assert.Empty((System.Collections.Generic.List<string>)typeof(Game).GetField("listLogs", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Game.Instance()));
     }
 
     [Fact]
@@ -342,6 +392,11 @@ public class StartupTests : TestEnv
         EngineLoop.Frame();
         Assert.Equal(0, AssetBundleLoader.RefCount);
         AssetBundleLoader.RefCountLimit = 50;
+        using (AssetBundleLoader loader = new AssetBundleLoader(Data("Config/local.uab")))
+        {
+            Assert.NotNull(loader.Load<TextAsset>("local"));
+            Assert.NotNull(loader.Load<TextAsset>("local"));
+        }
     }
 
     // X10: the local INI (here a downloaded copy) hides the agreement on the login view.
@@ -397,6 +452,12 @@ public class StartupTests : TestEnv
         Assert.Equal(cdn + Singleton<LocaleController>.Instance().GetCurrentLocale(true) + "/Android/", cfg.AssetBundlesUrl);
         Assert.Equal("http://127.0.0.1:18620/cmm_state", cfg.getUrl("cmm_state_url"));
         Assert.Equal("", cfg.getUrl("nothing"));
+
+        // A config of three lines, the last ending with a line break: the flags keep their defaults.
+        File.WriteAllText(Data("C.uab"), "{ \"C.txt\": \"http://127.0.0.1:18620/entrance\\r\\n0\\r\\nhttp://127.0.0.1:18620/log\\r\\n\" }");
+        Singleton<GameCfgManager>.Release();
+        Assert.False(Singleton<GameCfgManager>.Instance().DontShowDownloadConfirmDialog);
+        Singleton<GameCfgManager>.Release();
     }
 
     [Fact]
@@ -438,6 +499,64 @@ public class StartupTests : TestEnv
         Assert.True(d.Success);
         Assert.Equal(whole, File.ReadAllBytes(d.DownloadFileFullPath));
         Assert.False(File.Exists(d.DownloadFileFullPath + ".download"));
+
+        // A temp file longer than the archive (the remote file changed) is dropped, and the next try
+        // downloads it again.
+        File.Delete(d.DownloadFileFullPath);
+        File.WriteAllBytes(d.DownloadFileFullPath + ".download", whole.Concat(whole).ToArray());
+        d.Download(dir);
+        Assert.True(d.Success);
+        Assert.Equal(whole, File.ReadAllBytes(d.DownloadFileFullPath));
+
+        // The list saved where Load found none.
+        HotBytesInfo fresh = new HotBytesInfo();
+        fresh.Load(Path.Combine(dir, "local.txt"));
+        fresh.HotBytesList.Add(item);
+        fresh.Save();
+        Assert.Equal(item + "\n", File.ReadAllText(Path.Combine(dir, "local.txt")));
+    }
+
+    // A server that answers HEAD without a length and ignores ranges: the whole body, once, from byte 0.
+    [Fact]
+    public void S22_ServerWithoutLengthOrRanges()
+    {
+        byte[] body = System.Text.Encoding.ASCII.GetBytes("0123456789abcdef");
+        int gets = 0;
+        System.Net.Sockets.TcpListener listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        listener.Start();
+        new System.Threading.Thread(() =>
+        {
+            try
+            {
+                while (true)
+                {
+                    using (System.Net.Sockets.TcpClient c = listener.AcceptTcpClient())
+                    {
+                        System.Net.Sockets.NetworkStream s = c.GetStream();
+                        string req = "";
+                        byte[] buf = new byte[1024];
+                        for (int n = 1; n > 0 && !req.Contains("\r\n\r\n"); req += System.Text.Encoding.ASCII.GetString(buf, 0, n)) n = s.Read(buf, 0, buf.Length);
+                        bool get = req.StartsWith("GET");
+                        gets += get ? 1 : 0;
+                        byte[] head = System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nConnection: close\r\n" + (get ? "Content-Length: 16\r\n\r\n" : "\r\n"));
+                        s.Write(head, 0, head.Length);
+                        s.Write(body, 0, get ? body.Length : 0);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }) { IsBackground = true }.Start();
+        string dir = Data("dl");
+        Directory.CreateDirectory(dir);
+        File.WriteAllBytes(Path.Combine(dir, "pack.bin.download"), body.Take(4).ToArray());
+        HttpDownloader2 d = new HttpDownloader2("http://127.0.0.1:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port + "/pack.bin");
+        d.Download(dir);
+        listener.Stop();
+        Assert.True(d.Success);
+        Assert.Equal(body, File.ReadAllBytes(d.DownloadFileFullPath));
+        Assert.Equal(1, gets);
     }
 
     [Fact]
