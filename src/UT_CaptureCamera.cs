@@ -152,10 +152,9 @@ public class UT_CaptureCamera : MonoBehaviour
         Vector2 cutCenter;  //用于存放截图区域的左下角坐标
         cutCenter = new Vector2();
         cutCenter.x = Vp1.x;
-        // WorldToScreenPoint measures y from the bottom, so this turns the top edge into a
-        // distance from the screen top. Corners at (100,200) and (300,500) on a 1000-pixel-high
-        // screen give the rect (100,500,200,300).
-        cutCenter.y = Screen.height - Vp1.y - cutPos.y;
+        // WorldToScreenPoint and ReadPixels both measure y from the bottom. Corners at (100,200)
+        // and (300,500) give the rect (100,200,200,300).
+        cutCenter.y = Vp1.y;
 
         return new Rect(cutCenter.x, cutCenter.y, cutPos.x, cutPos.y);
     }

@@ -147,13 +147,25 @@ public class EffectTests : TestEnv
         plane.transform.localScale = Vector3.one * (2f / Screen.height);
         GameObject target = new GameObject("Target");
         target.transform.parent = plane.transform;
+        target.transform.localPosition = new Vector3(0, 100, 0);
+        // Each screen row shows its own number (red + 256 * green), counted from the bottom.
+        Texture2D rows = new Texture2D(1, Screen.height);
+        for (int y = 0; y < Screen.height; y++)
+        {
+            rows.SetPixel(0, y, new Color32((byte)y, (byte)(y >> 8), 0, 255));
+        }
+        Camera.onPostRender = c => Graphics.Blit(rows, c.targetTexture);
         FxEnv.Lua("fx", "capture", new GameObject("CaptureCamera"), target);
         EngineLoop.Frame();
+        Camera.onPostRender = null;
         object[] region = FxEnv.Lua("fx", "captured_texture", "region"), full = FxEnv.Lua("fx", "captured_texture", "full");
-        Vector3 size = ui.WorldToScreenPoint(plane.transform.TransformPoint(20, 10, 0)) - ui.WorldToScreenPoint(plane.transform.TransformPoint(-20, -10, 0));
+        Vector3 bottom = ui.WorldToScreenPoint(plane.transform.TransformPoint(-20, 90, 0));
+        Vector3 size = ui.WorldToScreenPoint(plane.transform.TransformPoint(20, 110, 0)) - bottom;
         Texture2D tex = (Texture2D)region[0];
         Assert.Equal((int)size.x, tex.width);
         Assert.Equal((int)size.y, tex.height);
+        Color32 row = tex.GetPixel(0, 0);
+        Assert.Equal((int)bottom.y, row.r + 256 * row.g);
         Assert.Equal(Screen.width, ((Texture2D)full[0]).width);
         Assert.Equal(Application.persistentDataPath + "/region.png", region[1]);
         Texture2D png = new Texture2D(1, 1);
