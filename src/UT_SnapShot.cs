@@ -66,6 +66,8 @@ public class  UT_SnapShot : MonoBehaviour
 			if(m_nCurR>=m_nParts)
 			{
                 Debug.Log("finished!!!!");
+                m_nCurR = m_nParts - 1;
+                m_nCurC = m_nParts - 1;
             }
                         this.GetComponent<Camera>().transform.position = m_SnapPos[m_nCurR, m_nCurC];
 
@@ -80,7 +82,7 @@ public class  UT_SnapShot : MonoBehaviour
         Debug.Log(strFile);
     }
 	
-	void LateUpdate () 
+	void OnPostRender () 
 	{
 		if(m_nFinishedC != m_nCurC || m_nFinishedR != m_nCurR)
 		{

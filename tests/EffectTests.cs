@@ -180,15 +180,31 @@ public class EffectTests : TestEnv
         try
         {
             Camera snap = Cam("Snap");
+            snap.depth = 10;
+            snap.backgroundColor = Color.blue;
             snap.gameObject.AddComponent<UT_SnapShot>();
             EngineLoop.Frame();
             Input.SetKey(KeyCode.P, true);
             EngineLoop.Frame();
             Input.SetKey(KeyCode.P, false);
+            // What the camera sees from the first cell, drawn in this frame, is what is saved.
+            snap.backgroundColor = Color.red;
             EngineLoop.Frame();
             Assert.Equal(new Vector3(6.25f, 20, 6.25f), snap.transform.position);
             Assert.True(png.LoadImage(File.ReadAllBytes("c:/png/00_.png")));
             Assert.Equal(1024, png.height);
+            Assert.Equal(Color.red, png.GetPixel(0, 0));
+            // Past the 16th cell the camera stays on the last one.
+            for (int i = 0; i < 16; i++)
+            {
+                Input.SetKey(KeyCode.P, true);
+                EngineLoop.Frame();
+                Input.SetKey(KeyCode.P, false);
+                EngineLoop.Frame();
+            }
+            Assert.Equal(new Vector3(43.75f, 20, 43.75f), snap.transform.position);
+            Assert.True(File.Exists("c:/png/33_.png"));
+            Assert.False(File.Exists("c:/png/40_.png"));
         }
         finally
         {

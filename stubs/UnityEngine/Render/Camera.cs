@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Camera: projection state and the real point/ray conversions (OpenGL
-// conventions, as Unity). Render draws nothing: it raises the render callbacks and clears the
-// target texture (or the screen buffer ReadPixels reads) to the background colour.
+// conventions, as Unity). Render draws nothing: it clears the target texture (or the screen buffer
+// ReadPixels reads) to the background colour between the render callbacks, the last of them the
+// camera's scripts' OnPostRender.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -198,6 +199,7 @@ namespace UnityEngine
                     else RenderTexture.ClearScreen(m_BackgroundColor);
                 }
                 if (onPostRender != null) onPostRender(this);
+                gameObject.SendMessage("OnPostRender", SendMessageOptions.DontRequireReceiver);
             }
             finally
             {
