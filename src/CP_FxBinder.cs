@@ -99,7 +99,7 @@ public class CP_FxBinder : MonoBehaviour
                 return Vector3.zero;
         }
 
-        Vector3 v = Vector3.RotateTowards(m_kTrans.forward * -1, m_kTrans.forward, angle, 0);
+        Vector3 v = Vector3.RotateTowards(m_kTrans.forward * -1, m_kTrans.forward, angle * Mathf.Deg2Rad, 0);
         return v;
     
     }
