@@ -125,8 +125,9 @@ public class FxRandomInScale : MonoBehaviour
 			setParent(fx);
 			//新粒子再定位和大小调整
 			randomDisplayFx(fx);
+			// Timed, so the copy still goes when a disable stops this coroutine while it waits.
+			Destroy(fx, interval);
 			yield return new WaitForSeconds(interval);
-			Destroy(fx);
 		}
 	}
 	

@@ -314,6 +314,12 @@ public class EffectTests : TestEnv
         root.SetActive(true);
         EngineLoop.Run(30);
         Assert.Equal(5, root.transform.childCount);
+        // Disabled while a copy is shown: that copy still goes.
+        root.SetActive(false);
+        EngineLoop.Run(10);
+        root.SetActive(true);
+        EngineLoop.Run(30);
+        Assert.Equal(5, root.transform.childCount);
     }
 
     [Fact]
