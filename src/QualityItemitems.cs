@@ -1,6 +1,6 @@
 /*
  * Switches groups of scene objects on or off for the current quality level. A group is shown when
- * the current level's enum value is at least the group's level, and hidden otherwise. Default
+ * the current level's enum value is at least the group's level, and hidden otherwise. NotSupport
  * counts as Low. Groups are handled in array order, so an object listed in several groups ends up
  * in the state set by the last of them.
  */
