@@ -47,6 +47,8 @@ class CP_CameraColliderTransparent : MonoBehaviour
         else {
             if (renderers == null) {
                 this.renderers = GetComponentsInChildren<Renderer>();
+            }
+            if (prevMatShaders == null) {
                 prevMatShaders = new System.Collections.Generic.Dictionary<Material, ShaderInfo>();
             }
             

@@ -1,5 +1,5 @@
 /*
- * Claims the static IsShaking flag at Start. Each frame it copies its own local position and
+ * Claims the static IsShaking flag when enabled. Each frame it copies its own local position and
  * rotation into static properties for other code to read, and it releases the flag on disable. A
  * second instance logs an error and stays idle.
  */
@@ -13,7 +13,7 @@ class FxShakeUiCamera : MonoBehaviour
     public static Vector3 ShakeLocalPosotion { get; private set; }
     public static Quaternion ShakeLocalRotation { get; private set; }
 
-    void Start()
+    void OnEnable()
     {
         if (IsShaking)
         {
@@ -38,10 +38,11 @@ class FxShakeUiCamera : MonoBehaviour
 
     void OnDisable()
     {
-        // Only the instance that claimed the flag at Start clears it.
+        // Only the instance that claimed the flag clears it, and claims it again when enabled.
         if (_shakeEnabled)
         {
             IsShaking = false;
+            _shakeEnabled = false;
         }
     }
 }
