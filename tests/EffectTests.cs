@@ -147,13 +147,25 @@ public class EffectTests : TestEnv
         plane.transform.localScale = Vector3.one * (2f / Screen.height);
         GameObject target = new GameObject("Target");
         target.transform.parent = plane.transform;
+        target.transform.localPosition = new Vector3(0, 100, 0);
+        // Each screen row shows its own number (red + 256 * green), counted from the bottom.
+        Texture2D rows = new Texture2D(1, Screen.height);
+        for (int y = 0; y < Screen.height; y++)
+        {
+            rows.SetPixel(0, y, new Color32((byte)y, (byte)(y >> 8), 0, 255));
+        }
+        Camera.onPostRender = c => Graphics.Blit(rows, c.targetTexture);
         FxEnv.Lua("fx", "capture", new GameObject("CaptureCamera"), target);
         EngineLoop.Frame();
+        Camera.onPostRender = null;
         object[] region = FxEnv.Lua("fx", "captured_texture", "region"), full = FxEnv.Lua("fx", "captured_texture", "full");
-        Vector3 size = ui.WorldToScreenPoint(plane.transform.TransformPoint(20, 10, 0)) - ui.WorldToScreenPoint(plane.transform.TransformPoint(-20, -10, 0));
+        Vector3 bottom = ui.WorldToScreenPoint(plane.transform.TransformPoint(-20, 90, 0));
+        Vector3 size = ui.WorldToScreenPoint(plane.transform.TransformPoint(20, 110, 0)) - bottom;
         Texture2D tex = (Texture2D)region[0];
         Assert.Equal((int)size.x, tex.width);
         Assert.Equal((int)size.y, tex.height);
+        Color32 row = tex.GetPixel(0, 0);
+        Assert.Equal((int)bottom.y, row.r + 256 * row.g);
         Assert.Equal(Screen.width, ((Texture2D)full[0]).width);
         Assert.Equal(Application.persistentDataPath + "/region.png", region[1]);
         Texture2D png = new Texture2D(1, 1);
@@ -168,15 +180,31 @@ public class EffectTests : TestEnv
         try
         {
             Camera snap = Cam("Snap");
+            snap.depth = 10;
+            snap.backgroundColor = Color.blue;
             snap.gameObject.AddComponent<UT_SnapShot>();
             EngineLoop.Frame();
             Input.SetKey(KeyCode.P, true);
             EngineLoop.Frame();
             Input.SetKey(KeyCode.P, false);
+            // What the camera sees from the first cell, drawn in this frame, is what is saved.
+            snap.backgroundColor = Color.red;
             EngineLoop.Frame();
             Assert.Equal(new Vector3(6.25f, 20, 6.25f), snap.transform.position);
             Assert.True(png.LoadImage(File.ReadAllBytes("c:/png/00_.png")));
             Assert.Equal(1024, png.height);
+            Assert.Equal(Color.red, png.GetPixel(0, 0));
+            // Past the 16th cell the camera stays on the last one.
+            for (int i = 0; i < 16; i++)
+            {
+                Input.SetKey(KeyCode.P, true);
+                EngineLoop.Frame();
+                Input.SetKey(KeyCode.P, false);
+                EngineLoop.Frame();
+            }
+            Assert.Equal(new Vector3(43.75f, 20, 43.75f), snap.transform.position);
+            Assert.True(File.Exists("c:/png/33_.png"));
+            Assert.False(File.Exists("c:/png/40_.png"));
         }
         finally
         {
@@ -286,6 +314,12 @@ public class EffectTests : TestEnv
         root.SetActive(true);
         EngineLoop.Run(30);
         Assert.Equal(5, root.transform.childCount);
+        // Disabled while a copy is shown: that copy still goes.
+        root.SetActive(false);
+        EngineLoop.Run(10);
+        root.SetActive(true);
+        EngineLoop.Run(30);
+        Assert.Equal(5, root.transform.childCount);
     }
 
     [Fact]
@@ -309,6 +343,12 @@ public class EffectTests : TestEnv
         EngineLoop.Frame();
         Near(new Vector3(10, 0, 3), binder.transform.position);
         Near(new Vector3(0, 90, 0), binder.transform.rotation.eulerAngles);
+        // Left is a quarter turn from behind: beside the target, not in front of it.
+        binder.SetTarget(target.transform, 2, false, EPosition.Left, EDirection.None);
+        EngineLoop.Frame();
+        Vector3 offset = binder.transform.position - target.transform.position;
+        Assert.Equal(2f, offset.magnitude, 4);
+        Assert.Equal(0f, Vector3.Dot(offset, target.transform.forward), 4);
     }
 
     [Fact]
