@@ -99,7 +99,8 @@ public class CP_FxBinder : MonoBehaviour
                 return Vector3.zero;
         }
 
-        Vector3 v = Vector3.RotateTowards(m_kTrans.forward * -1, m_kTrans.forward, angle * Mathf.Deg2Rad, 0);
+        // The angle turns the target's back about its up axis: 90 to its left, -90 to its right.
+        Vector3 v = Quaternion.AngleAxis(angle, m_kTrans.up) * (m_kTrans.forward * -1);
         return v;
     
     }

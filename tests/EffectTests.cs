@@ -343,12 +343,13 @@ public class EffectTests : TestEnv
         EngineLoop.Frame();
         Near(new Vector3(10, 0, 3), binder.transform.position);
         Near(new Vector3(0, 90, 0), binder.transform.rotation.eulerAngles);
-        // Left is a quarter turn from behind: beside the target, not in front of it.
+        // Left and Right are a quarter turn from behind: on the target's sides, not in front or behind.
         binder.SetTarget(target.transform, 2, false, EPosition.Left, EDirection.None);
         EngineLoop.Frame();
-        Vector3 offset = binder.transform.position - target.transform.position;
-        Assert.Equal(2f, offset.magnitude, 4);
-        Assert.Equal(0f, Vector3.Dot(offset, target.transform.forward), 4);
+        Near(target.transform.position - target.transform.right * 2, binder.transform.position);
+        binder.SetTarget(target.transform, 2, false, EPosition.Right, EDirection.None);
+        EngineLoop.Frame();
+        Near(target.transform.position + target.transform.right * 2, binder.transform.position);
     }
 
     [Fact]
