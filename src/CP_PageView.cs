@@ -7,19 +7,19 @@ public class CP_PageView : BS_MonoBehaviourBase
 	void Awake () 
     {
         OnAwake();
-        HandleEvents(true);
+        if (mPointView == null) mPointView = _mGo.GetComponent<CP_PointView>();
+        if (mArrowView == null) mArrowView = _mGo.GetComponent<CP_ArrowView>();
+        if (mSpringPanel == null) mSpringPanel = _mGo.GetComponent<SpringPanel>();
+        if (mGrid == null) mGrid = _mGo.GetComponent<UIGrid>();
+        if (mGrid == null) mGrid = _mGo.AddComponent<UIGrid>();
+        if (mProtoParent == null) mProtoParent = _mGo;
     }
 
     void Start()
     {
-        mPointView = mPointView ?? _mGo.GetComponent<CP_PointView>();
-        mArrowView = mArrowView ?? _mGo.GetComponent<CP_ArrowView>();
-        mSpringPanel = mSpringPanel ?? _mGo.GetComponent<SpringPanel>();
-        mGrid = mGrid ?? _mGo.GetComponent<UIGrid>() ?? _mGo.AddComponent<UIGrid>();
-        mProtoParent = mProtoParent ?? _mGo;
-
         mSpringPanel.enabled = false;
         _SetDragArea();
+        HandleEvents(true);
         _mStarted = true;
     }
 

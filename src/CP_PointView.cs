@@ -20,8 +20,9 @@ public class CP_PointView : BS_MonoBehaviourBase
         OnAwake();
         HandleEvents(true);
 
-        mGrid = mGrid ?? _mGo.GetComponent<UIGrid>() ?? _mGo.AddComponent<UIGrid>();
-        mOnePoint = mOnePoint ?? _mGo.GetComponentInChildren<CP_Point>();
+        if (mGrid == null) mGrid = _mGo.GetComponent<UIGrid>();
+        if (mGrid == null) mGrid = _mGo.AddComponent<UIGrid>();
+        if (mOnePoint == null) mOnePoint = _mGo.GetComponentInChildren<CP_Point>();
 
         _mPoints.Clear();
     }
@@ -60,7 +61,8 @@ public class CP_PointView : BS_MonoBehaviourBase
             {
                 go.name = _mPoints.Count.ToString();
 
-                CP_Point p = go.GetComponent<CP_Point>() ?? go.AddComponent<CP_Point>();
+                CP_Point p = go.GetComponent<CP_Point>();
+                if (p == null) p = go.AddComponent<CP_Point>();
                 if (p != null)
                 {
                     _mPoints.Add(p);
@@ -108,7 +110,7 @@ public class CP_PointView : BS_MonoBehaviourBase
 
     public void SetCount(int count)
     {
-        if (!_mStarted)
+        if (_mGo == null)
         {
             Awake();
         }

@@ -250,6 +250,28 @@ public class UiTests : TestEnv
         Assert.Equal(-200f, spring.target.x);
         Assert.Equal(EDir.Left, CP_PageView.GetOffsetDir(-5, 1));
         Assert.Equal(EDir.Up, CP_PageView.GetOffsetDir(1, 5));
+
+        // filled right after it is loaded, before its Start: one arrow click turns one page
+        GameObject early = Load("UI/Test/PageView");
+        CP_PageView earlyView = early.GetComponentInChildren<CP_PageView>();
+        earlyView.SetCount(3);
+        EngineLoop.Frame();
+        Assert.Equal(4, Find(early, "View").childCount);
+        Find(early, "Arrows/R").gameObject.SendMessage("OnClick");
+        Assert.Equal(-200f, earlyView.GetComponent<SpringPanel>().target.x);
+
+        // arrows on the page view's own object, not set in the inspector
+        GameObject own = new GameObject("Own");
+        own.AddComponent<SpringPanel>();
+        CP_ArrowView arrows = own.AddComponent<CP_ArrowView>();
+        arrows.mRightArrow = new GameObject("R");
+        CP_PageView ownView = own.AddComponent<CP_PageView>();
+        ownView.mProto = Add<UIWidget>("Page", own.transform).gameObject;
+        EngineLoop.Frame();
+        ownView.SetCount(2);
+        EngineLoop.Frame();
+        arrows.mRightArrow.SendMessage("OnClick");
+        Assert.Equal(-200f, own.GetComponent<SpringPanel>().target.x);
     }
 
     [Fact]
