@@ -1,9 +1,9 @@
 /*
  * One description row of an item tooltip. SetData hides the row and sets its offset to zero when
- * the text is empty. Otherwise it rebinds the label's font first so that the height is measured
- * with the correct font. It stores the height plus 15 as the spacing for the next row, puts the
- * divider 5 units below the text, and hides the divider on the row with index 4, one less than the
- * maximum item count.
+ * the text is empty. Otherwise it shows the row and rebinds the label's font first so that the
+ * height is measured with the correct font. It stores the height plus 15 as the spacing for the
+ * next row, puts the divider 5 units below the text, and hides the divider on the row with index
+ * 4, one less than the maximum item count.
  */
 using UnityEngine;
 
@@ -25,6 +25,7 @@ public class UIItemToolTipItem : MonoBehaviour {
             gameObject.SetActive(false);
             return;
         }
+        gameObject.SetActive(true);
         UILabelRebind rebind = m_kLabContent.gameObject.GetComponent<UILabelRebind>();
         if (rebind != null)
             rebind.getFont();

@@ -370,6 +370,11 @@ public class UiTests : TestEnv
             Step("mapped", game.UiCamera);
             EngineLoop.Frame();
             Step("components");
+            // the tooltip reused with one more row shows that row again
+            UIItemToolTip tip = UnityEngine.Object.FindObjectOfType<UIItemToolTip>();
+            tip.m_kListItem[1].m_kLabContent.text = "more";
+            tip.SetData();
+            Assert.True(tip.m_kListItem[1].gameObject.activeSelf);
             EngineLoop.Run(20);
             Step("followed");
         }
