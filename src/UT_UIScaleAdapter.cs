@@ -4,12 +4,14 @@ using System.Collections;
 public class UT_UIScaleAdapter : BS_MonoBehaviourBase
 {
     public UIRoot uiRoot;
+    Vector3 _mBaseScale;
     public float activeScale { get { return uiRoot != null ? 2f / uiRoot.activeHeight : 0.003125f; } }
     public float baseScale { get { return uiRoot != null ? 2f / uiRoot.manualHeight : 0.003125f; } }
 
     void Awake()
     {
         OnAwake();
+        _mBaseScale = _mTrans.localScale;
         HandleEvents(true);
     }
 
@@ -23,7 +25,7 @@ public class UT_UIScaleAdapter : BS_MonoBehaviourBase
         yield return null;
         yield return null;
 
-        uiRoot = uiRoot ?? NGUITools.FindInParents<UIRoot>(_mGo);
+        if (uiRoot == null) uiRoot = NGUITools.FindInParents<UIRoot>(_mGo);
 
         OnResolutionChanged();
     }
@@ -50,7 +52,7 @@ public class UT_UIScaleAdapter : BS_MonoBehaviourBase
         if (uiRoot != null)
         {
             float scale = activeScale / baseScale;
-            _mTrans.localScale = _mTrans.localScale * scale;
+            _mTrans.localScale = _mBaseScale * scale;
         }
     }
 }

@@ -132,6 +132,13 @@ public class UiTests : TestEnv
         Assert.Equal(1f, adapter.transform.localScale.x);
         EngineLoop.Frame();
         Assert.Equal(720f / 640f, adapter.transform.localScale.x, 4);
+        // a resize scales from the first size, not from the scaled one
+        Camera cam = Add<Camera>("Cam");
+        cam.gameObject.AddComponent<UICamera>();
+        EngineLoop.Frame();
+        Screen.SetSize(1280, 720);
+        EngineLoop.Frame();
+        Assert.Equal(1f, adapter.transform.localScale.x, 4);
     }
 
     [Fact]
