@@ -48,7 +48,8 @@ public class UIFontPool : MonoBehaviour
 
         for (int i = 0; i < RuntimeUIFontNames.Length; i++)
         {
-            UIFont font = ResourceMgr.LoadFont<GameObject>(RuntimeUIFontNames[i]).GetComponent<UIFont>();
+            GameObject fontGo = ResourceMgr.LoadFont<GameObject>(RuntimeUIFontNames[i]);
+            UIFont font = fontGo != null ? fontGo.GetComponent<UIFont>() : null;
 
             if (font != null)
                 mapUIFont[RuntimeUIFontNames[i]] = font;
