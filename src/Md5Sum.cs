@@ -77,7 +77,7 @@ public class Md5Sum
 		{
 			// FileMode.Open throws if the file does not exist; the catch below rethrows it as a
 			// plain Exception that keeps only the message.
-			using (FileStream file = new FileStream(fileName, System.IO.FileMode.Open))
+			using (FileStream file = new FileStream(fileName, System.IO.FileMode.Open, System.IO.FileAccess.Read))
 			{
 				return Md5Sum.Calc(file);
 			}

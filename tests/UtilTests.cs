@@ -21,6 +21,11 @@ public class UtilTests : TestEnv
         File.WriteAllText(path, "abc");
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Checksum.Calculate(path));
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5Sum.GetMD5HashFromFile(path));
+        // a file that a reader holds open (sharing reads only) hashes too
+        using (File.OpenRead(path))
+        {
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5Sum.GetMD5HashFromFile(path));
+        }
         // a byte below 0x10 keeps its leading zero
         Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", Md5Sum.Calc(""));
     }
