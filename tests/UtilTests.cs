@@ -54,6 +54,14 @@ public class UtilTests : TestEnv
         List<CommonJsonModel> items = m.GetCollection("d").GetCollection();
         Assert.Equal("3", items[1].GetValue("e"));
         Assert.Null(m.GetValue("zz"));
+
+        // an empty value, and string values holding commas, braces and brackets
+        var s = new CommonJsonModel("{\"e\":\"\",\"t\":\"a, {b\",\"u\":\"[c\"}");
+        Assert.True(s.IsValue("e"));
+        Assert.Null(s.GetModel("e"));
+        Assert.Equal(new[] { "e", "t", "u" }, s.GetKeys().ToArray());
+        Assert.Equal("a, {b", s.GetValue("t"));
+        Assert.Equal("[c", s.GetValue("u"));
     }
 
     [Fact]

@@ -10,7 +10,7 @@ namespace Zenbenex.Json {
         private bool isCollection;
         internal CommonJsonModel(string rawjson) {
             this.rawjson = rawjson;
-            if (string.IsNullOrEmpty(rawjson)) {
+            if (rawjson == null) {
                 throw new Exception("missing rawjson");
             }
             rawjson = rawjson.Trim();

@@ -50,16 +50,20 @@ namespace Zenbenex.Json {
             var sb = new StringBuilder();
             var bigCount = -1;
             var colCount = -1;
+            var inString = false;
+            var escaped = false;
             for (var i = 0; i < rawjson.Length; ++i) {
                 if (i == 0) { continue; }
                 if (i == rawjson.Length - 1) { continue; }
 
                 var c = rawjson[i];
-                if (c == '{') { ++bigCount; }
-                if (c == '}') { --bigCount; }
-                if (c == '[') { ++colCount; }
-                if (c == ']') { --colCount; }
-                if (c == ',' && bigCount == -1 && colCount == -1) {
+                if (c == '"' && !escaped) { inString = !inString; }
+                escaped = inString && c == '\\' && !escaped;
+                if (c == '{' && !inString) { ++bigCount; }
+                if (c == '}' && !inString) { --bigCount; }
+                if (c == '[' && !inString) { ++colCount; }
+                if (c == ']' && !inString) { --colCount; }
+                if (c == ',' && !inString && bigCount == -1 && colCount == -1) {
                     result.Add(sb.ToString());
                     sb = new StringBuilder();
                 }
