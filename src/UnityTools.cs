@@ -366,16 +366,16 @@ internal static class UnityTools
     {
         // Width is measured between the plane points of the rays through the left and right edge
         // middles of the viewport. Height is measured between the bottom-right and top-right
-        // corner rays. All four are intersected with the plane y = 0.
+        // corner rays. All four are intersected with the plane y = yPlaneHeight.
         Ray ray = camera.ViewportPointToRay(new Vector3(0, 0.5f, 0));
-        Vector3 nearmid = CalInsectionPosition(camera.transform.position, ray.direction, 0f);
+        Vector3 nearmid = CalInsectionPosition(camera.transform.position, ray.direction, yPlaneHeight);
         ray = camera.ViewportPointToRay(new Vector3(1, 0.5f, 0));
-        Vector3 farmid = CalInsectionPosition(camera.transform.position, ray.direction, 0f);
+        Vector3 farmid = CalInsectionPosition(camera.transform.position, ray.direction, yPlaneHeight);
 
         ray = camera.ViewportPointToRay(new Vector3(1, 0f, 0));
-        Vector3 nearbot = CalInsectionPosition(camera.transform.position, ray.direction, 0f);
+        Vector3 nearbot = CalInsectionPosition(camera.transform.position, ray.direction, yPlaneHeight);
         ray = camera.ViewportPointToRay(new Vector3(1, 1f, 0));
-        Vector3 fartop = CalInsectionPosition(camera.transform.position, ray.direction, 0f);
+        Vector3 fartop = CalInsectionPosition(camera.transform.position, ray.direction, yPlaneHeight);
 
         return new Vector2((farmid - nearmid).magnitude, (nearbot - fartop).magnitude);
     }
@@ -548,13 +548,13 @@ internal static class UnityTools
         while (trans != parent)
         {
             trans = trans.parent;
-            if (trans == null)
+            if (trans == null || trans == parent)
                 break;
             // Each step maps pos into the next parent's space by scaling with that transform's
             // localScale and adding its localPosition; rotation is not applied. The given parent's
-            // own scale and offset are included: child (1,0,0) under a parent with scale 2 at
-            // local (3,0,0) gives (5,0,0). If parent is not an ancestor, the walk ends at the
-            // root.
+            // own scale and offset are left out: child (1,0,0) under a transform with scale 2 at
+            // local (3,0,0) gives (1,0,0) relative to that transform and (5,0,0) relative to its
+            // parent. If parent is not an ancestor, the walk ends at the root.
             pos = Vector3.Scale(trans.localScale, pos) + trans.localPosition;
         }
         return pos;
@@ -692,10 +692,18 @@ internal static class UnityTools
         }
 
         // Type.GetType expects '+' for nested types, so dotted nested names are resolved step by
-        // step. The first segment must resolve on its own, and each later segment is looked up
-        // with GetNestedType, which by default finds public nested types only.
-        ret = System.Type.GetType(fileds[0]);
-        for(int i = 1; i < fileds.Length; ++i)
+        // step. Leading segments are joined until they name a type (the namespace and the outer
+        // type), and each later segment is looked up with GetNestedType, which by default finds
+        // public nested types only.
+        string outer = fileds[0];
+        int first = 1;
+        ret = System.Type.GetType(outer);
+        while(ret == null && first < fileds.Length - 1)
+        {
+            outer += "." + fileds[first++];
+            ret = System.Type.GetType(outer);
+        }
+        for(int i = first; i < fileds.Length; ++i)
         {
             // The error is logged only when a segment before the last is missing. A missing final
             // nested type, or a single-segment name that fails, returns null without logging.

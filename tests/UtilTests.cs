@@ -240,9 +240,11 @@ public class UtilTests : TestEnv
         body.transform.localPosition = new Vector3(1, 0, 0);
         head.transform.localPosition = new Vector3(0, 2, 0);
         Assert.Equal(new Vector3(1, 2, 0), UnityTools.CalcRelativePostion(root.transform, head.transform));
+        Assert.Equal(new Vector3(0, 2, 0), UnityTools.CalcRelativePostion(body.transform, head.transform));
         Assert.Equal(5f, UnityTools.GetHorizontalDistance(new Vector3(0, 9, 0), new Vector3(3, -4, 4)), 4);
         Assert.Equal(typeof(TkString), UnityTools.GetType("TkString"));
         Assert.Equal(typeof(ConfigSystem.ConfigType), UnityTools.GetType("ConfigSystem.ConfigType"));
+        Assert.Equal(typeof(Environment.SpecialFolder), UnityTools.GetType("System.Environment.SpecialFolder"));
     }
 
     [Fact]
@@ -263,6 +265,11 @@ public class UtilTests : TestEnv
         Assert.True(corners[1].z > corners[0].z);
         Assert.Equal(corners[0].z, box.min.z, 3);
         Assert.Equal(corners[3].x, box.max.x, 3);
+        // a plane halfway up to the camera is met at half the size
+        Vector2 size = UnityTools.CalFrustumIntersectSize(cam, 0);
+        Vector2 half = UnityTools.CalFrustumIntersectSize(cam, 5);
+        Assert.Equal(size.x / 2, half.x, 3);
+        Assert.Equal(size.y / 2, half.y, 3);
 
         Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), false);
         EngineLoop.Frame();
