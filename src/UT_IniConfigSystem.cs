@@ -122,7 +122,7 @@ public class UT_IniConfigSystem : Singleton<UT_IniConfigSystem>
     	string val;
     	if (Singleton<UT_IniConfigSystem>.Instance().Get(section, key, out val))
     	{
-    		return float.Parse(val);
+    		return float.Parse(val, System.Globalization.CultureInfo.InvariantCulture);
     	}
     	else
     	{

@@ -137,6 +137,26 @@ public class UtilTests : TestEnv
         Singleton<GameCfgManager>.Release();
     }
 
+    // X10: an INI float reads the same under a locale with a decimal comma.
+    [Fact]
+    public void IniFloatsReadTheSameInEveryLocale()
+    {
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Config"));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Config/f.uab"), "{ \"f.txt\": \"[a]\\r\\nscale=0.5\" }");
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Singleton<UT_IniConfigSystem>.Instance().Load("Config/f");
+            Assert.Equal(0.5f, Singleton<UT_IniConfigSystem>.Instance().GetFloatValue("a", "scale", 0f));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            Singleton<UT_IniConfigSystem>.Release();
+        }
+    }
+
     [Fact]
     public void DijkstraFindsShortestPathsAndSkipsBlockedEdges()
     {
