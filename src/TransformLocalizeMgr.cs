@@ -73,7 +73,7 @@ public class TransformLocalizeMgr : MonoBehaviour
             return;
         }
 
-        if (Application.isEditor)
+        if (Application.isEditor && mTransformDataList.Count == 0)
         {
             foreach (string sLanguage in SUPPORT_LANGUAGES)
             {
