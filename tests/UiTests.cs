@@ -132,6 +132,13 @@ public class UiTests : TestEnv
         Assert.Equal(1f, adapter.transform.localScale.x);
         EngineLoop.Frame();
         Assert.Equal(720f / 640f, adapter.transform.localScale.x, 4);
+        // a resize scales from the first size, not from the scaled one
+        Camera cam = Add<Camera>("Cam");
+        cam.gameObject.AddComponent<UICamera>();
+        EngineLoop.Frame();
+        Screen.SetSize(1280, 720);
+        EngineLoop.Frame();
+        Assert.Equal(1f, adapter.transform.localScale.x, 4);
     }
 
     [Fact]
@@ -250,6 +257,28 @@ public class UiTests : TestEnv
         Assert.Equal(-200f, spring.target.x);
         Assert.Equal(EDir.Left, CP_PageView.GetOffsetDir(-5, 1));
         Assert.Equal(EDir.Up, CP_PageView.GetOffsetDir(1, 5));
+
+        // filled right after it is loaded, before its Start: one arrow click turns one page
+        GameObject early = Load("UI/Test/PageView");
+        CP_PageView earlyView = early.GetComponentInChildren<CP_PageView>();
+        earlyView.SetCount(3);
+        EngineLoop.Frame();
+        Assert.Equal(4, Find(early, "View").childCount);
+        Find(early, "Arrows/R").gameObject.SendMessage("OnClick");
+        Assert.Equal(-200f, earlyView.GetComponent<SpringPanel>().target.x);
+
+        // arrows on the page view's own object, not set in the inspector
+        GameObject own = new GameObject("Own");
+        own.AddComponent<SpringPanel>();
+        CP_ArrowView arrows = own.AddComponent<CP_ArrowView>();
+        arrows.mRightArrow = new GameObject("R");
+        CP_PageView ownView = own.AddComponent<CP_PageView>();
+        ownView.mProto = Add<UIWidget>("Page", own.transform).gameObject;
+        EngineLoop.Frame();
+        ownView.SetCount(2);
+        EngineLoop.Frame();
+        arrows.mRightArrow.SendMessage("OnClick");
+        Assert.Equal(-200f, own.GetComponent<SpringPanel>().target.x);
     }
 
     [Fact]
@@ -348,6 +377,11 @@ public class UiTests : TestEnv
             Step("mapped", game.UiCamera);
             EngineLoop.Frame();
             Step("components");
+            // the tooltip reused with one more row shows that row again
+            UIItemToolTip tip = UnityEngine.Object.FindObjectOfType<UIItemToolTip>();
+            tip.m_kListItem[1].m_kLabContent.text = "more";
+            tip.SetData();
+            Assert.True(tip.m_kListItem[1].gameObject.activeSelf);
             EngineLoop.Run(20);
             Step("followed");
         }

@@ -21,6 +21,11 @@ public class UtilTests : TestEnv
         File.WriteAllText(path, "abc");
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Checksum.Calculate(path));
         Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5Sum.GetMD5HashFromFile(path));
+        // a file that a reader holds open (sharing reads only) hashes too
+        using (File.OpenRead(path))
+        {
+            Assert.Equal("900150983cd24fb0d6963f7d28e17f72", Md5Sum.GetMD5HashFromFile(path));
+        }
         // a byte below 0x10 keeps its leading zero
         Assert.Equal("d41d8cd98f00b204e9800998ecf8427e", Md5Sum.Calc(""));
     }
@@ -49,6 +54,14 @@ public class UtilTests : TestEnv
         List<CommonJsonModel> items = m.GetCollection("d").GetCollection();
         Assert.Equal("3", items[1].GetValue("e"));
         Assert.Null(m.GetValue("zz"));
+
+        // an empty value, and string values holding commas, braces and brackets
+        var s = new CommonJsonModel("{\"e\":\"\",\"t\":\"a, {b\",\"u\":\"[c\"}");
+        Assert.True(s.IsValue("e"));
+        Assert.Null(s.GetModel("e"));
+        Assert.Equal(new[] { "e", "t", "u" }, s.GetKeys().ToArray());
+        Assert.Equal("a, {b", s.GetValue("t"));
+        Assert.Equal("[c", s.GetValue("u"));
     }
 
     [Fact]
@@ -122,6 +135,26 @@ public class UtilTests : TestEnv
         EngineLoop.Frame();
         Assert.Equal(new Vector3(5, 0, 0), other.transform.localPosition);
         Singleton<GameCfgManager>.Release();
+    }
+
+    // X10: an INI float reads the same under a locale with a decimal comma.
+    [Fact]
+    public void IniFloatsReadTheSameInEveryLocale()
+    {
+        Directory.CreateDirectory(Path.Combine(Application.persistentDataPath, "Config"));
+        File.WriteAllText(Path.Combine(Application.persistentDataPath, "Config/f.uab"), "{ \"f.txt\": \"[a]\\r\\nscale=0.5\" }");
+        var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+        System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            Singleton<UT_IniConfigSystem>.Instance().Load("Config/f");
+            Assert.Equal(0.5f, Singleton<UT_IniConfigSystem>.Instance().GetFloatValue("a", "scale", 0f));
+        }
+        finally
+        {
+            System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            Singleton<UT_IniConfigSystem>.Release();
+        }
     }
 
     [Fact]
@@ -227,9 +260,11 @@ public class UtilTests : TestEnv
         body.transform.localPosition = new Vector3(1, 0, 0);
         head.transform.localPosition = new Vector3(0, 2, 0);
         Assert.Equal(new Vector3(1, 2, 0), UnityTools.CalcRelativePostion(root.transform, head.transform));
+        Assert.Equal(new Vector3(0, 2, 0), UnityTools.CalcRelativePostion(body.transform, head.transform));
         Assert.Equal(5f, UnityTools.GetHorizontalDistance(new Vector3(0, 9, 0), new Vector3(3, -4, 4)), 4);
         Assert.Equal(typeof(TkString), UnityTools.GetType("TkString"));
         Assert.Equal(typeof(ConfigSystem.ConfigType), UnityTools.GetType("ConfigSystem.ConfigType"));
+        Assert.Equal(typeof(Environment.SpecialFolder), UnityTools.GetType("System.Environment.SpecialFolder"));
     }
 
     [Fact]
@@ -250,6 +285,11 @@ public class UtilTests : TestEnv
         Assert.True(corners[1].z > corners[0].z);
         Assert.Equal(corners[0].z, box.min.z, 3);
         Assert.Equal(corners[3].x, box.max.x, 3);
+        // a plane halfway up to the camera is met at half the size
+        Vector2 size = UnityTools.CalFrustumIntersectSize(cam, 0);
+        Vector2 half = UnityTools.CalFrustumIntersectSize(cam, 5);
+        Assert.Equal(size.x / 2, half.x, 3);
+        Assert.Equal(size.y / 2, half.y, 3);
 
         Input.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 2f, 0), false);
         EngineLoop.Frame();
