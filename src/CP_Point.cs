@@ -14,13 +14,14 @@ public class CP_Point : BS_MonoBehaviourBase
         OnAwake();
         HandleEvents(true);
 
-        mSprite = mSprite ?? _mGo.GetComponent<UISprite>() ?? _mGo.AddComponent<UISprite>();
+        if (mSprite == null) mSprite = _mGo.GetComponent<UISprite>();
+        if (mSprite == null) mSprite = _mGo.AddComponent<UISprite>();
     }
 
     void Start()
     {
         BoxCollider boxCollider = _mGo.GetComponent<BoxCollider>();
-        boxCollider = boxCollider ?? _mGo.AddComponent<BoxCollider>();
+        if (boxCollider == null) boxCollider = _mGo.AddComponent<BoxCollider>();
         if (boxCollider != null)
         {
             boxCollider.size = mSprite.localSize;
