@@ -197,6 +197,17 @@ public class AudioPlayer
      **/
     void _releaseSourceInfo(AudioSourceInfo sourceInfo)
     {
+        foreach (AudioSourceInfo other in m_kAudioSourceInfoMap.Values)
+        {
+            // 别的音源也在用这个音频时，只放开自己
+            if (other != sourceInfo && sourceInfo._source.clip != null && other._source.clip == sourceInfo._source.clip)
+            {
+                sourceInfo._source.Stop();
+                sourceInfo._source.clip = null;
+                sourceInfo._clipInfo = null;
+                return;
+            }
+        }
         if (sourceInfo._clipInfo != null)
         {
             Release(sourceInfo._clipInfo._clipPath);
@@ -444,6 +455,7 @@ public class AudioPlayer
             return;
         }
         AudioClip clip = ResourceMgr.LoadAudioClip(clipName);
+        if (clip == null) return;
         m_kAudioClipInfoMap.Add(clipName, new AudioClipInfo(clip, clipName));
     }
 

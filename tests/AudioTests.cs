@@ -71,6 +71,21 @@ public class AudioTests : TestEnv
         Assert.True(AudioPlayer.Instance().IsPlaying(AUDIO_TYPE.AT_WARRIOR_TEMP));
     }
 
+    // A1/A3: a channel that leaves a clip another channel plays keeps that one playing; a clip that fails to load is not kept.
+    [Fact]
+    public void A1_A3_SharedClipAndFailedLoad()
+    {
+        FxEnv.Lua("audio", "play");
+        LuaEnv.Run("cs.PlaySound(2, 'Audio/a', true) cs.PlaySound(2, 'Audio/c', true)");
+        AudioSource[] ch = Channels();
+        Assert.True(ch[3].isPlaying);
+        Assert.Equal(AudioDataLoadState.Loaded, ch[3].clip.loadState);
+        Assert.Equal("c", ch[2].clip.name);
+
+        LuaEnv.Run("cs.LoadSound('') cs.PlaySound(1, '', false) cs.PlaySound(1, '', false)");
+        Assert.Null(ch[1].clip);
+    }
+
     [Fact]
     public void A7_ClickPlaysOnNguiClick()
     {
