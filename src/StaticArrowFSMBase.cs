@@ -6,7 +6,7 @@
 using UnityEngine;
 
 public class StaticArrowFSMBase : FSMState {
-	int m_nDamageLevel;
+	int m_nDamageLevel { get { return (m_kControl as StaticArrowNPC).m_nDamageLevel; } set { (m_kControl as StaticArrowNPC).m_nDamageLevel = value; } }
 	GameObject m_kEffect;
     private bool m_isNULLModel;
 

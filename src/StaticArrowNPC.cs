@@ -7,6 +7,7 @@ using UnityEngine;
 
 public class StaticArrowNPC : Unit
 {
+    public int m_nDamageLevel; // the damage stage, shared by both states
     public StaticArrowNPC(GameObject kGo, Warrior kGroup, int nIndex, EMILITYPE miliType, bool isNULLModel, bool initPosRot) 
         : base(kGo, kGroup, nIndex, miliType, initPosRot)
     {

@@ -490,6 +490,21 @@ public class BattleTests : TestEnv
         Assert.Equal(new Vector3(5, 0, 0), u.GetPos());
     }
 
+    // B12: a tower damaged while idle keeps its stage when it starts shooting: no second die01 or broken effect.
+    [Fact]
+    public void B12_TowerPlaysEachStageOnce()
+    {
+        Warrior t = Add(1, ESIDE.SIDE_BLUE, 5, 0, "_t", 2);
+        Add(2, ESIDE.SIDE_RED, -20, 0);
+        t.SetHP(60);
+        EngineLoop.Run(2);
+        Assert.Equal("die01", t.GetUnitAt(0).GetAnimationName());
+        Act(t, WarriorGroupAction.GA_TOWER_SHEJI, 2);
+        EngineLoop.Run(2);
+        Assert.Equal("longdist_attack", t.GetUnitAt(0).GetAnimationName());
+        Assert.Single(new List<Transform>(UnityEngine.Object.FindObjectsOfType<Transform>()).FindAll(x => x.name == "Fx_Scene_broken_T"));
+    }
+
     // B13: gates and walls show the same damage stages; a straight drop plays only the last.
     [Fact]
     public void B13_GateAndWallShowDamageStages()
