@@ -49,6 +49,8 @@ public class BulletThrow : MonoBehaviour {
         if (m_kTarget != null)
             m_kTrans.LookAt(m_kTarget);
 
+        if (m_kDummyNode == null)
+            return;
 
         m_kBullet.SetTrackingBullet(m_kDummyNode.position, m_kTrans, m_kFlyTime, m_kFlyHeight, m_kTrailFx, m_kCurve, m_kHitFx, null, false, 0, true, m_kOffset);
     }

@@ -560,6 +560,20 @@ public class BattleTests : TestEnv
         Assert.Equal(dummy, trail.transform.position);
     }
 
+    // B17: a thrower whose model has no Dummy starts without an error (it has nothing to throw from).
+    [Fact]
+    public void B17_ThrowerWithoutDummyStartsWithoutError()
+    {
+        GameObject th = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/Thrower"));
+        th.transform.Find("Model/Dummy").name = "Hand";
+        var errors = new List<string>();
+        Application.LogCallback log = (m, s, t) => { if (t == LogType.Exception) errors.Add(m); };
+        Application.logMessageReceived += log;
+        EngineLoop.Run(2);
+        Application.logMessageReceived -= log;
+        Assert.Empty(errors);
+    }
+
     // B18/B15: a volley of three bullets flies to the target; each hit effect ends after its hide time.
     [Fact]
     public void B18_MultiBulletFiresTheWholeVolley()
