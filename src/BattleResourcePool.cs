@@ -55,6 +55,10 @@ public class BattleResourcePool
             {
                 T obj = (T)freeList[0];
                 freeList.RemoveAt(0);
+                if (obj.GetType() == typeof(GameObject))
+                {
+                    (obj as GameObject).SetActive(true);
+                }
                 return obj;
             }
         }

@@ -673,6 +673,18 @@ public class BattleTests : TestEnv
         Assert.Null(GameObject.Find("ResourcePool"));
     }
 
+    // B22: an effect returned to the pool comes back active when asked for by the same name.
+    [Fact]
+    public void B22_EffectsAreReusedActive()
+    {
+        BattleResourcePool pool = new BattleResourcePool();
+        GameObject hit = pool.get_res_from_pool<GameObject>("Battle/Fx/hit");
+        pool.return_res_to_pool(new BattleResourcePool.PairInfo("Battle/Fx/hit", hit));
+        Assert.False(hit.activeSelf);
+        Assert.Same(hit, pool.get_res_from_pool<GameObject>("Battle/Fx/hit"));
+        Assert.True(hit.activeSelf);
+    }
+
     // B23: the extra-skill popup is tall for Chinese and Japanese, else wide, and destroyed after 1.5 s.
     [Fact]
     public void B23_ExtraSkillPopupSizesAndExpires()
