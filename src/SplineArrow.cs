@@ -148,7 +148,7 @@ class SplineArrow
                 float fBending = (float)(i * 2.0f / m_nSegmentCount);
                 if (fBending > 1.0f)
                 {
-                    fBending = (float)(m_nSegmentCount - i) / (float)m_nSegmentCount;
+                    fBending = (float)((m_nSegmentCount - i) * 2.0f / m_nSegmentCount);
                 }
 
                 if (Axis.e_XAxis == m_eBendingAxis)
@@ -178,7 +178,7 @@ class SplineArrow
                 float fBending = (float)(i * 2.0f / m_nSegmentCount);
                 if (fBending > 1.0f)
                 {
-                    fBending = (float)(m_nSegmentCount - i) / (float)m_nSegmentCount;
+                    fBending = (float)((m_nSegmentCount - i) * 2.0f / m_nSegmentCount);
                 }
 
                 if (Axis.e_XAxis == m_eBendingAxis)

@@ -638,7 +638,7 @@ public class BattleTests : TestEnv
         Assert.True(Until(() => center().y == -10f, 10));
     }
 
-    // B21: the spline arrow bends its middle node and rebuilds on the setters.
+    // B21: the spline arrow bends its middle node and rebuilds on the setters; a Bezier arrow's two middle nodes bend alike.
     [Fact]
     public void B21_SplineArrowFollowsItsEnds()
     {
@@ -654,6 +654,11 @@ public class BattleTests : TestEnv
         arrow.DestroySpline();
         EngineLoop.Run(1);
         Assert.Null(GameObject.Find("SplineArrow"));
+
+        new SplineArrow(Vector3.zero, new Vector3(9, 0, 0), 3, SplineArrow.Axis.e_YAxis, 1, 1, Spline.InterpolationMode.Bezier);
+        List<SplineNode> nodes = GameObject.Find("SplineArrow").GetComponent<Spline>().splineNodesArray;
+        Assert.Equal(2f, nodes[1].Position.y, 3);
+        Assert.Equal(2f, nodes[2].Position.y, 3);
     }
 
     // B22: a removed troop's models go back to the pool and serve the next troop.
