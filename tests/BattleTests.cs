@@ -593,7 +593,7 @@ public class BattleTests : TestEnv
         Assert.All(hits, h => Assert.True(h == null));
     }
 
-    // B19: a chain waits for its delay, jumps to the nearest target first, ends inactive and is reused.
+    // B19: a chain waits for its delay, jumps to the nearest target first, ends after delay and duration, inactive, and is reused.
     [Fact]
     public void B19_ChainLightningJumpsAndIsReused()
     {
@@ -611,6 +611,8 @@ public class BattleTests : TestEnv
         EngineLoop.Run(14);
         LineRenderer line = first.GetComponent<LineRenderer>();
         Assert.Equal(near.position + Vector3.up * 2, line.GetPosition(line.positionCount - 1));
+        EngineLoop.Run(11);
+        Assert.False(first.gameObject.activeSelf);
         Assert.True(Until(() => !ch.gameObject.activeSelf, 90));
         Assert.Same(ch, m_kBF.GetChainManager().get_free_chain("Battle/Fx/chain", 0, 0, 0, 0, 0, 0, 0, false));
     }
