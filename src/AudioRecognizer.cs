@@ -188,19 +188,19 @@ public class AudioRecognizer
 
     private static byte[] convertToBytes(AudioClip clip)
     {
-        float[] data = new float[clip.samples];
+        float[] data = new float[clip.samples * clip.channels];
 
         clip.GetData(data, 0);
 
-        short[] samples = new short[data.Length];
+        short[] samples = new short[clip.samples];
 
-        byte[] bytes = new byte[data.Length * 2];
+        byte[] bytes = new byte[clip.samples * 2];
 
         int rescaleFactor = 32767; //to convert float to Int16
 
-        for (int i = 0; i < data.Length; i++)
+        for (int i = 0; i < samples.Length; i++)
         {
-            samples[i] = (short)(data[i] * rescaleFactor);
+            samples[i] = (short)(data[i * clip.channels] * rescaleFactor); // first channel only: mono
 
             byte[] byteArr = new byte[2];
 

@@ -299,7 +299,7 @@ namespace Geometries
             render.sharedMaterial = new Material(Shader.Find(ms_shader));
             render.sharedMaterial.mainTexture = ResourceMgr.SyncLoadTexture(ms_arrow_path);
             render.sharedMaterial.renderQueue = ms_render_queue;
-            this.gameObject.transform.position.Set(0, 0, 0);
+            this.gameObject.transform.position = Vector3.zero;
             SingleCalcBound();
         }
 
