@@ -490,6 +490,21 @@ public class BattleTests : TestEnv
         Assert.Equal(new Vector3(5, 0, 0), u.GetPos());
     }
 
+    // B12: a tower damaged while idle keeps its stage when it starts shooting: no second die01 or broken effect.
+    [Fact]
+    public void B12_TowerPlaysEachStageOnce()
+    {
+        Warrior t = Add(1, ESIDE.SIDE_BLUE, 5, 0, "_t", 2);
+        Add(2, ESIDE.SIDE_RED, -20, 0);
+        t.SetHP(60);
+        EngineLoop.Run(2);
+        Assert.Equal("die01", t.GetUnitAt(0).GetAnimationName());
+        Act(t, WarriorGroupAction.GA_TOWER_SHEJI, 2);
+        EngineLoop.Run(2);
+        Assert.Equal("longdist_attack", t.GetUnitAt(0).GetAnimationName());
+        Assert.Single(new List<Transform>(UnityEngine.Object.FindObjectsOfType<Transform>()).FindAll(x => x.name == "Fx_Scene_broken_T"));
+    }
+
     // B13: gates and walls show the same damage stages; a straight drop plays only the last.
     [Fact]
     public void B13_GateAndWallShowDamageStages()
@@ -545,6 +560,20 @@ public class BattleTests : TestEnv
         Assert.Equal(dummy, trail.transform.position);
     }
 
+    // B17: a thrower whose model has no Dummy starts without an error (it has nothing to throw from).
+    [Fact]
+    public void B17_ThrowerWithoutDummyStartsWithoutError()
+    {
+        GameObject th = UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Battle/Thrower"));
+        th.transform.Find("Model/Dummy").name = "Hand";
+        var errors = new List<string>();
+        Application.LogCallback log = (m, s, t) => { if (t == LogType.Exception) errors.Add(m); };
+        Application.logMessageReceived += log;
+        EngineLoop.Run(2);
+        Application.logMessageReceived -= log;
+        Assert.Empty(errors);
+    }
+
     // B18/B15: a volley of three bullets flies to the target; each hit effect ends after its hide time.
     [Fact]
     public void B18_MultiBulletFiresTheWholeVolley()
@@ -564,7 +593,7 @@ public class BattleTests : TestEnv
         Assert.All(hits, h => Assert.True(h == null));
     }
 
-    // B19: a chain waits for its delay, jumps to the nearest target first, ends inactive and is reused.
+    // B19: a chain waits for its delay, jumps to the nearest target first, ends after delay and duration, inactive, and is reused.
     [Fact]
     public void B19_ChainLightningJumpsAndIsReused()
     {
@@ -582,6 +611,8 @@ public class BattleTests : TestEnv
         EngineLoop.Run(14);
         LineRenderer line = first.GetComponent<LineRenderer>();
         Assert.Equal(near.position + Vector3.up * 2, line.GetPosition(line.positionCount - 1));
+        EngineLoop.Run(11);
+        Assert.False(first.gameObject.activeSelf);
         Assert.True(Until(() => !ch.gameObject.activeSelf, 90));
         Assert.Same(ch, m_kBF.GetChainManager().get_free_chain("Battle/Fx/chain", 0, 0, 0, 0, 0, 0, 0, false));
     }
@@ -609,7 +640,7 @@ public class BattleTests : TestEnv
         Assert.True(Until(() => center().y == -10f, 10));
     }
 
-    // B21: the spline arrow bends its middle node and rebuilds on the setters.
+    // B21: the spline arrow bends its middle node and rebuilds on the setters; a Bezier arrow's two middle nodes bend alike.
     [Fact]
     public void B21_SplineArrowFollowsItsEnds()
     {
@@ -625,6 +656,11 @@ public class BattleTests : TestEnv
         arrow.DestroySpline();
         EngineLoop.Run(1);
         Assert.Null(GameObject.Find("SplineArrow"));
+
+        new SplineArrow(Vector3.zero, new Vector3(9, 0, 0), 3, SplineArrow.Axis.e_YAxis, 1, 1, Spline.InterpolationMode.Bezier);
+        List<SplineNode> nodes = GameObject.Find("SplineArrow").GetComponent<Spline>().splineNodesArray;
+        Assert.Equal(2f, nodes[1].Position.y, 3);
+        Assert.Equal(2f, nodes[2].Position.y, 3);
     }
 
     // B22: a removed troop's models go back to the pool and serve the next troop.
@@ -642,6 +678,18 @@ public class BattleTests : TestEnv
         m_kWarriors.RelaseResource();
         EngineLoop.Run(1);
         Assert.Null(GameObject.Find("ResourcePool"));
+    }
+
+    // B22: an effect returned to the pool comes back active when asked for by the same name.
+    [Fact]
+    public void B22_EffectsAreReusedActive()
+    {
+        BattleResourcePool pool = new BattleResourcePool();
+        GameObject hit = pool.get_res_from_pool<GameObject>("Battle/Fx/hit");
+        pool.return_res_to_pool(new BattleResourcePool.PairInfo("Battle/Fx/hit", hit));
+        Assert.False(hit.activeSelf);
+        Assert.Same(hit, pool.get_res_from_pool<GameObject>("Battle/Fx/hit"));
+        Assert.True(hit.activeSelf);
     }
 
     // B23: the extra-skill popup is tall for Chinese and Japanese, else wide, and destroyed after 1.5 s.
