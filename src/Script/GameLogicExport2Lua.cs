@@ -15,7 +15,7 @@ namespace Script
     {
         static int reportException(ObjectTranslator trans, IntPtr L, Exception e)
         {
-            trans.throwError(L, (object)e);
+            trans.throwError(L, e);
             return 0;
         }
 
@@ -673,7 +673,7 @@ namespace Script
         public static int LoadScene(System.IntPtr L)
         {
             ObjectTranslator translator = ObjectTranslator.FromState( L);
-            if ((Game.Instance() == null))
+            if (Game.Instance() == null)
             {
                 return 0;
             }
@@ -695,7 +695,7 @@ namespace Script
         [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
         public static int IsSceneCharCreate(System.IntPtr L)
         {
-            if ((Game.Instance().GetCurScene() == ELevel.LVL_CharCreate))
+            if (Game.Instance().GetCurScene() == ELevel.LVL_CharCreate)
             {
                 LuaDLL.lua_pushboolean(L, true);
                 return 1;
@@ -706,7 +706,7 @@ namespace Script
         [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
         public static int IsSceneCapital(System.IntPtr L)
         {
-            if ((Game.Instance().GetCurScene() == ELevel.LVL_Capital))
+            if (Game.Instance().GetCurScene() == ELevel.LVL_Capital)
             {
                 LuaDLL.lua_pushboolean(L, true);
                 return 1;
@@ -720,7 +720,7 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState( L);
             int scene;
             translator.GetByType<int>(L, 1, out scene);
-            if (((int)Game.Instance().GetCurScene() == scene))
+            if ((int)Game.Instance().GetCurScene() == scene)
             {
                 LuaDLL.lua_pushboolean(L, true);
                 return 1;
@@ -739,7 +739,7 @@ namespace Script
         [MonoPInvokeCallback(typeof(LuaInterface.LuaCSFunction))]
         public static int IsLoadingScene(System.IntPtr L)
         {
-            if ((Game.Instance().IsLoadingScene() == true))
+            if (Game.Instance().IsLoadingScene() == true)
             {
                 LuaDLL.lua_pushboolean(L, true);
                 return 1;
@@ -798,7 +798,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -847,7 +847,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -866,7 +866,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -886,7 +886,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -906,7 +906,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -926,7 +926,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -946,7 +946,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -965,7 +965,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -983,7 +983,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
         }
@@ -1102,7 +1102,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
 		}
@@ -1123,7 +1123,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
 		}
@@ -1154,7 +1154,7 @@ namespace Script
 			}
 			catch (System.Exception e)
 			{
-				translator.throwError(L, (object)e);
+				translator.throwError(L, e);
 				return 0;
 			}
 		}
@@ -1309,7 +1309,7 @@ namespace Script
 			}
 			catch (System.Exception e)
 			{
-				translator.throwError(L, (object)e);
+				translator.throwError(L, e);
 				return 0;
 			}
 		}
@@ -1330,7 +1330,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
 		}
@@ -1348,7 +1348,7 @@ namespace Script
             }
             catch (System.Exception e)
             {
-                translator.throwError(L, (object)e);
+                translator.throwError(L, e);
                 return 0;
             }
 		}
@@ -1614,11 +1614,11 @@ namespace Script
 			LuaDLL.lua_rawset(L, -3);
 			
 			LuaDLL.lua_pushstring(L, "TestConnection");
-			LuaDLL.lua_pushnumber(L, (int)(int)UnityEngine.Network.TestConnection());
+			LuaDLL.lua_pushnumber(L, (int)UnityEngine.Network.TestConnection());
 			LuaDLL.lua_rawset(L, -3);
 			
 			LuaDLL.lua_pushstring(L, "TestConnectionNAT");
-			LuaDLL.lua_pushnumber(L, (int)(int)UnityEngine.Network.TestConnectionNAT());
+			LuaDLL.lua_pushnumber(L, (int)UnityEngine.Network.TestConnectionNAT());
 			LuaDLL.lua_rawset(L, -3);
 			
 			LuaDLL.lua_pushstring(L, "GetAveragePing");
