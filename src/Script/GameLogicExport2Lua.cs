@@ -27,8 +27,8 @@ namespace Script
 			{
 				System.String typeName;
 				translator.GetByType<System.String>(L, 1, out typeName);
-				System.Type rObject = System.Type.GetType(typeName);
-				System.Reflection.MethodInfo method = rObject.GetMethod("Instance", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.FlattenHierarchy | System.Reflection.BindingFlags.Static);
+				System.Type type = System.Type.GetType(typeName);
+				System.Reflection.MethodInfo method = type.GetMethod("Instance", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.FlattenHierarchy | System.Reflection.BindingFlags.Static);
 				if (method != null)
 				{
 					object ret = method.Invoke(null, null);
@@ -106,17 +106,17 @@ namespace Script
 			{
                 System.String enumType;
                 translator.GetByType<System.String>(L, 1, out enumType);
-                System.Type ret = UnityTools.GetType(enumType);
-				string [] names = System.Enum.GetNames(ret);
-				System.Array array = System.Enum.GetValues(ret);
-				LuaStatic.NewTable(L, ret.Name);
+                System.Type type = UnityTools.GetType(enumType);
+				string [] names = System.Enum.GetNames(type);
+				System.Array values = System.Enum.GetValues(type);
+				LuaStatic.NewTable(L, type.Name);
 				LuaTable  table = (LuaTable)translator.getObject(L, -1);
 				LuaDLL.lua_pop(L, 1);
 				
 				for(int i = 0; i < names.Length; i++)
 				{
 					string name = names[i];
-					table[name] = array.GetValue(i);
+					table[name] = values.GetValue(i);
 				}
 				return 0;
 			}
@@ -134,16 +134,16 @@ namespace Script
 			{
 				System.String enumType;
 				translator.GetByType<System.String>(L, 1, out enumType);
-				System.Type ret = UnityTools.GetType(enumType);
+				System.Type type = UnityTools.GetType(enumType);
 
-				if( ret == null )
+				if( type == null )
 				{
 					UnityEngine.Debug.LogError("Fail to find enum:" + enumType );
 					return 0;
 				}
 
-				string[] names = System.Enum.GetNames(ret);
-				System.Array array = System.Enum.GetValues(ret);
+				string[] names = System.Enum.GetNames(type);
+				System.Array values = System.Enum.GetValues(type);
 				LuaDLL.lua_newtable(L);
 
 				for(int i = 0; i < names.Length; i++)
@@ -151,12 +151,12 @@ namespace Script
 					string name = names[i];
 					LuaDLL.lua_pushstring(L, name);
 
-					System.IConvertible value = (System.IConvertible)array.GetValue( i );
+					System.IConvertible value = (System.IConvertible)values.GetValue( i );
 					LuaDLL.lua_pushinteger(L, value.ToInt32(null));
 					LuaDLL.lua_rawset(L, -3);
 				}
 
-				string[] levels = ret.Name.Split(new char[]{'.'});
+				string[] levels = type.Name.Split(new char[]{'.'});
 				string enumName = levels[levels.Length-1];
 				LuaDLL.lua_setglobal(L, enumName);
 
@@ -753,9 +753,9 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState( L);
             try
             {
-                System.String _dt;
-                translator.GetByType<System.String>(L, 1, out _dt);
-                translator.PushByType<int>(L, _dt.Length);
+                System.String str;
+                translator.GetByType<System.String>(L, 1, out str);
+                translator.PushByType<int>(L, str.Length);
                 return 1;
             }
             catch (System.Exception e)
@@ -1248,9 +1248,9 @@ namespace Script
 			translator.GetByType<float>(L, 3, out ty);
 			
 			UnityEngine.Vector3 normal = trans.up;
-			float catheterCoefficientD = normal.x*trans.position.x + normal.y*trans.position.y + normal.z*trans.position.z;
+			float planeD = normal.x*trans.position.x + normal.y*trans.position.y + normal.z*trans.position.z;
 			
-			float tz = (catheterCoefficientD - normal.x*tx - normal.y*ty)/normal.z;
+			float tz = (planeD - normal.x*tx - normal.y*ty)/normal.z;
 			UnityEngine.Vector3 targetPos = new UnityEngine.Vector3(tx, ty, tz);
 			UnityEngine.Vector3 dir = targetPos - trans.position;
 			float angle = UnityEngine.Vector3.Angle(trans.forward, dir);
@@ -1655,9 +1655,9 @@ namespace Script
 		public static int SetCache(IntPtr L)
 		{
 			LuaInterface.ObjectTranslator translator = LuaInterface.ObjectTranslator.FromState(L);
-			bool flag = false;
-			translator.GetByType<System.Boolean>(L, 1, out flag);
-			ResourceMgr.NeedCache = flag;
+			bool needCache = false;
+			translator.GetByType<System.Boolean>(L, 1, out needCache);
+			ResourceMgr.NeedCache = needCache;
 			return 0;
 		}
 
