@@ -65,9 +65,9 @@ namespace Script {
                 Type type = UnityTools.GetTypeByName("SdkInterface");
                 MethodInfo info = type.GetMethod(nameStr_);
                 object obj = Singleton<SdkInterface>.Instance();
-                object[] empty = trans.popValues(L, 2);
-                object[] objArray = new object[] { intParam_, empty };
-                object ret = info.Invoke(obj, objArray);
+                object[] args = trans.popValues(L, 2);
+                object[] parameters = new object[] { intParam_, args };
+                object ret = info.Invoke(obj, parameters);
                 if (ret == null) {        //委托不返回参数时，ret为null
                     return 0;
                 }
