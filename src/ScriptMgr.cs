@@ -135,9 +135,7 @@ public class ScriptMgr : Singleton<ScriptMgr>
     {
         byte[] contents = LuaStatic.LoadFile(script);
 
-        object[] rets = m_scriptState.DoString(contents, script, null);
-
-        return rets;
+        return m_scriptState.DoString(contents, script, null);
     }
 
     public object CallLua(string functionName, params object[] pArgs)
@@ -257,7 +255,6 @@ public class ScriptMgr : Singleton<ScriptMgr>
 
     public int LuaGCCount()
     {
-        int count = LuaDLL.lua_gc(m_scriptState.L, LuaGCOptions.LUA_GCCOUNT, 0);
-        return count;
+        return LuaDLL.lua_gc(m_scriptState.L, LuaGCOptions.LUA_GCCOUNT, 0);
     }
 }
