@@ -29,7 +29,7 @@ public class UIEventListenerLua : MonoBehaviour
     /// <summary>
     /// One flag per event index from 0 to 10; index 9 is the built-up long press.
     /// </summary>
-    bool[] mListen = new bool[11];
+    bool[] mListen = new bool[(int)UIEventType.Max];
 
     private void OnDisable()
     {
@@ -40,12 +40,12 @@ public class UIEventListenerLua : MonoBehaviour
     /// Handlers read mFlag.key, so the component is expected to be obtained through Get, which sets
     /// mFlag.
     /// </summary>
-    void OnClick() { if (mListen[0]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] {mFlag.key, 0, gameObject }); }
-    void OnDoubleClick() { if (mListen[1]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 1, gameObject }); }
+    void OnClick() { if (mListen[(int)UIEventType.Click]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] {mFlag.key, (int)UIEventType.Click, gameObject }); }
+    void OnDoubleClick() { if (mListen[(int)UIEventType.DoubleClick]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.DoubleClick, gameObject }); }
     void OnPress(bool isPressed) 
     {
-        if (mListen[2]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 2, gameObject, isPressed});
-        if (mListen[9])
+        if (mListen[(int)UIEventType.Press]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.Press, gameObject, isPressed});
+        if (mListen[(int)UIEventType.LongPress])
         {
             // The deadline restarts on every press or release while long press is being listened
             // for.
@@ -63,11 +63,11 @@ public class UIEventListenerLua : MonoBehaviour
             }
         }        
     }
-    void OnDragStart() { if (mListen[3]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 3, gameObject }); }
+    void OnDragStart() { if (mListen[(int)UIEventType.DragStart]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.DragStart, gameObject }); }
     void OnDrag(Vector2 delta) 
     {
-        if (mListen[4]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 4, gameObject, delta.x, delta.y }); 
-        if(mListen[9])
+        if (mListen[(int)UIEventType.Drag]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.Drag, gameObject, delta.x, delta.y }); 
+        if(mListen[(int)UIEventType.LongPress])
         {
             // Any drag cancels a pending long press.
             m_PressState = PressState.Release;
@@ -77,11 +77,11 @@ public class UIEventListenerLua : MonoBehaviour
     /// <summary>
     /// Drag over and drag out send the other object in place of this one, while drop sends both.
     /// </summary>
-    void OnDragOver(GameObject go) { if (mListen[5]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 5, go }); }
-    void OnDragOut(GameObject go) { if (mListen[6]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 6, go }); }
-    void OnDragEnd() { if (mListen[7]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 7, gameObject }); }
-    void OnDrop(GameObject go) { if (mListen[8]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 8, gameObject, go }); }    
-    void OnSelect(bool status) { if (mListen[10]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 10, gameObject, status }); }    
+    void OnDragOver(GameObject go) { if (mListen[(int)UIEventType.DragOver]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.DragOver, go }); }
+    void OnDragOut(GameObject go) { if (mListen[(int)UIEventType.DragOut]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.DragOut, go }); }
+    void OnDragEnd() { if (mListen[(int)UIEventType.DragEnd]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.DragEnd, gameObject }); }
+    void OnDrop(GameObject go) { if (mListen[(int)UIEventType.Drop]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.Drop, gameObject, go }); }    
+    void OnSelect(bool status) { if (mListen[(int)UIEventType.Select]) Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.Select, gameObject, status }); }    
 
     /// <summary>
     /// 添加监听
@@ -97,9 +97,9 @@ public class UIEventListenerLua : MonoBehaviour
 
     void Update()
     {
-        if (mListen[9] && m_PressState == PressState.Press && m_fLongPressTime < Time.time)
+        if (mListen[(int)UIEventType.LongPress] && m_PressState == PressState.Press && m_fLongPressTime < Time.time)
         {
-            Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, 9, gameObject });
+            Singleton<ScriptMgr>.Instance().OnUiEvent(new object[] { mFlag.key, (int)UIEventType.LongPress, gameObject });
             // Moving to LongPress fires the event only once per press, until the next release and
             // press.
             m_PressState = PressState.LongPress;
