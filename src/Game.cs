@@ -110,13 +110,13 @@ public class Game : MonoBehaviour
         Caching.maximumAvailableDiskSpace = (300 * 1024 * 1024);
         /////////////////// 創建相機單例/////////////////////
 
-        GameObject result_2 = ResourceMgr.LoadUIResources("UI/Prefab/UI_CAMERA_Prefab");
-        if (result_2 == null)
+        GameObject uiCameraObject = ResourceMgr.LoadUIResources("UI/Prefab/UI_CAMERA_Prefab");
+        if (uiCameraObject == null)
         {
             Debug.LogError("fatal issue: UI_CAMERA_Prefab isn't found!");
         }
-        DontDestroyOnLoad(result_2);
-        UiCamera = result_2.GetComponent<Camera>();
+        DontDestroyOnLoad(uiCameraObject);
+        UiCamera = uiCameraObject.GetComponent<Camera>();
 
 
         //后置遮罩摄像机
@@ -290,7 +290,7 @@ public class Game : MonoBehaviour
     {
         JsonData jsonData = new JsonData();
         jsonData["channeltype"] = (int)Singleton<SdkInterface>.Instance().Data.ChannelType;
-        jsonData["version"] = (string)Singleton<GameInit>.Instance().BuildInVersion.VersionString;
+        jsonData["version"] = Singleton<GameInit>.Instance().BuildInVersion.VersionString;
 
         if (!string.IsNullOrEmpty(version))
         {
@@ -326,9 +326,9 @@ public class Game : MonoBehaviour
             yield return 0;
         }
 
-        int factor = Singleton<GameInit>.Instance().GetCurInitCount();
+        int initCount = Singleton<GameInit>.Instance().GetCurInitCount();
         yield return Singleton<GameInit>.Instance().Init();
-        if (factor != Singleton<GameInit>.Instance().GetCurInitCount())
+        if (initCount != Singleton<GameInit>.Instance().GetCurInitCount())
         {
             yield break;
         }
@@ -627,9 +627,9 @@ public class Game : MonoBehaviour
         }
     }
 
-    public void SendBattleException(int player_id, string battle_id, byte[] dada)
+    public void SendBattleException(int player_id, string battle_id, byte[] data)
     {
-        StartCoroutine(_SendBattleException(player_id, battle_id, dada));
+        StartCoroutine(_SendBattleException(player_id, battle_id, data));
     }
 
     #endregion
