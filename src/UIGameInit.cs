@@ -70,7 +70,7 @@ public class UIGameInit : MonoBehaviour
 					_SkipShowLogo = m_FXGameObject == null;
 				}
 				//显示Login界面。
-				GameObject m_kPlaneLoginViewGo;
+				GameObject loginViewGo;
 
 				if(Game.Instance().UseBuildInLogo)
 				{
@@ -78,19 +78,19 @@ public class UIGameInit : MonoBehaviour
 					// UIRoot's maximum height. The other path loads it through ResourceMgr.
 					Object prefab = Resources.Load("UI/Prefab/UI_Login_View");
 
-					m_kPlaneLoginViewGo = (GameObject)GameObject.Instantiate(prefab);
-					UIRoot uiRoot = m_kPlaneLoginViewGo.GetComponent<UIRoot>();
+					loginViewGo = (GameObject)GameObject.Instantiate(prefab);
+					UIRoot uiRoot = loginViewGo.GetComponent<UIRoot>();
 					if (uiRoot != null)
 						uiRoot.maximumHeight = 4000;
 					UnityEngine.Debug.Log("*** MJ ***, load internal ui login");
 				}
 				else
 				{
-					m_kPlaneLoginViewGo = ResourceMgr.LoadUIResources ("UI/Prefab/UI_Login_View", false);
+					loginViewGo = ResourceMgr.LoadUIResources ("UI/Prefab/UI_Login_View", false);
 				}
 
 
-				if (m_kPlaneLoginViewGo == null)
+				if (loginViewGo == null)
 				{
 					// If the login view fails to load, the state moves to Error, and Update
 					// returns at once on every later frame.
@@ -100,8 +100,8 @@ public class UIGameInit : MonoBehaviour
 				else
 				{
 					// The view stays hidden until the logo countdown ends.
-					m_kPlaneLoginViewGo.SetActive(false);
-					m_kPlaneLoginView = m_kPlaneLoginViewGo.GetComponent<UILoginViewNew>();
+					loginViewGo.SetActive(false);
+					m_kPlaneLoginView = loginViewGo.GetComponent<UILoginViewNew>();
 				}
 			}
 		}
