@@ -98,14 +98,14 @@ public class UILoginViewNew : MonoBehaviour
 		System.Text.StringBuilder sb_notice = new System.Text.StringBuilder();
         for(int i = 1; i < 5; ++i)
         {
-            string sn = GetLocalString("Notice" + i);
-            if (!sn.Equals("N/A"))
+            string notice = GetLocalString("Notice" + i);
+            if (!notice.Equals("N/A"))
             {
                 if (i > 1)
                 {
                     sb_notice.Append("\n");
                 }
-                sb_notice.Append(sn);
+                sb_notice.Append(notice);
             }
             else
             {
@@ -305,10 +305,10 @@ public class UILoginViewNew : MonoBehaviour
 		if (Singleton<GameInit>.Instance().IsAskingToConfirmDownload)
 		{
 			long needsize = Singleton<GameInit>.Instance().GetDownloadDesc().TotalDownloadableSize - Singleton<GameInit>.Instance().GetDownloadDesc().CurrentDownloadSize;
-			string ss = needsize / 1024 > 1024 ? "MB" : "KB";
-			double s = ((needsize * 1.0) / 1024) > 1024 ? (needsize * 1.0) / 1024 / 1024 : (needsize * 1.0) / 1024;
+			string unit = needsize / 1024 > 1024 ? "MB" : "KB";
+			double size = ((needsize * 1.0) / 1024) > 1024 ? (needsize * 1.0) / 1024 / 1024 : (needsize * 1.0) / 1024;
 			ShowMsgBox(string.Format(GetLocalString("NeedUpdateUab"),
-					string.Format("{0:N1}{1}", s, ss)), 
+					string.Format("{0:N1}{1}", size, unit)), 
 			           true, GetLocalString("Confirm"), onClickConfirmToDownload);
 		}
 		
@@ -685,10 +685,10 @@ public class UILoginViewNew : MonoBehaviour
 			{
 				if (!string.IsNullOrEmpty(line))
 				{
-					string[] ss = line.Split(splitChar);
-					if( ss.Length >= 2 && !m_kConstStrings.ContainsKey(ss[0]))
+					string[] fields = line.Split(splitChar);
+					if( fields.Length >= 2 && !m_kConstStrings.ContainsKey(fields[0]))
 					{
-						m_kConstStrings.Add(ss[0], ss[1]);
+						m_kConstStrings.Add(fields[0], fields[1]);
 					}
 				}
 			}
@@ -803,7 +803,7 @@ public class UILoginViewNew : MonoBehaviour
 			if (m_kAnnouncement == null)
 			{
 				m_kAnnouncement = ResourceMgr.SyncLoadResource("UI/Prefab/UI_Announcement");		// 公告
-				UIAnnouncement announcement = m_kAnnouncement.GetComponent<UIAnnouncement>() as UIAnnouncement;
+				UIAnnouncement announcement = m_kAnnouncement.GetComponent<UIAnnouncement>();
 				announcement.SetDefaultContent(GetLocalString("AnnoucementTitle"), GetLocalString("AnnoucementDefaultContent"));
 			}
 			m_kAnnouncement.SetActive(true);
@@ -958,19 +958,19 @@ public class UILoginViewNew : MonoBehaviour
     void OnUserAgreementChange()
     {
         bool bImGrey = !m_kToggleUserAgreement.value;
-        var _list = m_kBtnLogin.GetComponentsInChildren<UIWidget>();
-        if (_list != null)
+        var widgets = m_kBtnLogin.GetComponentsInChildren<UIWidget>();
+        if (widgets != null)
         {
-            for (int i = 0; i < _list.Length; ++i)
+            for (int i = 0; i < widgets.Length; ++i)
             {
-                _list[i].Greyed = bImGrey;
+                widgets[i].Greyed = bImGrey;
             }
         }
     }
 
 	void OnPhpResponseErr(int state)
 	{
-		if (state == 7)
+		if (state == (int)SYSLogin.LoginResponseState.STATE_ERR_TOO_MANY_ACCOUNT)
 		{
 			ShowMsgBox(GetLocalString("LoginFailManyAccount"), true, GetLocalString("Confirm"), HideMsgBox);
 		}
