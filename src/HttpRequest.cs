@@ -133,9 +133,9 @@ public class HttpRequest : IDisposable {
 	/// and two 3-second waits.
 	/// </summary>
 	public IEnumerator Send() {
-		int tmr = 0;
-		while (tmr < tryCount) {
-			++tmr;
+		int tries = 0;
+		while (tries < tryCount) {
+			++tries;
 			createRequest();
 			if (request == null) {
 				break;
@@ -161,8 +161,7 @@ public class HttpRequest : IDisposable {
         // string.
         TimeSpan t = DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1));
         int timestamp = Convert.ToInt32(t.TotalSeconds);
-        string tempart="?V="+timestamp.ToString();
-        return tempart;
+        return "?V="+timestamp.ToString();
       }
   }
 
