@@ -101,9 +101,9 @@ public class CdnStrategy
     /// </summary>
     static void _RoundFind()
     {
-        int num = (int)System.Enum.GetNames(typeof(CdnState)).GetLength(0) - 1;
+        int searchedStateCount = System.Enum.GetNames(typeof(CdnState)).GetLength(0) - 1;
 
-        for (int i = 0; i < num; i++)
+        for (int i = 0; i < searchedStateCount; i++)
         {
             if (_Find((CdnState)i, ref _currentCdn))
             {
