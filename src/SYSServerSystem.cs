@@ -8,11 +8,11 @@ public class OneServerInfo
     public int id;
     public string name;
     public int state;
-    public OneServerInfo(int p1, string p2, int p3)
+    public OneServerInfo(int id, string name, int state)
     {
-        this.id = p1;
-        this.name = p2;
-        this.state = p3;
+        this.id = id;
+        this.name = name;
+        this.state = state;
     }
 }
 
@@ -22,11 +22,11 @@ public class ConnectionInfo
     public int port;
     public int state;
     public ConnectionInfo() { }
-    public ConnectionInfo(string p1, int p2, int p3)
+    public ConnectionInfo(string host, int port, int state)
     {
-        this.host = p1;
-        this.port = p2;
-        this.state = p3;
+        this.host = host;
+        this.port = port;
+        this.state = state;
     }
     public void Set(string host, int port, int state)
     {
