@@ -66,8 +66,6 @@ public class SYSServerSystem : Singleton<SYSServerSystem>
         serverInfo.Clear();
         UnityEngine.Debug.Log(string.Format("ParseServerInfo: {0}", strInfo));
 
-        var tempServerInfo = serverInfo;
-
         var data = MiniJSON.jsonDecode(strInfo) as Hashtable;
         try
         {
@@ -80,16 +78,16 @@ public class SYSServerSystem : Singleton<SYSServerSystem>
             var gameServer = data["GameServer"] as ArrayList;
             foreach (var x in gameServer)
             {
-                var xx = x as Hashtable;
-                var id = Convert.ToInt32((double)xx["ID"]);
-                var name = xx["Name"] as string;
-                var st = Convert.ToInt32((double)xx["State"]);
+                var serverHt = x as Hashtable;
+                var id = Convert.ToInt32((double)serverHt["ID"]);
+                var name = serverHt["Name"] as string;
+                var st = Convert.ToInt32((double)serverHt["State"]);
 
                 if (state == 2) st = state;
 
                 var server = new OneServerInfo(id, name, st);
 
-                tempServerInfo[id] = server;
+                serverInfo[id] = server;
             }
 
             if (data.ContainsKey("res_url"))
