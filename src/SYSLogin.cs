@@ -202,7 +202,7 @@ public class SYSLogin : Singleton<SYSLogin>
     {
         Debug.Log("request login, type:" + nType + "|do_all_step:" + bDoAllSteps);
         var connInfo = Singleton<SYSServerSystem>.Instance().GetConnectionInfo();
-        if (connInfo.state == 2 && !Singleton<SYSServerSystem>.Instance().BeConnectLan)
+        if (connInfo.state == ConnectionState.Maintainance && !Singleton<SYSServerSystem>.Instance().BeConnectLan)
         {
             return;
         }

@@ -83,7 +83,7 @@ public class SYSServerSystem : Singleton<SYSServerSystem>
                 var name = serverHt["Name"] as string;
                 var st = Convert.ToInt32((double)serverHt["State"]);
 
-                if (state == 2) st = state;
+                if (state == ConnectionState.Maintainance) st = state;
 
                 var server = new OneServerInfo(id, name, st);
 
@@ -230,9 +230,9 @@ public class SYSServerSystem : Singleton<SYSServerSystem>
     {
 
         var connInfo = Singleton<SYSServerSystem>.Instance().GetConnectionInfo();
-        if (connInfo.state == 2)
+        if (connInfo.state == ConnectionState.Maintainance)
         {
-            Singleton<SYSServerSystem>.Instance().ResetServerState(2);
+            Singleton<SYSServerSystem>.Instance().ResetServerState(ConnectionState.Maintainance);
         }
         return GetServerList();
     }
