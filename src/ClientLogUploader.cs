@@ -153,7 +153,7 @@ public class ClientLogUploader
         string sign =
             Md5Sum.Calc(statType + ((int)detailType).ToString() + content);
 
-        string combinedUrl = string.Format("{0}?stat_type={1}&platform={2}&uid={3}&pid={4}&svrid={5}&stat_info={6}&sign={7}&hid={8}&localid={9}&ticket={10}&time={11}{12}",
+        return string.Format("{0}?stat_type={1}&platform={2}&uid={3}&pid={4}&svrid={5}&stat_info={6}&sign={7}&hid={8}&localid={9}&ticket={10}&time={11}{12}",
                 Singleton<GameCfgManager>.Instance().ClientLogUrl,
                 statType,
                 platform,
@@ -168,16 +168,13 @@ public class ClientLogUploader
                 System.DateTime.Now.ToString("yyyyMMddHHmmss"),
                 logType == EClientLogType.ECLT_GAMESTART_FLOW ? "&device_info=" + Uri.EscapeDataString(DeviceInfo) : string.Empty
                 );
-
-        return combinedUrl;
     }
 
     private int _GetMask(EClientLogType type, EClientDetailLogType detailType)
     {
         // Type 3 with detail 12 gives 3012; detail values must stay below 1000 for distinct pairs
         // to get distinct keys.
-        int mask = (int)type * 1000 + (int)detailType;
-        return mask;
+        return (int)type * 1000 + (int)detailType;
     }
 
 }

@@ -149,8 +149,7 @@ public class SYSLogin : Singleton<SYSLogin>
         Debug.Log("sendEnterGame accountID:" + req.accountID);
 
         var sourceMD5 = req.uid.ToString() + playerId.ToString() + key;
-        var md5 = Md5Sum.Calc(sourceMD5);
-        req.jsonParam = md5;
+        req.jsonParam = Md5Sum.Calc(sourceMD5);
 
         //开始传递玩家的手机信息
         JsonData json = new JsonData();

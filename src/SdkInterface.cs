@@ -84,8 +84,7 @@ public class SdkInterface : SdkInterfaceBase<SdkInterface>
 	{
 		if(methodName == SdkExtensionMethod.GetSubChannelId)
 		{
-			int nSubId = _CallSdkApiReturnInt("GetSubChannelId");
-			return nSubId;
+			return _CallSdkApiReturnInt("GetSubChannelId");
 		}
 	
 		// -1 is returned for every method except GetSubChannelId.
