@@ -1,9 +1,9 @@
 /*
  * Carries game messages over UDP to one endpoint, rep. Connect starts two threads. A read thread
  * listens for datagrams, and a handshake thread resends Sync until the read thread sees SyncAck
- * and sets synced. Send packs a two-byte type plus payload and hands it to U. Update hands the
- * bytes collected in dataBuffer to U and sends each chunk U returns, prefixed with the Data tag.
- * Recv unpacks what U yields. The synced and binded flags are shared between these threads.
+ * and sets synced. Send packs a two-byte type plus payload and hands it to rudp. Update hands the
+ * bytes collected in dataBuffer to rudp and sends each chunk rudp returns, prefixed with the Data tag.
+ * Recv unpacks what rudp yields. The synced and binded flags are shared between these threads.
  */
 using System;
 using System.Net;
@@ -31,13 +31,13 @@ namespace Net {
         /// </summary>
         bool binded = false;
 
-        Rudp U;
+        Rudp rudp;
 
         Action cbConnect;
         Thread threadConnect;
 
         public TransferUdp() {
-            U = new Rudp();
+            rudp = new Rudp();
         }
 
         /// <summary>
@@ -105,13 +105,13 @@ namespace Net {
                         continue;
                     }
                     
-                    var dst = buf[0];
+                    var dataType = buf[0];
                     if(synced) {
-                        if(dst == (byte)EDataType.Data && len > 1) {
+                        if(dataType == (byte)EDataType.Data && len > 1) {
                             // A payload that would push socketBuffer past 524288 bytes is dropped
                             // whole. For example, with 524000 bytes buffered, a 400-byte datagram
                             // (399 payload bytes) is discarded.
-                            if(524288 - socketBuffer.len >= len - 1) {
+                            if(BUFFER_SIZE - socketBuffer.len >= len - 1) {
                                 Array.Copy(buf, 1, socketBuffer.bt, socketBuffer.len, len - 1);
                                 socketBuffer.len += len - 1;
 
@@ -122,7 +122,7 @@ namespace Net {
                     } else {
                         // Before the handshake completes, only SyncAck is acted on, so Data
                         // datagrams are ignored until synced.
-                        if(dst == (byte)EDataType.SyncAck) {
+                        if(dataType == (byte)EDataType.SyncAck) {
                             synced = true;
                         }
                     }
@@ -198,18 +198,18 @@ namespace Net {
 
         public override void Send(int msgType, byte[] msg) {
             var buf = pack(msgType, msg);
-            U.Send(buf, buf.Length);
+            rudp.Send(buf, buf.Length);
         }
 
         public override void Update() {
-            // Once U reports Crashed, every Update reports an error and sends nothing.
-            if(U.Crashed) {
+            // Once rudp reports Crashed, every Update reports an error and sends nothing.
+            if(rudp.Crashed) {
                 error(new Exception("udp disconnect"));
                 return;
             }
 
             lock(dataBuffer) {
-                var ret = U.Update(dataBuffer.bt, dataBuffer.len);
+                var ret = rudp.Update(dataBuffer.bt, dataBuffer.len);
                 if(ret != null) {
                     for(int i = 0; i < ret.Count; ++i) {
                         //prepend data type byte
@@ -220,16 +220,16 @@ namespace Net {
                     }
                 }
 
-                // dataBuffer is emptied after each pass, so the same bytes are not handed to U a
+                // dataBuffer is emptied after each pass, so the same bytes are not handed to rudp a
                 // second time.
                 dataBuffer.len = 0;
             }
         }
 
         public override Message Recv() {
-            var btData = U.Recv();
+            var btData = rudp.Recv();
             if(btData == null) {
-                // Returns null whenever U yields nothing.
+                // Returns null whenever rudp yields nothing.
                 return null;
             }
 
