@@ -202,8 +202,8 @@ public class RemoteCtrl : MonoBehaviour
 		while(true)
 		{
 			// When true, the channel is closed and the coroutine exits permanently.
-			bool en = (int)Singleton<GameInit>.Instance().State > (int)CLIENT_INIT_STATE.InitSystem && !Singleton<SYSServerSystem>.Instance().BeConnectLan;
-			if(en)
+			bool closeChannel = (int)Singleton<GameInit>.Instance().State > (int)CLIENT_INIT_STATE.InitSystem && !Singleton<SYSServerSystem>.Instance().BeConnectLan;
+			if(closeChannel)
 			{
 				if(netConnected)
 					disposeNet();
