@@ -149,8 +149,7 @@ public class SYSLogin : Singleton<SYSLogin>
         Debug.Log("sendEnterGame accountID:" + req.accountID);
 
         var sourceMD5 = req.uid.ToString() + playerId.ToString() + key;
-        var md5 = Md5Sum.Calc(sourceMD5);
-        req.jsonParam = md5;
+        req.jsonParam = Md5Sum.Calc(sourceMD5);
 
         //开始传递玩家的手机信息
         JsonData json = new JsonData();
@@ -202,7 +201,7 @@ public class SYSLogin : Singleton<SYSLogin>
     {
         Debug.Log("request login, type:" + nType + "|do_all_step:" + bDoAllSteps);
         var connInfo = Singleton<SYSServerSystem>.Instance().GetConnectionInfo();
-        if (connInfo.state == 2 && !Singleton<SYSServerSystem>.Instance().BeConnectLan)
+        if (connInfo.state == ConnectionState.Maintainance && !Singleton<SYSServerSystem>.Instance().BeConnectLan)
         {
             return;
         }

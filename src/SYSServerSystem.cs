@@ -8,11 +8,11 @@ public class OneServerInfo
     public int id;
     public string name;
     public int state;
-    public OneServerInfo(int p1, string p2, int p3)
+    public OneServerInfo(int id, string name, int state)
     {
-        this.id = p1;
-        this.name = p2;
-        this.state = p3;
+        this.id = id;
+        this.name = name;
+        this.state = state;
     }
 }
 
@@ -22,11 +22,11 @@ public class ConnectionInfo
     public int port;
     public int state;
     public ConnectionInfo() { }
-    public ConnectionInfo(string p1, int p2, int p3)
+    public ConnectionInfo(string host, int port, int state)
     {
-        this.host = p1;
-        this.port = p2;
-        this.state = p3;
+        this.host = host;
+        this.port = port;
+        this.state = state;
     }
     public void Set(string host, int port, int state)
     {
@@ -66,8 +66,6 @@ public class SYSServerSystem : Singleton<SYSServerSystem>
         serverInfo.Clear();
         UnityEngine.Debug.Log(string.Format("ParseServerInfo: {0}", strInfo));
 
-        var tempServerInfo = serverInfo;
-
         var data = MiniJSON.jsonDecode(strInfo) as Hashtable;
         try
         {
@@ -80,16 +78,16 @@ public class SYSServerSystem : Singleton<SYSServerSystem>
             var gameServer = data["GameServer"] as ArrayList;
             foreach (var x in gameServer)
             {
-                var xx = x as Hashtable;
-                var id = Convert.ToInt32((double)xx["ID"]);
-                var name = xx["Name"] as string;
-                var st = Convert.ToInt32((double)xx["State"]);
+                var serverHt = x as Hashtable;
+                var id = Convert.ToInt32((double)serverHt["ID"]);
+                var name = serverHt["Name"] as string;
+                var st = Convert.ToInt32((double)serverHt["State"]);
 
-                if (state == 2) st = state;
+                if (state == ConnectionState.Maintainance) st = state;
 
                 var server = new OneServerInfo(id, name, st);
 
-                tempServerInfo[id] = server;
+                serverInfo[id] = server;
             }
 
             if (data.ContainsKey("res_url"))
@@ -232,9 +230,9 @@ public class SYSServerSystem : Singleton<SYSServerSystem>
     {
 
         var connInfo = Singleton<SYSServerSystem>.Instance().GetConnectionInfo();
-        if (connInfo.state == 2)
+        if (connInfo.state == ConnectionState.Maintainance)
         {
-            Singleton<SYSServerSystem>.Instance().ResetServerState(2);
+            Singleton<SYSServerSystem>.Instance().ResetServerState(ConnectionState.Maintainance);
         }
         return GetServerList();
     }
