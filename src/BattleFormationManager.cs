@@ -135,7 +135,7 @@ public class BattleFormationManager
         {
             if (m_kAllFormations[i].id == formID)
             {
-                int retValue = (int)level >= 3 ? m_kAllFormations[i].highCount :
+                int retValue = level >= QualityLevel.High ? m_kAllFormations[i].highCount :
                                 level == QualityLevel.Medium ? m_kAllFormations[i].mediumCount : m_kAllFormations[i].lowCount;
                 return Mathf.Max(1, retValue);
             }
@@ -291,8 +291,7 @@ public class BattleFormationManager
     private void _InitForms()
     {
         m_kForms = new Dictionary<eWarriorFormState, BattleFormation>();
-        BattleFormation kFormAttack = _LoadAttackForm();
-        m_kForms.Add(eWarriorFormState.Form_Attack, kFormAttack);
+        m_kForms.Add(eWarriorFormState.Form_Attack, _LoadAttackForm());
     }
 
     //攻击阵型
@@ -322,8 +321,7 @@ public class BattleFormationManager
     //移动阵型
     private BattleFormation _LoadMoveForm()
     {
-        BattleFormation kFormat = new BattleFormation();
-        return kFormat;
+        return new BattleFormation();
     }
 
     public void RegisterWarrior(ESIDE side, Warrior warrior)
