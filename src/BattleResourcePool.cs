@@ -64,9 +64,7 @@ public class BattleResourcePool
         }
 
         
-        T retValue = ResourceMgr.SyncLoadResource<T>(res_name, instantiate, false);
-
-        return retValue;
+        return ResourceMgr.SyncLoadResource<T>(res_name, instantiate, false);
     }
 
     public void return_res_to_pool(PairInfo p)
