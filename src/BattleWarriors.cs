@@ -192,8 +192,8 @@ public class BattleWarriors
             foreach (int id in m_kWarriors.Keys)
             {
                 pos_array[i] = m_kWarriors[id].GlobalID;
-                float temp = m_kWarriors[id].Side == ESIDE.SIDE_RED ? behindCenterValue : behindCenterValue * -0.2f;
-                Vector3 v = UnityTools.GetUIPosition(new Vector3(m_kWarriors[id].GetPosX(), 0, m_kWarriors[id].GetPosZ()) + Vector3.up * up_head + Vector3.left * temp);
+                float behindOffset = m_kWarriors[id].Side == ESIDE.SIDE_RED ? behindCenterValue : behindCenterValue * -0.2f;
+                Vector3 v = UnityTools.GetUIPosition(new Vector3(m_kWarriors[id].GetPosX(), 0, m_kWarriors[id].GetPosZ()) + Vector3.up * up_head + Vector3.left * behindOffset);
                 pos_array[i + 1] = v.x;
                 pos_array[i + 2] = v.y;
                 i += 3;
