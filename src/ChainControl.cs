@@ -61,21 +61,21 @@ public class ChainControl : MonoBehaviour {
                 _last_jump_time = Time.time;
                 int idx = 0;
                 if (!jump_by_index) {
-                    float distance = float.MaxValue;
+                    float minSqrDist = float.MaxValue;
                     for (int i = 0; i < paths.Count; i++) {
-                        float dt = (paths[i].position - start.position).sqrMagnitude;
-                        if (dt < distance) {
-                            distance = dt;
+                        float sqrDist = (paths[i].position - start.position).sqrMagnitude;
+                        if (sqrDist < minSqrDist) {
+                            minSqrDist = sqrDist;
                             idx = i;
                         }
                     }
                 }
                 for (int i = 0; i < 2; i++) {
                     if (!fxs[i].IsActive()) {
-                        float displacemnt = displacement;
+                        float displace = displacement;
                         float width = width_scale;
-                        Game.Instance().GetBattlefield().GetChainManager().GetRecaculateValue(res_path, (start.position - paths[idx].position).magnitude, ref displacemnt, ref width);
-                        fxs[i].Set(start, paths[idx], displacemnt, width);
+                        Game.Instance().GetBattlefield().GetChainManager().GetRecaculateValue(res_path, (start.position - paths[idx].position).magnitude, ref displace, ref width);
+                        fxs[i].Set(start, paths[idx], displace, width);
                         fxs[i].SetActive();
                         break;
                     }
