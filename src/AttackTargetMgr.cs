@@ -98,7 +98,7 @@ public class AttackTargetMgr
         /// <returns></returns>
         public bool GetMyTarget(int nUnitAttacker, out Vector3 kTargetPos)
         {
-            if (!findExitTarget(nUnitAttacker, out kTargetPos))
+            if (!findExistingTarget(nUnitAttacker, out kTargetPos))
             {
                 if (!assignATarget(nUnitAttacker, out kTargetPos))
                 {
@@ -130,7 +130,7 @@ public class AttackTargetMgr
         }
 
         //找到就的目标，就是感觉方向一致的单位
-        private bool findExitTarget(int nUnitAttacker, out Vector3 kTarget)
+        private bool findExistingTarget(int nUnitAttacker, out Vector3 kTarget)
         {
             for (int i = 0; i < m_kTarget.Length; i++)
             {
@@ -173,7 +173,7 @@ public class AttackTargetMgr
         //去找个最近的非满员的单位
         private bool findClosestAttackableTarget(int nUnitAttacker, out int nTarget)
         {
-            float nDist = float.MaxValue;
+            float fMinDist = float.MaxValue;
             int nTargetUnit = -1;
 
             for (int i = 0; i < m_kTarget.Length; i++)
@@ -185,10 +185,10 @@ public class AttackTargetMgr
                 if (m_kTarget[i].Count < 3)
                 {
                     float dist = getDistToUnit(nUnitAttacker, i);
-                    if (dist < nDist)
+                    if (dist < fMinDist)
                     {
                         nTargetUnit = i;
-                        nDist = dist;
+                        fMinDist = dist;
                     }
                 }
             }
