@@ -165,17 +165,17 @@ namespace Geometries
             {
                 m_free_queue = new SimpleQueue<Arrow>[ms_max_id + 1];
             }
-            SimpleQueueNode<Arrow> aa = null;
-            SimpleQueue<Arrow> q = m_free_queue[id];
-            if (q == null)
+            SimpleQueueNode<Arrow> node = null;
+            SimpleQueue<Arrow> free_queue = m_free_queue[id];
+            if (free_queue == null)
             {
-                q = new SimpleQueue<Arrow>();
-                m_free_queue[id] = q;
+                free_queue = new SimpleQueue<Arrow>();
+                m_free_queue[id] = free_queue;
             }
             
-            if (q.Count > 0)
+            if (free_queue.Count > 0)
             {
-                aa = q.dequeue(); 
+                node = free_queue.dequeue(); 
             }
             else
             {
@@ -203,14 +203,14 @@ namespace Geometries
                     //更新 最大值
                     m_cur_capacity = new_capacity;
                 }
-                Arrow na = new Arrow(id, m_free_index++);
-                _setUV(na.index, id);
+                Arrow new_arrow = new Arrow(id, m_free_index++);
+                _setUV(new_arrow.index, id);
 
-                aa = new SimpleQueueNode<Arrow>();
-                aa.data = na;
+                node = new SimpleQueueNode<Arrow>();
+                node.data = new_arrow;
             }
-            m_using_queue.enqueue(aa);
-            return aa;
+            m_using_queue.enqueue(node);
+            return node;
         }
 
         private void LateUpdate()
@@ -294,7 +294,7 @@ namespace Geometries
             m_init_capacity = count;
             GROUND_NORMAL_VECTOR.Normalize();
             m_kMeshFilter = gameObject.AddComponent<MeshFilter>();
-            Renderer render = gameObject.AddComponent<MeshRenderer>() as Renderer;
+            Renderer render = gameObject.AddComponent<MeshRenderer>();
             m_mesh = m_kMeshFilter.mesh;
             render.sharedMaterial = new Material(Shader.Find(ms_shader));
             render.sharedMaterial.mainTexture = ResourceMgr.SyncLoadTexture(ms_arrow_path);
@@ -310,15 +310,15 @@ namespace Geometries
             {
                 return;
             }
-            Vector2[] sd = ms_arrow_infos[id].uvs;
-            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 0].Set(sd[3].x, sd[3].y);
-            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 1].Set(sd[2].x, sd[2].y);
-            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 2].Set(sd[0].x, sd[0].y);
-            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 3].Set(sd[1].x, sd[1].y);
-            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 4].Set(sd[2].x, sd[2].y);
-            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 5].Set(sd[3].x, sd[3].y);
-            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 6].Set(sd[1].x, sd[1].y);
-            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 7].Set(sd[0].x, sd[0].y);
+            Vector2[] uvs = ms_arrow_infos[id].uvs;
+            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 0].Set(uvs[3].x, uvs[3].y);
+            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 1].Set(uvs[2].x, uvs[2].y);
+            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 2].Set(uvs[0].x, uvs[0].y);
+            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 3].Set(uvs[1].x, uvs[1].y);
+            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 4].Set(uvs[2].x, uvs[2].y);
+            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 5].Set(uvs[3].x, uvs[3].y);
+            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 6].Set(uvs[1].x, uvs[1].y);
+            m_ArrowUV[nArrowIndex * UV_COUNT_PER_ARROW + 7].Set(uvs[0].x, uvs[0].y);
         }
         void SingleCalcBound()
         {
