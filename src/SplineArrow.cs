@@ -145,10 +145,10 @@ class SplineArrow
             {
                 float fRatio = (float)i / (float)m_nSegmentCount;
                 Vector3 cur = Vector3.Lerp(m_vStart, m_vEnd, fRatio);
-                float fBending = (float)(i * 2.0f / m_nSegmentCount);
+                float fBending = i * 2.0f / m_nSegmentCount;
                 if (fBending > 1.0f)
                 {
-                    fBending = (float)((m_nSegmentCount - i) * 2.0f / m_nSegmentCount);
+                    fBending = (m_nSegmentCount - i) * 2.0f / m_nSegmentCount;
                 }
 
                 if (Axis.e_XAxis == m_eBendingAxis)
@@ -175,10 +175,10 @@ class SplineArrow
                 obj.transform.parent = m_kRoot.transform;
                 obj.transform.position = Vector3.Lerp(m_vStart, m_vEnd, fRatio);
 
-                float fBending = (float)(i * 2.0f / m_nSegmentCount);
+                float fBending = i * 2.0f / m_nSegmentCount;
                 if (fBending > 1.0f)
                 {
-                    fBending = (float)((m_nSegmentCount - i) * 2.0f / m_nSegmentCount);
+                    fBending = (m_nSegmentCount - i) * 2.0f / m_nSegmentCount;
                 }
 
                 if (Axis.e_XAxis == m_eBendingAxis)
