@@ -42,15 +42,15 @@ class MultiBullet : MonoBehaviour {
             GameObject go = new GameObject("bullet");
             go.transform.parent = m_kRoot.transform;
 
-            BulletBase effect = new BulletBase();
+            BulletBase bullet = new BulletBase();
 
             if (m_bTrackTarget) {
-                effect.SetTrackingBullet(m_src, m_targetTransform, Random.Range(m_randomDurationRatioMin, m_randomDurationRatioMax) * m_duration, m_height, m_strEffect, m_strCurveControl, m_strHitEffect, go, m_bAutoDestroy, 0, m_bAlignWithMovingDir);
+                bullet.SetTrackingBullet(m_src, m_targetTransform, Random.Range(m_randomDurationRatioMin, m_randomDurationRatioMax) * m_duration, m_height, m_strEffect, m_strCurveControl, m_strHitEffect, go, m_bAutoDestroy, 0, m_bAlignWithMovingDir);
             } else {
-                effect.SetBullet(m_src, m_target, Random.Range(m_randomDurationRatioMin, m_randomDurationRatioMax) * m_duration, m_height, m_strEffect, m_strCurveControl, m_strHitEffect, go, m_bAutoDestroy, 0, m_bAlignWithMovingDir);
+                bullet.SetBullet(m_src, m_target, Random.Range(m_randomDurationRatioMin, m_randomDurationRatioMax) * m_duration, m_height, m_strEffect, m_strCurveControl, m_strHitEffect, go, m_bAutoDestroy, 0, m_bAlignWithMovingDir);
             }
-            effect.m_rotAngle = Random.Range(m_randomRotMin, m_randomRotMax);
-            m_bulletInstances.Add(effect);
+            bullet.m_rotAngle = Random.Range(m_randomRotMin, m_randomRotMax);
+            m_bulletInstances.Add(bullet);
         }
         m_currentCount += count;
     }
