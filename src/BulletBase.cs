@@ -37,12 +37,12 @@ class BulletBase {
         nb.m_targetTransform = m_targetTransform;
         nb.m_kOffset = m_kOffset;
 
-        nb.m_kEffect = GameObject.Instantiate(m_kEffect) as GameObject;
+        nb.m_kEffect = GameObject.Instantiate(m_kEffect);
         nb.m_kEffect.transform.parent = root;
 
-        nb.m_kCurveControl = GameObject.Instantiate(m_kCurveControl) as GameObject;
+        nb.m_kCurveControl = GameObject.Instantiate(m_kCurveControl);
         if (m_kHitEffect != null) {
-            nb.m_kHitEffect = GameObject.Instantiate(m_kHitEffect) as GameObject;
+            nb.m_kHitEffect = GameObject.Instantiate(m_kHitEffect);
             nb.m_kHitEffect.SetActive(false);
         }
         nb.m_kCurveControl.transform.parent = root;
@@ -76,14 +76,14 @@ class BulletBase {
             m_dist = ((m_targetTransform.position + m_kOffset) - m_src).magnitude;
         }
 
-        Vector3 tmp = m_kCachedTransform.position;
-        tmp.z *= m_dist;
-        Vector3 curPos = m_dirQuat * Quaternion.AngleAxis(m_rotAngle, Vector3.forward) * m_kCachedTransform.rotation * tmp;
+        Vector3 curvePos = m_kCachedTransform.position;
+        curvePos.z *= m_dist;
+        Vector3 curPos = m_dirQuat * Quaternion.AngleAxis(m_rotAngle, Vector3.forward) * m_kCachedTransform.rotation * curvePos;
 
         if (m_bAlignWithMovingDir) {
-            Vector3 tmpDir = m_src + curPos - m_kCachedEffectTransform.position;
-            if (tmpDir != Vector3.zero) {
-                m_kCachedEffectTransform.rotation = Quaternion.LookRotation(tmpDir);
+            Vector3 moveDir = m_src + curPos - m_kCachedEffectTransform.position;
+            if (moveDir != Vector3.zero) {
+                m_kCachedEffectTransform.rotation = Quaternion.LookRotation(moveDir);
             }
         }
         m_kCachedEffectTransform.position = m_src + curPos;
