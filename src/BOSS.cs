@@ -85,10 +85,10 @@ public class BOSSFSMStateAssault:UnitFSMStateMove
 			Vector3 v3Tar = m_kTarget.GetPos();
 
 			Vector3 v3Dir = v3Tar - kBOSS.GetPos();
-			float l = (v3Tar - kBOSS.GetPos()).magnitude - m_fOffset;
-			if ( l > 0 )
+			float fDist = (v3Tar - kBOSS.GetPos()).magnitude - m_fOffset;
+			if ( fDist > 0 )
 			{
-				v3Tar = kBOSS.GetPos() + v3Dir.normalized*l;
+				v3Tar = kBOSS.GetPos() + v3Dir.normalized*fDist;
 				Vector3 v3NextPos = new Vector3(
 					MathUtils.ease(m_kStart.x, v3Tar.x, m_fElapsedTime / m_fTotalTime, MathUtils.EaseType.spring), 
 					0,
