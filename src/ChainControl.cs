@@ -129,14 +129,14 @@ public class ChainControl : MonoBehaviour {
     }
 
     private FxControl InitFxControl(string resPath) {
-        GameObject prefab = ResourceMgr.SyncLoadResource(resPath, true, true);
-        if (prefab == null) {
+        GameObject go = ResourceMgr.SyncLoadResource(resPath, true, true);
+        if (go == null) {
             return null;
         }
-        prefab.transform.parent = transform;
+        go.transform.parent = transform;
         FxControl fxControl = new FxControl();
-        fxControl.go = prefab;
-        foreach (var chain in prefab.GetComponentsInChildren<ChainLighting>(true)) {
+        fxControl.go = go;
+        foreach (var chain in go.GetComponentsInChildren<ChainLighting>(true)) {
             chain.gameObject.SetActive(false);
             fxControl.chains.Add(chain);
             chain.detail = detail;
