@@ -274,10 +274,10 @@ public class AudioPlayer
             return;
         }
 
-        AudioSource[] array = kGo.GetComponents<AudioSource>();
-        for(int i=0; i<array.Length; i++)
+        AudioSource[] sources = kGo.GetComponents<AudioSource>();
+        for(int i=0; i<sources.Length; i++)
         {
-            GameObject.Destroy(array[i]);
+            GameObject.Destroy(sources[i]);
         }
 
         m_kAreaAudioList.Remove(id);
