@@ -18,7 +18,7 @@ public class AudioRecorder
     public static bool StartRecord(int maxLen, int frequency)
     {
         // some sdk channels need request RECORD_AUDIO permission
-        if ((int)Singleton<SdkInterface>.Instance().Data.ChannelType > 392 &&
+        if (Singleton<SdkInterface>.Instance().Data.ChannelType > SdkSource.FL_Android_Max &&
             !Platform.RequestPermission(Platform.PERMISSION_RECORD_AUDIO))
         {
             return false;
