@@ -100,8 +100,7 @@ public class CP_FxBinder : MonoBehaviour
         }
 
         // The angle turns the target's back about its up axis: 90 to its left, -90 to its right.
-        Vector3 v = Quaternion.AngleAxis(angle, m_kTrans.up) * (m_kTrans.forward * -1);
-        return v;
+        return Quaternion.AngleAxis(angle, m_kTrans.up) * (m_kTrans.forward * -1);
     
     }
 
