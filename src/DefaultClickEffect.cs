@@ -57,8 +57,7 @@ public class DefaultClickEffect : ClickEffect
 
     public void ShowPickEffect(float x, float y, float z)
     {
-        Vector3 vec = new Vector3(x,y,z);
-        ShowPickEffect(vec);
+        ShowPickEffect(new Vector3(x,y,z));
     }
     public void SetScale(float scale)
     {
