@@ -79,7 +79,7 @@ public class ParticleUIAdapter : MonoBehaviour
 		int count = gameObjectTransform.childCount;
 		for(int i=0;i<count;++i)
 		{
-			Transform childTransform = (Transform)gameObjectTransform.GetChild(i);
+			Transform childTransform = gameObjectTransform.GetChild(i);
 			_SetParticleEmittersScaleRecursively(childTransform);
 		}
 	}
