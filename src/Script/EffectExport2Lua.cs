@@ -400,7 +400,7 @@ namespace Script
                 int iBulletStyle;
                 f.GetByType<int>(L, 11, out iBulletStyle);
                 GameObject go = new GameObject(wrapName);
-                Bullet bullet_ = go.AddComponent<Bullet>() as Bullet;
+                Bullet bullet_ = go.AddComponent<Bullet>();
                 if (bTracked)
                 {
                     bullet_.SetTrackingBullet(leadWarrior.GetPos(), enemyWarrior.GetCommander().GetGameObject().transform, fBulletHeight, fDuring, pfFirePath, pfHitPath, pfBulletPath, bShake, iBulletStyle, true);
@@ -461,7 +461,7 @@ namespace Script
                 f.GetByType<int>(L, 12, out iBulletStyle);
 
                 GameObject go = new GameObject(wrapName);
-                Bullet bullet_ = go.AddComponent<Bullet>() as Bullet;
+                Bullet bullet_ = go.AddComponent<Bullet>();
                 bullet_.SetBullet(new Vector3(fStartX, 0.0f, fStartZ), new Vector3(fEndX, 0.0f, fEndZ), fBulletHeight, fDuring, pfFirePath, pfHitPath, pfBulletPath, bShake, iBulletStyle, true);
                 f.PushByType<GameObject>(L, go);
                 return 1;
@@ -516,7 +516,7 @@ namespace Script
                 f.GetByType<int>(L, 14, out iBulletStyle);
 
                 GameObject go = new GameObject(wrapName);
-                Bullet bullet_ = go.AddComponent<Bullet>() as Bullet;
+                Bullet bullet_ = go.AddComponent<Bullet>();
                 bullet_.SetBullet(new Vector3(fStartX, fStartY, fStartZ), new Vector3(fEndX, fEndY, fEndZ), fBulletHeight, fDuring, pfFirePath, pfHitPath, pfBulletPath, bShake, iBulletStyle, true); 
                 f.PushByType<GameObject>(L, go);
                 return 1;
