@@ -64,11 +64,11 @@ namespace Script {
 		public static int LoadSound(System.IntPtr L) {		
 			ObjectTranslator trans = ObjectTranslator.FromState(L);
 			try {
-				string eType;
-				trans.GetByType(L, 1, out eType);
+				string sName;
+				trans.GetByType(L, 1, out sName);
 	
 	
-				AudioPlayer.Instance().Load(eType);
+				AudioPlayer.Instance().Load(sName);
 			} catch (Exception e) {
 				trans.throwError(L, e);
 			}
@@ -79,11 +79,11 @@ namespace Script {
 		public static int ReleaseSound(System.IntPtr L) {		
 			ObjectTranslator trans = ObjectTranslator.FromState(L);
 			try {
-				string eType;
-				trans.GetByType(L, 1, out eType);
+				string sName;
+				trans.GetByType(L, 1, out sName);
 	
 	
-				AudioPlayer.Instance().Release(eType);
+				AudioPlayer.Instance().Release(sName);
 			} catch (Exception e) {
 				trans.throwError(L, e);
 			}
