@@ -64,7 +64,7 @@ public class QualityManager : Singleton<QualityManager>
     static int screenWidth = UnityEngine.Screen.width;
     static int screenHeight = UnityEngine.Screen.height;
     static int minHeight = 640;
-    static int minWidth = Mathf.RoundToInt(screenWidth * 640f / screenHeight);
+    static int minWidth = Mathf.RoundToInt(screenWidth * (float)minHeight / screenHeight);
 
     public static void SetResolution(QualityLevel qualityLevel)
     {
