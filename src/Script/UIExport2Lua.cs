@@ -310,8 +310,8 @@ namespace Script
                 translator.GetByType<GameObject>(L, 1, out go);
                 translator.GetByType<LuaFunction>(L, 2, out luaFunc);
                 object[] args = popArgs(L, translator, 3);
-                UICenterOnChild uiInput = go.GetComponent<UICenterOnChild>();
-                uiInput.onCenter += delegate(GameObject centeredObject)
+                UICenterOnChild centerOnChild = go.GetComponent<UICenterOnChild>();
+                centerOnChild.onCenter += delegate(GameObject centeredObject)
                 {
                     if (null != luaFunc)
                     {
@@ -907,16 +907,16 @@ namespace Script
             try
             {
                 UT_UIScrollView scriptWarpView;
-                LuaFunction onClickFunction;
+                LuaFunction onPressFunction;
                 translator.GetByType<UT_UIScrollView>(L, 1, out scriptWarpView);
-                translator.GetByType<LuaFunction>(L, 2, out onClickFunction);
+                translator.GetByType<LuaFunction>(L, 2, out onPressFunction);
                 if (null != scriptWarpView)
                 {
                     scriptWarpView.onPressItem += delegate(GameObject go, bool isPressed, int realIndex)
                     {
-                        if (null != onClickFunction)
+                        if (null != onPressFunction)
                         {
-                            onClickFunction.Call(go, isPressed, realIndex + 1);
+                            onPressFunction.Call(go, isPressed, realIndex + 1);
                         }
 
                     };
@@ -2338,8 +2338,8 @@ namespace Script
             {
                 return 0; 
             }
-            Material debrisMat = uitexture.material; 
-            if(null == debrisMat)
+            Material material = uitexture.material; 
+            if(null == material)
             {
                 return 0;
             }
@@ -2348,7 +2348,7 @@ namespace Script
             float value;
             translator.GetByType<float>(L, 3, out value);
 
-            debrisMat.SetFloat(propertyName, value);
+            material.SetFloat(propertyName, value);
             
             return 0;
         }
@@ -2358,11 +2358,11 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                UIGrid uitable;
-                translator.GetByType<UIGrid>(L, 1, out uitable);
+                UIGrid grid;
+                translator.GetByType<UIGrid>(L, 1, out grid);
 				float width;
                 translator.GetByType<float>(L, 2, out width);
-                uitable.cellWidth = width;
+                grid.cellWidth = width;
 
                 return 0;
             }
@@ -2378,11 +2378,11 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                UIGrid uitable;
-                translator.GetByType<UIGrid>(L, 1, out uitable);
+                UIGrid grid;
+                translator.GetByType<UIGrid>(L, 1, out grid);
 				float height;
                 translator.GetByType<float>(L, 2, out height);
-                uitable.cellHeight = height;
+                grid.cellHeight = height;
 
                 return 0;
             }
@@ -2398,17 +2398,17 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                UIGrid uitable;
-                translator.GetByType<UIGrid>(L, 1, out uitable);
+                UIGrid grid;
+                translator.GetByType<UIGrid>(L, 1, out grid);
                 int dir;
                 translator.GetByType<int>(L, 2, out dir);
 				if(dir==1)
 				{
-					uitable.arrangement = UIGrid.Arrangement.Horizontal;
+					grid.arrangement = UIGrid.Arrangement.Horizontal;
 				}
 				if (dir == 2)
 				{
-					uitable.arrangement = UIGrid.Arrangement.Vertical;
+					grid.arrangement = UIGrid.Arrangement.Vertical;
 				}
                 return 0;
             }
@@ -2425,11 +2425,11 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                UIGrid uitable;
-                translator.GetByType<UIGrid>(L, 1, out uitable);
+                UIGrid grid;
+                translator.GetByType<UIGrid>(L, 1, out grid);
                 int columns;
                 translator.GetByType<int>(L, 2, out columns);
-                uitable.maxPerLine = columns;
+                grid.maxPerLine = columns;
                 return 0;
             }
             catch (System.Exception e)
@@ -2444,11 +2444,11 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                UIGrid uitable;
-                translator.GetByType<UIGrid>(L, 1, out uitable);
+                UIGrid grid;
+                translator.GetByType<UIGrid>(L, 1, out grid);
                 bool hideInActive;
                 translator.GetByType<bool>(L, 2, out hideInActive);
-                uitable.hideInactive = hideInActive;
+                grid.hideInactive = hideInActive;
                 return 0;
             }
             catch (System.Exception e)
@@ -3237,12 +3237,12 @@ namespace Script
                 UILabel uilabel;
                 translator.GetByType<UILabel>(L, 1, out uilabel);
 
-                int pivot;
-                translator.GetByType<int>(L, 2, out pivot);
+                int alignment;
+                translator.GetByType<int>(L, 2, out alignment);
 
                 if (null != uilabel)
                 {
-                    uilabel.alignment = (NGUIText.Alignment)pivot;
+                    uilabel.alignment = (NGUIText.Alignment)alignment;
                 }
                 return 0;
             }
@@ -3445,8 +3445,8 @@ namespace Script
                         translator.GetByType<bool>(L, 3, out isLeftWidgetValid);
                         widget.leftAnchor.hasTarget = isLeftWidgetValid;
 
-                        float leanRelativeW;
-                        translator.GetByType<float>(L, 4, out leanRelativeW);
+                        float leftRelativeW;
+                        translator.GetByType<float>(L, 4, out leftRelativeW);
 
                         int leftAbsoluteX;
                         translator.GetByType<int>(L, 5, out leftAbsoluteX);
@@ -3454,7 +3454,7 @@ namespace Script
                         if (isLeftWidgetValid)
                         {
                             widget.leftAnchor.target = relative.transform;
-                            widget.leftAnchor.relative = leanRelativeW;
+                            widget.leftAnchor.relative = leftRelativeW;
                             widget.leftAnchor.absolute = leftAbsoluteX;
                         }
 
@@ -3564,10 +3564,10 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                UIAreaMapZoomCheck centerOnChild;
-                translator.GetByType<UIAreaMapZoomCheck>(L, 1, out centerOnChild);
+                UIAreaMapZoomCheck zoomCheck;
+                translator.GetByType<UIAreaMapZoomCheck>(L, 1, out zoomCheck);
 
-                if (null == centerOnChild)
+                if (null == zoomCheck)
                 {
                     Debug.LogError("AddZoomInOutHandler fail, CP_ZoomInOut is null");
                     return 0;
@@ -3585,7 +3585,7 @@ namespace Script
                     return 0;
                 }
 
-                centerOnChild.onZoomInOut = delegate(bool bZoomIn)
+                zoomCheck.onZoomInOut = delegate(bool bZoomIn)
                 {
                     func.Call(bZoomIn);
                 };
@@ -3686,11 +3686,11 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                UIScrollView widget;
-                translator.GetByType<UIScrollView>(L, 1, out widget);
+                UIScrollView scrollView;
+                translator.GetByType<UIScrollView>(L, 1, out scrollView);
                 int pivot;
                 translator.GetByType<int>(L, 2, out pivot);
-                widget.contentPivot = (UIWidget.Pivot)pivot;
+                scrollView.contentPivot = (UIWidget.Pivot)pivot;
                 return 0;
             }
             catch (System.Exception e)
@@ -3816,18 +3816,18 @@ namespace Script
 
                 // 服务器列表
                 {
-                    List<OneServerInfo> tmp = Singleton<SYSServerSystem>.Instance().GetRealServerList();
-                    if (tmp != null)
+                    List<OneServerInfo> serverList = Singleton<SYSServerSystem>.Instance().GetRealServerList();
+                    if (serverList != null)
                     {
                         // Init mang
                         LuaDLL.lua_pushstring(L, "server_list");
                         LuaDLL.lua_newtable(L);
 
-                        int nCountT = 1;
-                        foreach (var server in tmp)
+                        int nIndex = 1;
+                        foreach (var server in serverList)
                         {
                             // Init server table
-                            LuaDLL.lua_pushnumber(L, nCountT);
+                            LuaDLL.lua_pushnumber(L, nIndex);
                             LuaDLL.lua_newtable(L);
 
                             {
@@ -3845,7 +3845,7 @@ namespace Script
                             }
                             LuaDLL.lua_rawset(L, -3);
 
-                            ++nCountT;
+                            ++nIndex;
                         }
                         LuaDLL.lua_rawset(L, -3);
                     }
