@@ -1388,10 +1388,8 @@ namespace Script
                 Texture2D texture = uiTexture.mainTexture as Texture2D;
                 if (null != texture)
                 {
-                    int w = texture.width;
-                    int h = texture.height;
-                    LuaDLL.lua_pushnumber(L, w);
-                    LuaDLL.lua_pushnumber(L, h);
+                    LuaDLL.lua_pushnumber(L, texture.width);
+                    LuaDLL.lua_pushnumber(L, texture.height);
                     return 2;
                 }
                 else
@@ -1882,10 +1880,8 @@ namespace Script
             ObjectTranslator translator = ObjectTranslator.FromState(L);
             try
             {
-                float width = Screen.width;
-                float height = Screen.height;
-                translator.PushByType<float>(L, width);
-                translator.PushByType<float>(L, height);
+                translator.PushByType<float>(L, Screen.width);
+                translator.PushByType<float>(L, Screen.height);
                 return 2;
             }
             catch (System.Exception e)
@@ -2275,13 +2271,11 @@ namespace Script
                 translator.GetByType<string>(L, 2, out hex);
                 if (hex.Length == 6)
                 {
-                    Color a = NGUIText.ParseColor24(hex, 0);
-                    widget.color = a;
+                    widget.color = NGUIText.ParseColor24(hex, 0);
                 }
                 else if (hex.Length == 8)
                 {
-                    Color a = NGUIText.ParseColor32(hex, 0);
-                    widget.color = a;
+                    widget.color = NGUIText.ParseColor32(hex, 0);
                 }
                 return 0;
             }
@@ -2547,8 +2541,7 @@ namespace Script
                 translator.GetByType<float>(L, 1, out position.x);
                 translator.GetByType<float>(L, 2, out position.y);
                 translator.GetByType<float>(L, 3, out position.z);
-                Vector3 result = UnityTools.GetViewportPosition(position);
-                translator.PushByType<Vector3>(L, result);
+                translator.PushByType<Vector3>(L, UnityTools.GetViewportPosition(position));
                 return 1;
             }
             catch (System.Exception e)
@@ -2579,9 +2572,7 @@ namespace Script
                 translator.GetByType<float>(L, 6, out minY);
                 translator.GetByType<float>(L, 7, out maxY);
 
-                Vector3 uiPosition = UnityTools.GetClampedUIPosition(worldPosition, Rect.MinMaxRect(minX, minY, maxX, maxY));
-                
-                translator.PushByType<Vector3>(L, uiPosition);
+                translator.PushByType<Vector3>(L, UnityTools.GetClampedUIPosition(worldPosition, Rect.MinMaxRect(minX, minY, maxX, maxY)));
 
                 return 1;
             }
@@ -2861,9 +2852,7 @@ namespace Script
                 int type;
                 translator.GetByType<int>(L, 2, out type);
 
-                RenderUtility.MATERIALTYPE mType = (RenderUtility.MATERIALTYPE)type;
-
-                bool ret = RenderUtility.LoadUITextureMaterial(tex, mType);
+                bool ret = RenderUtility.LoadUITextureMaterial(tex, (RenderUtility.MATERIALTYPE)type);
                 LuaDLL.lua_pushboolean(L, ret);
                 return 1;
             }
@@ -3195,8 +3184,7 @@ namespace Script
                         {
                             int type;
                             translator.GetByType<int>(L, 3, out type);
-                            EMovementType movementType = (EMovementType)type;
-                            script.movementType = movementType;
+                            script.movementType = (EMovementType)type;
                         }
 
                         if (LuaDLL.lua_gettop(L) >= 4)
@@ -3922,8 +3910,7 @@ namespace Script
             translator.GetByType<UILabel>(L, 1, out widget);
             string hex;
             translator.GetByType<string>(L, 2, out hex);
-            Color a = NGUIText.ParseColor24(hex, 0);
-            widget.effectColor = a;
+            widget.effectColor = NGUIText.ParseColor24(hex, 0);
             return 0;
         }
 
@@ -3958,8 +3945,7 @@ namespace Script
                 GameObject followGameObject;
                 translator.GetByType<GameObject>(L, 2, out followGameObject);
 
-                UIWidgetAlphaCtrl alphaCtrl = followGameObject.GetComponent<UIWidgetAlphaCtrl>();
-                meshRenderCtrl.SetFollowCtrl(alphaCtrl);
+                meshRenderCtrl.SetFollowCtrl(followGameObject.GetComponent<UIWidgetAlphaCtrl>());
             }
             else
             {
