@@ -355,8 +355,7 @@ internal static class UnityTools
         // Solves pos.y + t * dir.y = yPlaneHeight for t. A camera at y = 10 with forward (0, -0.5,
         // 0.866) gives t = 20 and the point (x, 0, z + 17.32). A level forward divides by zero and
         // gives non-finite components, and an upward forward gives a point behind the camera.
-        pos = (pos.y - yPlaneHeight) / -dir_foward.y * dir_foward + pos;
-        return pos;
+        return (pos.y - yPlaneHeight) / -dir_foward.y * dir_foward + pos;
     }
 
     /// <summary>
@@ -421,8 +420,7 @@ internal static class UnityTools
         Vector3[] frustumCorners = new Vector3[4];
 
         Ray ray = camera.ViewportPointToRay(new Vector3(0, 0, 0));
-        Vector3 topleft = CalInsectionPosition(camera.transform.position, ray.direction, yPlaneHeight);
-        frustumCorners[0] = topleft;
+        frustumCorners[0] = CalInsectionPosition(camera.transform.position, ray.direction, yPlaneHeight);
 
         ray = camera.ViewportPointToRay(new Vector3(0, 1, 0));
         frustumCorners[1] = CalInsectionPosition(camera.transform.position, ray.direction, yPlaneHeight);
