@@ -308,7 +308,7 @@ public class CP_PageView : BS_MonoBehaviourBase
     void ReSetCycle(float delayTime = 1f)
     {
         StopCycle();
-        float gap = (int)mCycleMode != 0 ? autoJumpTimeGap : 99999;
+        float gap = mCycleMode != ECycleMode.None ? autoJumpTimeGap : 99999;
         InvokeRepeating("SwitchByInvoke", delayTime, gap);
     }
 
