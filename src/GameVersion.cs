@@ -11,10 +11,10 @@ public class GameVersion
         }
         else
         {
-            var path = ResourceMgr.LoadTextEx(UnityEngine.Application.persistentDataPath, VERSION_FILE_PATH_NAME);
-            if (path != null)
+            var versionText = ResourceMgr.LoadTextEx(UnityEngine.Application.persistentDataPath, VERSION_FILE_PATH_NAME);
+            if (versionText != null)
             {
-                SetVersionString(path);
+                SetVersionString(versionText);
             }
             else
             {
