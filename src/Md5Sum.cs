@@ -40,10 +40,10 @@ public class Md5Sum
 		MD5 md5 = new MD5CryptoServiceProvider();
 		// Converts bytes 4 to 11 as "AB-CD-..."; removing the dashes leaves 16 hex characters. The
 		// text is encoded with Encoding.Default, not UTF-8.
-		string t2 = BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.Default.GetBytes(input)), 4, 8);
-		t2 = t2.Replace("-", "");
-		t2 = t2.ToLower();
-		return t2;
+		string hashString = BitConverter.ToString(md5.ComputeHash(System.Text.Encoding.Default.GetBytes(input)), 4, 8);
+		hashString = hashString.Replace("-", "");
+		hashString = hashString.ToLower();
+		return hashString;
 	}
 
 	/// <summary>
