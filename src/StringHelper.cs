@@ -7,8 +7,8 @@ public class StringHelper
 	public static string GetUTF_8(string str)
 	{
 		Encoding encoding = System.Text.Encoding.Default;
-		byte[] Out = encoding.GetBytes(str);
-		return System.Text.Encoding.UTF8.GetString(Out);
+		byte[] bytes = encoding.GetBytes(str);
+		return System.Text.Encoding.UTF8.GetString(bytes);
 	}
 
 	public static string GetRgbaTextStr(string content, int[] colorRGBA, bool rgb = false)
