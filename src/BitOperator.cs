@@ -68,7 +68,7 @@ public class BitOperator
         }
 
         //计算所在元素位数下标
-        int byTemp = (int)(1 << iIndex);
+        int byTemp = 1 << iIndex;
 
         if ((byTemp & nValue) == byTemp)
         {
