@@ -11,7 +11,7 @@ public class LabelLocalizeMgr : MonoBehaviour
     {
         if (Application.isPlaying)
         {
-            UILabel label = GetComponent<UILabel>() as UILabel;
+            UILabel label = GetComponent<UILabel>();
             if (!string.IsNullOrEmpty(nameInCSV))
             {
                 label.text = UTF8String.Lan(nameInCSV);
