@@ -10,13 +10,13 @@ public class Singleton<T> where T : class, new()
     private static T _instance;
 
     public static T Instance() {
-        if (Singleton<T>._instance == null) {
-            Singleton<T>._instance = Activator.CreateInstance<T>();
-            if (Singleton<T>._instance == null) {
+        if (_instance == null) {
+            _instance = Activator.CreateInstance<T>();
+            if (_instance == null) {
                 Debug.LogError("Failed to create the instance of " + typeof(T) + " as singleton!");
             }
         }
-        return Singleton<T>._instance;
+        return _instance;
     }
 
     /// <summary>
@@ -24,8 +24,8 @@ public class Singleton<T> where T : class, new()
     /// the old one keep using it.
     /// </summary>
     public static void Release() {
-        if(Singleton<T>._instance != null) {
-            Singleton<T>._instance = null;
+        if(_instance != null) {
+            _instance = null;
         }
     }  
 
