@@ -34,20 +34,20 @@ public class UT_IniConfigSystem : Singleton<UT_IniConfigSystem>
         {
             string key = string.Empty;
             string val = string.Empty;
-            MatchCollection mc1 = Regex.Matches(strReadLine, @"(?<=^\[)\w+(?=\]$)", RegexOptions.IgnoreCase);
-            if (mc1.Count == 1)
+            MatchCollection sectionMatches = Regex.Matches(strReadLine, @"(?<=^\[)\w+(?=\]$)", RegexOptions.IgnoreCase);
+            if (sectionMatches.Count == 1)
             {
-                Match match = mc1[0];
+                Match match = sectionMatches[0];
                 if (match != null)
                 {
                     section = match.Value;
                     continue;
                 }
             }
-            MatchCollection mc2 = Regex.Matches(strReadLine, @"(?<Key>^\w+)\s*=\s*(?<Value>.*)", RegexOptions.IgnoreCase);
-            if (mc2.Count == 1)
+            MatchCollection pairMatches = Regex.Matches(strReadLine, @"(?<Key>^\w+)\s*=\s*(?<Value>.*)", RegexOptions.IgnoreCase);
+            if (pairMatches.Count == 1)
             {
-                Match match = mc2[0];
+                Match match = pairMatches[0];
                 int count = match.Groups.Count;
                 if (count >= 3)
                 {
