@@ -80,7 +80,7 @@ namespace MathUtility
         //62 v 获得每段段基于总长度 的坐标点
         public List<List<Vector3>> GetSegmentedPoints_t(float segmentLength, float t = 1f)
         {
-            List<List<Vector3>> temp = new List<List<Vector3>>();
+            List<List<Vector3>> segments = new List<List<Vector3>>();
             // Both values are square-rooted first: a sum of 15.5 with segmentLength 4 gives
             // sqrt(16) / sqrt(4) = 2 steps.
             segmentLength = Mathf.Sqrt(segmentLength);
@@ -105,9 +105,9 @@ namespace MathUtility
                     renderPoints.Add(chaPos);
                 }
 
-                temp.Add(renderPoints);
+                segments.Add(renderPoints);
             }
-            return temp;
+            return segments;
         }
 
 
