@@ -64,7 +64,7 @@ public class UIAtlasTypography : MonoBehaviour
         }
 
         float totalWidth = 0;
-        List<float> spriteWidth = new List<float>();
+        List<float> spriteOffsets = new List<float>();
         for(int i = 0; i < spriteList.Count; i++)
         {
             m_kSpriteList[i].spriteName = spriteList[i];
@@ -75,7 +75,7 @@ public class UIAtlasTypography : MonoBehaviour
 			// The running total is stored before this sprite's width is added, so each entry is
 			// that sprite's starting offset. For widths 20 and 30 the offsets are 0 and 20 and the
 			// total is 50.
-			spriteWidth.Add(totalWidth);
+			spriteOffsets.Add(totalWidth);
 			totalWidth += width;
 
             m_kSpriteList[i].gameObject.SetActive(true);
@@ -84,11 +84,11 @@ public class UIAtlasTypography : MonoBehaviour
         }
 
 		float totalOffset = totalWidth / 2;
-        for(int i = 0; i < spriteWidth.Count; i++)
+        for(int i = 0; i < spriteOffsets.Count; i++)
         {
 			// The offsets are shifted by half the total. For the example above, x becomes -25 and
 			// -5, which centres the 50-wide row.
-			float spriteOffset = -totalOffset + spriteWidth[i];
+			float spriteOffset = -totalOffset + spriteOffsets[i];
 			m_kSpriteList[i].transform.localPosition = new Vector3(spriteOffset, 0, 0);
         }
     }
