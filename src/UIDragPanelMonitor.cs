@@ -84,18 +84,18 @@ public class UIDragPanelMonitor : MonoBehaviour
         // Zeroing the panel position and the clip-range offset on the drag axis together moves the
         // list back to its start while the clip area stays over it.
         Vector3 pPos = m_kDragPanel.localPosition;
-        Vector4 v4 = m_kDragPanel.GetComponent<UIPanel>().clipRange;
+        Vector4 clipRange = m_kDragPanel.GetComponent<UIPanel>().clipRange;
         if (m_bHorizontal)
         {
             pPos.x = 0;
-            v4.x = 0;
+            clipRange.x = 0;
         }
         else
         {
             pPos.y = 0;
-            v4.y = 0;
+            clipRange.y = 0;
         }
         m_kDragPanel.localPosition = pPos;
-        m_kDragPanel.GetComponent<UIPanel>().clipRange = v4;
+        m_kDragPanel.GetComponent<UIPanel>().clipRange = clipRange;
     }
 }
