@@ -29,8 +29,8 @@ public class LocaleController : Singleton<LocaleController>
         get
         {
             if (_includedLocales != null) return _includedLocales;
-            string r = ResourceMgr.LoadText(AssetFileNameWithoutExt);
-            var lines = r.Split('\n');
+            string text = ResourceMgr.LoadText(AssetFileNameWithoutExt);
+            var lines = text.Split('\n');
             _includedLocales = new List<ELanguage>();
             for (int i = 0; i < lines.Length; i++)
             {
