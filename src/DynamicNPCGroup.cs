@@ -28,7 +28,7 @@ public class DynamicNPCGroup : MonoBehaviour
     {
         foreach (NPCResourceInfo info in m_resources)
         {
-            GameObject go = GameObject.Instantiate(info.go) as GameObject;
+            GameObject go = GameObject.Instantiate(info.go);
             if (go != null)
             {
                 go.transform.parent = transform;

@@ -38,10 +38,10 @@ namespace Script {
 				Material mat = null;
 				if (materialPath != null)
 				{
-					mat = ResourceMgr.SyncLoadResource<Material>(materialPath,false,true) as Material;
+					mat = ResourceMgr.SyncLoadResource<Material>(materialPath,false,true);
 				}
 						
-				LineGeometry geometry = new LineGeometry(new Vector3(startX, height, startZ), new Vector3(endX, height, endZ), 1, 0.5f,0.5f, mat, parent);
+				new LineGeometry(new Vector3(startX, height, startZ), new Vector3(endX, height, endZ), 1, 0.5f,0.5f, mat, parent);
 				return 0;
 			} catch (Exception e) {
 				return reportException(trans, L, e);

@@ -190,7 +190,7 @@ namespace TiledMap
             // index at the tile's position, its index times the tile size.
             for (int i = 0; i < node.m_nTiledItemIndex.Count; ++i)
             {
-                GameObject go = UnityEngine.Object.Instantiate(m_kTiledItems[node.m_nTiledItemIndex[i]].m_kTilePrefab) as GameObject;
+                GameObject go = UnityEngine.Object.Instantiate(m_kTiledItems[node.m_nTiledItemIndex[i]].m_kTilePrefab);
                 go.transform.position = new Vector3(xIndex * TILE_X_SIZE, 0.0f, zIndex * TILE_Z_SIZE);
             }
         }

@@ -299,7 +299,7 @@ namespace XEngine
 
         private GameObject _SpawnInstance()
         {
-            return Instantiate(_pObject) as GameObject;
+            return Instantiate(_pObject);
         }
 
         /// <summary>
