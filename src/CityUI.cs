@@ -110,8 +110,7 @@ public class CityUIManager : MonoBehaviour
         {
             _CreatePools();
         }
-        Vector3 tempPos = pos;
-        Vector3 convertedPos = UnityTools.GetUIPosition(tempPos);
+        Vector3 convertedPos = UnityTools.GetUIPosition(pos);
         // The z of 1 keeps every item at the same UI depth; x and y come from the converted world
         // position.
         GameObject pItem = XEngine.PoolManager.Instance().Spawn(strPoolName, new Vector3(convertedPos.x, convertedPos.y, 1.0f), Quaternion.identity, Parent);
@@ -197,8 +196,7 @@ public class CityUIManager : MonoBehaviour
     {
         foreach (CityUI item in _used.Values)
         {
-            Vector3 tempPos = item.pos;
-            Vector3 convertedPos = UnityTools.GetUIPosition(tempPos);
+            Vector3 convertedPos = UnityTools.GetUIPosition(item.pos);
             item.pUI.transform.position = new Vector3(convertedPos.x, convertedPos.y, 1.0f);
 
             // The scale is the camera's distance to the focal point for m_fHight divided by its
