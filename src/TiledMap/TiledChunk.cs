@@ -56,7 +56,7 @@ namespace TiledMap
         /// Must succeed before Cull, which reads the data and node dictionary set here. If it
         /// fails, only the id changes.
         /// </summary>
-        public bool LoadChunk(int id, string strTileFile, TiledPool TiledPool, TiledUserPropsGroup tileUserProp)
+        public bool LoadChunk(int id, string strTileFile, TiledPool tiledPool, TiledUserPropsGroup tileUserProp)
         {
             m_nID = id;
 
@@ -72,7 +72,7 @@ namespace TiledMap
             }
 
             m_kTiledData = tileData;
-            m_kTiledPool = TiledPool;
+            m_kTiledPool = tiledPool;
             m_kRunTimeNodes = new Dictionary<int, RunTimeTiledNode>();
             m_kTileUserpropGroup = tileUserProp;
 
@@ -131,7 +131,7 @@ namespace TiledMap
             {
                 allCount += _ScanlineHalfCull(frustumPlanes, xStart, zStart + zOffset, maskRemove, onlyUserProp, false, xStep, zStep, maxIteration);
                 allCount += _ScanlineHalfCull(frustumPlanes, xStart, zStart + zOffset, maskRemove, onlyUserProp, true, xStep, zStep, maxIteration);
-                zOffset += 2;
+                zOffset += zStep;
             } while (zOffset < maxZOffset);
             // Backward bands start at offset 1, covering rows zStart-1 to zStart, then -3 to -2,
             // so no row is skipped.
@@ -140,7 +140,7 @@ namespace TiledMap
             {
                 allCount += _ScanlineHalfCull(frustumPlanes, xStart, zStart - zOffset, maskRemove, onlyUserProp, false, xStep, zStep, maxIteration);
                 allCount += _ScanlineHalfCull(frustumPlanes, xStart, zStart - zOffset, maskRemove, onlyUserProp, true, xStep, zStep, maxIteration);
-                zOffset += 2;
+                zOffset += zStep;
             } while (zOffset < maxZOffset);
 
             // IsVisible reports true only between SetPosition and the next Cull.
@@ -168,7 +168,7 @@ namespace TiledMap
         {
             int iterationCount = 0;
             // World z where the band starts, half a tile before its first row.
-            float yPos = (zStart - 0.5f) * TiledData.TILE_Z_SIZE + m_vTileOffset.z;
+            float zPos = (zStart - 0.5f) * TiledData.TILE_Z_SIZE + m_vTileOffset.z;
             // The left scan starts one block to the left of xStart, so the two halves never cover
             // the same columns.
             int iterationSize = isLeft ? xStep : 0;
@@ -178,7 +178,7 @@ namespace TiledMap
             while (true)
             {
                 int xScanPos = xStart + iterationSize * xSign;
-                int yScanPos = zStart;
+                int zScanPos = zStart;
 
                 // Scanning stops one block past the chunk edge: at column 44 going right, or below
                 // -4 going left.
@@ -193,7 +193,7 @@ namespace TiledMap
 
                 // Example: column 6 with offset 0 gives xPos 11, so the block spans x 11 to 19.
                 float xPos = (xScanPos - 0.5f) * TiledData.TILE_X_SIZE + m_vTileOffset.x;
-                if (IsBoxIntersectFrustum(frustumPlanes, xPos, yPos, xStep, zStep))
+                if (IsBoxIntersectFrustum(frustumPlanes, xPos, zPos, xStep, zStep))
                 {
                     for (int i = 0; i < xStep; ++i)
                     {
@@ -201,11 +201,11 @@ namespace TiledMap
                         {
                             if (maskRemove)
                             {
-                                _UnloadTiledNodes(xScanPos + i, yScanPos + j);
+                                _UnloadTiledNodes(xScanPos + i, zScanPos + j);
                             }
                             else
                             {
-                                _LoadTiledNodes(xScanPos + i, yScanPos + j);
+                                _LoadTiledNodes(xScanPos + i, zScanPos + j);
                             }
                             ++iterationCount;
                         }
@@ -229,11 +229,11 @@ namespace TiledMap
                         {
                             if (maskRemove)
                             {
-                                _UnloadTiledNodes(xScanPos + i, yScanPos + j);
+                                _UnloadTiledNodes(xScanPos + i, zScanPos + j);
                             }
                             else
                             {
-                                _LoadTiledNodes(xScanPos + i, yScanPos + j);
+                                _LoadTiledNodes(xScanPos + i, zScanPos + j);
                             }
                             ++iterationCount;
                         }
