@@ -6,19 +6,19 @@ namespace TiledMap
     {
         private GameObject m_kStaticRoot;
 
-        public TiledStaticProp(TiledData TiledData)
+        public TiledStaticProp(TiledData tiledData)
         {
             m_kStaticRoot = new GameObject("StaticPropRoot");
-            if (TiledData.m_kStaticTileProps == null)
+            if (tiledData.m_kStaticTileProps == null)
             {
                 return;
             }
 
-            int count = TiledData.m_kStaticTileProps.Length;
+            int count = tiledData.m_kStaticTileProps.Length;
             for (int i = 0; i < count; i++)
             {
-                StaticTileProp prop = TiledData.m_kStaticTileProps[i];
-                GameObject prefab = TiledData.m_kTiledItems[prop.m_nItemIndex].m_kTilePrefab;
+                StaticTileProp prop = tiledData.m_kStaticTileProps[i];
+                GameObject prefab = tiledData.m_kTiledItems[prop.m_nItemIndex].m_kTilePrefab;
                 GameObject instance = Object.Instantiate<GameObject>(prefab, prop.m_pos, Quaternion.Euler(0f, prop.m_fYRot, 0f));
                 instance.transform.parent = m_kStaticRoot.transform;
                 instance.transform.localScale = prop.m_scale;
