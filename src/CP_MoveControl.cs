@@ -78,8 +78,8 @@ public class CP_MoveControl : MonoBehaviour
         {
             transform.position = Vector3.Lerp(m_start, m_target, fPercent);
 
-            float f = Vector3.Distance(m_target, transform.position);
-            if (f <= m_fStopDis)
+            float fDis = Vector3.Distance(m_target, transform.position);
+            if (fDis <= m_fStopDis)
             {
                 Vector3 vP = m_start + (m_target - m_start).normalized * (Vector3.Distance(m_target, m_start) - m_fStopDis);
 
@@ -110,8 +110,8 @@ public class CP_MoveControl : MonoBehaviour
         {
 
             Vector3 vP = Vector3.Lerp(m_start, m_target, fPercent);
-            float f = Vector3.Distance(m_target, vP);
-            if (f <= m_fStopDis)
+            float fDisTarget2Lerp = Vector3.Distance(m_target, vP);
+            if (fDisTarget2Lerp <= m_fStopDis)
             {
                 transform.position = Vector3.MoveTowards(m_target, vP, m_fStopDis);
             }
@@ -133,8 +133,8 @@ public class CP_MoveControl : MonoBehaviour
             transform.position = Vector3.MoveTowards(transform.position, m_target, m_fMoveSpeed);
         }
 
-        float f2 = Vector3.Distance(m_target, transform.position);
-        if (f2 <= m_fStopDis)
+        float fDis = Vector3.Distance(m_target, transform.position);
+        if (fDis <= m_fStopDis)
         {
             m_bStop = true;
             PlayAnimation();
