@@ -153,11 +153,11 @@ namespace Script
                 int nZIndex;
                 TiledManager.PostionToTileIndex(x,z,out nXIndex,out nZIndex);
               
-                System.Boolean bFlag = Singleton<TiledManager>.Instance().IsAreaOccupied(nXIndex,nZIndex, (eTiledItemSize)size, 0ul);
+                System.Boolean bOccupied = Singleton<TiledManager>.Instance().IsAreaOccupied(nXIndex,nZIndex, (eTiledItemSize)size, 0ul);
                 
-                LuaDLL.lua_pushboolean(L, bFlag);
-                LuaDLL.lua_pushnumber(L, nXIndex*2f);
-                LuaDLL.lua_pushnumber(L, nZIndex*2f);
+                LuaDLL.lua_pushboolean(L, bOccupied);
+                LuaDLL.lua_pushnumber(L, nXIndex*TiledData.TILE_X_SIZE);
+                LuaDLL.lua_pushnumber(L, nZIndex*TiledData.TILE_Z_SIZE);
                 
                 return 3;
             }
@@ -178,9 +178,9 @@ namespace Script
                 System.Int32 nZIndex; tolua_Lua_ObjectTranslator.GetByType(L, 2, out nZIndex);
                 System.Int32 size; tolua_Lua_ObjectTranslator.GetByType(L, 3, out size);
                 
-                System.Boolean bFlag = Singleton<TiledManager>.Instance().IsAreaOccupied(nXIndex,nZIndex, (eTiledItemSize)size, 0ul);
+                System.Boolean bOccupied = Singleton<TiledManager>.Instance().IsAreaOccupied(nXIndex,nZIndex, (eTiledItemSize)size, 0ul);
 
-                LuaDLL.lua_pushboolean(L, bFlag);
+                LuaDLL.lua_pushboolean(L, bOccupied);
 
                 return 1;
             }
@@ -202,9 +202,9 @@ namespace Script
                 System.Int32 nZIndex; tolua_Lua_ObjectTranslator.GetByType(L, 3, out nZIndex);
                 System.Int32 size; tolua_Lua_ObjectTranslator.GetByType(L, 4, out size);
 
-                System.Boolean bFlag = Singleton<TiledManager>.Instance().IsAreaOccupiedByUserProp(nXIndex, nZIndex, (eTiledItemSize)size, id);
+                System.Boolean bOccupied = Singleton<TiledManager>.Instance().IsAreaOccupiedByUserProp(nXIndex, nZIndex, (eTiledItemSize)size, id);
 
-                LuaDLL.lua_pushboolean(L, bFlag);
+                LuaDLL.lua_pushboolean(L, bOccupied);
 
                 return 1;
             }
@@ -230,11 +230,11 @@ namespace Script
                 int nZIndex;
                 TiledManager.PostionToTileIndex(x, z, out nXIndex, out nZIndex);
 
-                System.Boolean bFlag = Singleton<TiledManager>.Instance().IsAreaOccupiedByUserProp( nXIndex, nZIndex, (eTiledItemSize)size, id);
+                System.Boolean bOccupied = Singleton<TiledManager>.Instance().IsAreaOccupiedByUserProp( nXIndex, nZIndex, (eTiledItemSize)size, id);
 
-                LuaDLL.lua_pushboolean(L, bFlag);
-                LuaDLL.lua_pushnumber(L, nXIndex * 2f);
-                LuaDLL.lua_pushnumber(L, nZIndex * 2f);
+                LuaDLL.lua_pushboolean(L, bOccupied);
+                LuaDLL.lua_pushnumber(L, nXIndex * TiledData.TILE_X_SIZE);
+                LuaDLL.lua_pushnumber(L, nZIndex * TiledData.TILE_Z_SIZE);
 
                 return 3;
             }
@@ -302,9 +302,9 @@ namespace Script
             {
                 System.UInt64 id; tolua_Lua_ObjectTranslator.GetByType(L, 1, out id);
 
-                System.Boolean bFlag = Singleton<TiledManager>.Instance().IsUserPropVisible(id);
+                System.Boolean bVisible = Singleton<TiledManager>.Instance().IsUserPropVisible(id);
 
-                LuaDLL.lua_pushboolean(L, bFlag);
+                LuaDLL.lua_pushboolean(L, bVisible);
 
                 return 1;
             }
@@ -357,7 +357,7 @@ namespace Script
                 System.Boolean hasview;tolua_Lua_ObjectTranslator.GetByType(L, 8, out hasview);
                 System.Int32 kingdom;tolua_Lua_ObjectTranslator.GetByType(L, 9, out kingdom);
 				System.Int32 firing;tolua_Lua_ObjectTranslator.GetByType(L, 10, out firing);
-				System.Boolean bBandName;tolua_Lua_ObjectTranslator.GetByType(L, 11, out bBandName);
+				System.Boolean bBindName;tolua_Lua_ObjectTranslator.GetByType(L, 11, out bBindName);
 				System.Int32 level;tolua_Lua_ObjectTranslator.GetByType(L, 12, out level);
 				System.Boolean isDamage;tolua_Lua_ObjectTranslator.GetByType(L, 13, out isDamage);
 				System.Int32 csvId;tolua_Lua_ObjectTranslator.GetByType(L, 14, out csvId);
@@ -372,7 +372,7 @@ namespace Script
                 data.m_nKingdomIndex = kingdom;
 				data.m_level = level;
 				data.m_nFiring = firing;
-				data.m_isBindName = bBandName;
+				data.m_isBindName = bBindName;
 				data.m_isDamage = isDamage;
 				data.m_csvId = csvId;
                 
@@ -485,11 +485,11 @@ namespace Script
 			ObjectTranslator tolua_Lua_ObjectTranslator = ObjectTranslator.FromState(L);
 			try
 			{
-                System.Int32 cost;tolua_Lua_ObjectTranslator.GetByType(L, 1, out cost);
+                System.Int32 edgeId;tolua_Lua_ObjectTranslator.GetByType(L, 1, out edgeId);
 				Dijkstra.Vertex v1;tolua_Lua_ObjectTranslator.GetByType(L, 2, out v1);
 				Dijkstra.Vertex v2;tolua_Lua_ObjectTranslator.GetByType(L, 3, out v2);
 				
-				Singleton<TilePathManager>.Instance().AddEdge(cost,v1,v2,-1);
+				Singleton<TilePathManager>.Instance().AddEdge(edgeId,v1,v2,-1);
 				
                    
 				return 0;
@@ -609,7 +609,7 @@ namespace Script
                 float y2; tolua_Lua_ObjectTranslator.GetByType(L, 5, out y2);
                 float z2; tolua_Lua_ObjectTranslator.GetByType(L, 6, out z2);
 
-                int step; tolua_Lua_ObjectTranslator.GetByType(L, 7, out step);
+                int lineType; tolua_Lua_ObjectTranslator.GetByType(L, 7, out lineType);
                 float time;tolua_Lua_ObjectTranslator.GetByType(L, 8, out time);
                 float width; tolua_Lua_ObjectTranslator.GetByType(L, 9, out width);
                 string bg; tolua_Lua_ObjectTranslator.GetByType(L, 10, out bg);
@@ -620,7 +620,7 @@ namespace Script
 					mat = ResourceMgr.SyncLoadResource<Material>(bg, false, true);
 				}
 
-				LineGeometry lg = new LineGeometry(new Vector3(x1,y1,z1),new Vector3(x2,y2,z2), step, width, 0.1f, mat, null);
+				LineGeometry lg = new LineGeometry(new Vector3(x1,y1,z1),new Vector3(x2,y2,z2), lineType, width, 0.1f, mat, null);
 				tolua_Lua_ObjectTranslator.PushByType(L, lg);
 				
 				return 1;	
@@ -705,7 +705,7 @@ namespace Script
                 System.Single tilePosY; tolua_Lua_ObjectTranslator.GetByType(L, 9, out tilePosY);
                 System.Single tilePosZ; tolua_Lua_ObjectTranslator.GetByType(L, 10, out tilePosZ);
 
-                Vector3 titlePos = new Vector3(tilePosX, tilePosY, tilePosZ);
+                Vector3 tilePos = new Vector3(tilePosX, tilePosY, tilePosZ);
 
                 System.Single offsetX; tolua_Lua_ObjectTranslator.GetByType(L, 11, out offsetX);
                 System.Single offsetY; tolua_Lua_ObjectTranslator.GetByType(L, 12, out offsetY);
@@ -713,7 +713,7 @@ namespace Script
 
                 Vector3 offset = new Vector3(offsetX, offsetY, offsetZ);
 
-                Singleton<TiledManager>.Instance().AddPicBoardResMap(resID, path, scaleX, bgOrMask, titlePos, marginPos, offset);
+                Singleton<TiledManager>.Instance().AddPicBoardResMap(resID, path, scaleX, bgOrMask, tilePos, marginPos, offset);
 
                 return 0;
             }
