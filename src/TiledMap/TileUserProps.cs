@@ -92,12 +92,12 @@ namespace TiledMap
 
         public float GetX()
         {
-            return (m_xIndex + 0.5f) * 2f;
+            return (m_xIndex + 0.5f) * TiledData.TILE_X_SIZE;
         }
 
         public float GetZ()
         {
-            return (m_zIndex + 0.5f) * 2f;
+            return (m_zIndex + 0.5f) * TiledData.TILE_Z_SIZE;
         }
 
         public ulong GetTileIndex()
@@ -122,17 +122,17 @@ namespace TiledMap
             if (itmSize == eTiledItemSize.eSize_1X1)
             {
                 size = new Vector3(1.8f, 1f, 1.8f);
-                center = new Vector3(minIndex.x * 2f, 0f, minIndex.z * 2f);
+                center = new Vector3(minIndex.x * TiledData.TILE_X_SIZE, 0f, minIndex.z * TiledData.TILE_Z_SIZE);
             }
             else if (itmSize == eTiledItemSize.eSize_2X2)
             {
                 size = new Vector3(3.6f, 1f, 3.6f);
-                center = new Vector3((minIndex.x + 0.5f) * 2f, 0f, (minIndex.z + 0.5f) * 2f);
+                center = new Vector3((minIndex.x + 0.5f) * TiledData.TILE_X_SIZE, 0f, (minIndex.z + 0.5f) * TiledData.TILE_Z_SIZE);
             }
             else if (itmSize == eTiledItemSize.eSize_3X3)
             {
                 size = new Vector3(5.4f, 1f, 5.4f);
-                center = new Vector3((minIndex.x + 1f) * 2f, 0f, (minIndex.z + 1f) * 2f);
+                center = new Vector3((minIndex.x + 1f) * TiledData.TILE_X_SIZE, 0f, (minIndex.z + 1f) * TiledData.TILE_Z_SIZE);
             }
             return new Bounds(center, size);
         }
@@ -159,7 +159,7 @@ namespace TiledMap
                 {
                     offset = 1.5f;
                 }
-                m_kGo.SetPosition(new Vector3((m_xIndex + offset) * 2f, 0f, (m_zIndex + offset) * 2f));
+                m_kGo.SetPosition(new Vector3((m_xIndex + offset) * TiledData.TILE_X_SIZE, 0f, (m_zIndex + offset) * TiledData.TILE_Z_SIZE));
                 UIEventListener.Get(m_kGo.GetGameObject()).onClick += TiledManager.OnClickDelegate;
                 if (TiledManager.s_bHasLuaCallBack && m_bindNameUI)
                 {
