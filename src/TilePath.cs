@@ -148,8 +148,7 @@ public class TilePathManager : Singleton<TilePathManager>
             // is returned.
             if (iterationCount >= vertCount)
             {
-                string warningMsg = string.Format("TilePath FindPath iteration More than {0} times. This could be an error. While Find Path From  startIndex {1} to {2}", vertCount, startIndex, endIndex);
-                Debug.LogWarning(warningMsg);
+                Debug.LogWarning(string.Format("TilePath FindPath iteration More than {0} times. This could be an error. While Find Path From  startIndex {1} to {2}", vertCount, startIndex, endIndex));
                 return null;
             }
         }
