@@ -77,7 +77,7 @@ class DynamicNPC : MonoBehaviour
 
         // Compares squared values, so no square root is needed: a camera 50 units away gives 2500,
         // which is under 10000 for the default range of 100.
-        float dist = _GetSqrtDist();
+        float dist = _GetSqrDist();
 
         if (dist < showDistance * showDistance)
         {
@@ -103,7 +103,7 @@ class DynamicNPC : MonoBehaviour
         }
     }
 
-    protected virtual float _GetSqrtDist()
+    protected virtual float _GetSqrDist()
     {
         return (cachedCamera.position - position).sqrMagnitude;
     }

@@ -13,7 +13,7 @@ class DynamicPatrolNPC : DynamicNPC
     public string patrolAnimation = string.Empty;
     private PathPatrol pathPatrol = null;
 
-    protected override float _GetSqrtDist()
+    protected override float _GetSqrDist()
     {
         if (npcObject == null)
         {
@@ -21,7 +21,7 @@ class DynamicPatrolNPC : DynamicNPC
             {
                 // pathPatrol is set only by a load, so before the first load the distance comes
                 // from the configured position.
-                return base._GetSqrtDist();
+                return base._GetSqrDist();
             }
             else
             {
