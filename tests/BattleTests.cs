@@ -632,7 +632,7 @@ public class BattleTests : TestEnv
         Assert.True(Until(() => { top = Mathf.Max(top, mesh.vertices[0].y); return mesh.vertices[0].z > 20; }, 60));
         Assert.True(top > 3);
         Func<Vector3> center = () => (mesh.vertices[0] + mesh.vertices[3]) / 2;
-        Assert.True(Until(() => center().y < 0.01f, 30));
+        Assert.True(Until(() => center().y < 0.0005f, 30));
         Assert.Equal(0f, center().y, 3);
         Assert.InRange(center().z, 24f, 36f);
         EngineLoop.Run(10);
