@@ -31,7 +31,7 @@ public class TiledTests : TestEnv
     public override void Dispose()
     {
         Lua("cs.SetTileManager(false) cs.SetPathManager(false) cs.ReleaseUserPropClickFunc() cs.SetTiledCallback(nil, nil)");
-        Singleton<ScriptMgr>.Instance().ReleaseLuaState();
+        LuaEnv.Release();
         base.Dispose();
     }
 

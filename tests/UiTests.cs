@@ -12,7 +12,7 @@ public class UiTests : TestEnv
 
     public override void Dispose()
     {
-        Singleton<ScriptMgr>.Instance().ReleaseLuaState();
+        LuaEnv.Release();
         base.Dispose();
     }
 
