@@ -8,15 +8,14 @@ internal class CP_MaterialSetter : QualitySetterBehavior
 
    public override void UseQualityLevel(QualityLevel currentQuality)
     {
-        QualityLevel curQuality = currentQuality;
         Renderer[] allChild = GetComponentsInChildren<Renderer>();
         for(int i = 0, icnt = allChild.Length; i < icnt; ++i)
         {
             Material mat = lowMat;
-            if(curQuality == QualityLevel.Medium)
+            if(currentQuality == QualityLevel.Medium)
             {
                 mat = midMat;
-            }else if(curQuality == QualityLevel.High)
+            }else if(currentQuality == QualityLevel.High)
             {
                 mat = highMat;
             }
